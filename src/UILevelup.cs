@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Torrobex.Game;
+
+public class UILevelup : MonoBehaviour
+{
+    /// <summary>
+    /// The canvas is opened under "UIFanfare", not under this class's name.
+    /// </summary>
+    static string uiName = "UIFanfare";
+
+    [SerializeField]
+    UIPriceDisplay priceDisplay;
+
+    public static Canvas Open()
+    {
+        var canvas = UIMgr.Open(uiName, false);
+        return canvas;
+    }
+
+    void Start()
+    {
+        if(priceDisplay != null)
+        {
+
+        }
+    }
+
+    void OnUIClose()
+    {
+
+    }
+}
