@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Purchasing;
 
 public class AnalyticsMgr : MonoBehaviour
 {
@@ -320,7 +319,7 @@ public class AnalyticsMgr : MonoBehaviour
       case PartType.Armor:
         details2 = "hull";
         break;
-      case PartType.Cannon:
+      case PartType.Attack:
         details2 = "cannon";
         break;
       default:

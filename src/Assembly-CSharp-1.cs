@@ -570,12 +570,12 @@ public class IngameSkill
 
 	private int CalcCritterBaseDamage()
 	{
-		return Mathf.FloorToInt(Progression.CritterBaseDamage(ownerActor.CharLevel));
+		return Mathf.FloorToInt((float)Progression.CritterBaseDamage(ownerActor.CharLevel));
 	}
 
 	private int CalcBossBaseDamage()
 	{
-		return Mathf.FloorToInt(Progression.BossBaseDamage(ownerActor.CharLevel));
+		return Mathf.FloorToInt((float)Progression.BossBaseDamage(ownerActor.CharLevel));
 	}
 
 	private int CalcPlayerBaseDamage()

@@ -1,3 +1,4 @@
+using Torrobex.Game;
 using System.Collections.Generic;
 using UnityEngine;
 

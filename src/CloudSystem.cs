@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.IO;
 using Torrobex.Game;
-using Stores;
 
 public class CloudSystem : MonoBehaviour
 {

@@ -1,3 +1,4 @@
+using I2.Loc;
 using Torrobex;
 using Torrobex.Game;
 using System.Collections.Generic;
@@ -90,7 +91,7 @@ public class LocalNotifSystem : MonoBehaviour
 
     // The boss reminder is scheduled only in the Normal state, with no boss available now and no
     // boss tickets left.
-    if (level.CurrentState != Level.State.Normal)
+    if (level.CurrentState != Level.State.Map)
     {
       return;
     }

@@ -1,4 +1,3 @@
-using Torrobex.Game.Input.TouchManager;
 using UnityEngine;
 
 public class MermanObject : Tappable

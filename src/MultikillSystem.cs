@@ -1,3 +1,4 @@
+using Torrobex.Game;
 using System.Collections;
 using UnityEngine;
 
@@ -39,7 +40,7 @@ public class MultikillSystem : MonoBehaviour
     }
 
     // Only kills made by the ship count. Forced deaths count too.
-    if (killer.Type != ActorType.Ship)
+    if (killer.Type != ActorType.Player)
     {
       return;
     }

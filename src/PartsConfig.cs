@@ -1,3 +1,4 @@
+using I2.Loc;
 using Torrobex;
 using Torrobex.Game;
 using System;

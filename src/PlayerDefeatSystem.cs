@@ -1,3 +1,4 @@
+using Torrobex.Game;
 using Torrobex;
 using System.Collections;
 using UnityEngine;
@@ -40,7 +41,7 @@ public class PlayerDefeatSystem : MonoBehaviour
   void ActorDieAnimEnd(Actor actor)
   {
     // Only the end of the player ship's die animation counts as defeat.
-    if (actor.Type == ActorType.Ship)
+    if (actor.Type == ActorType.Player)
     {
       EventBus.Instance.PlayerDefeated();
     }

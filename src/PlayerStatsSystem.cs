@@ -1,3 +1,4 @@
+using Torrobex.Game;
 using UnityEngine;
 
 /// <summary>
@@ -222,15 +223,15 @@ public class PlayerStatsSystem : MonoBehaviour
     {
       return;
     }
-    if (to != null && to.Type == ActorType.Ship)
+    if (to != null && to.Type == ActorType.Player)
     {
       stats.AlterStatAllScopes(StatType.TotalDamageTaken, (int)finalDamage);
     }
     if (skill != null)
     {
-      if (from != null && from.Type == ActorType.Ship)
+      if (from != null && from.Type == ActorType.Player)
       {
-        stats.AlterStatAllScopes(skill.IsAuto == true ? StatType.TotalAutoDamage : StatType.TotalSkillDamage, (int)finalDamage);
+        stats.AlterStatAllScopes(skill.IsAuto == true ? StatType.AutoDamageDealt : StatType.SkillDamageDealt, (int)finalDamage);
       }
     }
   }

@@ -2,6 +2,7 @@ using Torrobex;
 using Torrobex.Game;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Rendering;
 

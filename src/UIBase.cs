@@ -1,3 +1,4 @@
+using I2.Loc;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;

@@ -566,7 +566,7 @@ public class UIPartDisplay : MonoBehaviour
     /// </summary>
     private void OnActorDied(Actor actor, Actor kill, IngameSkill skill, bool forced)
     {
-        if (actor.Type != Actor.ActorType.Player)
+        if (actor.Type != ActorType.Player)
             return;
 
         UpdateUI();

@@ -1,4 +1,3 @@
-using Torrobex.Models;
 using UnityEngine;
 
 /// <summary>

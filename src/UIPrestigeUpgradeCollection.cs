@@ -1,4 +1,3 @@
-using Torrobex.Models;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,3 @@
-using Torrobex.Models;
-using Torrobex.Rewards;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

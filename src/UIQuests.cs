@@ -1,4 +1,3 @@
-using Torrobex.Models;
 using I2.Loc;
 using System.Collections;
 using UnityEngine;

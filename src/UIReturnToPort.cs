@@ -1,5 +1,3 @@
-using Torrobex.Interfaces;
-using Torrobex.Models;
 using I2.Loc;
 using System.Collections;
 using System.Globalization;

@@ -1,4 +1,3 @@
-using Torrobex.Models;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

@@ -221,5 +221,6 @@ public enum StatType
     AutoDamageDealt = 11,
     TotalDamageTaken = 12,
     SkillDamageDealt = 13,
-    PrestigeCount = 14
+    PrestigeCount = 14,
+    LockedChestsOpen = 15
 }

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Torrobex.Game;
 using Flight.Utils;
-using Robotlegs.Bender.Framework.API;
 using UnityEngine;
-using Torrobex.App;
 
 namespace Torrobex.API
 {

@@ -539,7 +539,7 @@ namespace Torrobex.Game
 		/// Queued indices are consumed by the next PrepareAttackStance. Stunned actors drop the
 		/// request rather than queue it.
 		/// </summary>
-		public void PerformSkill(int skillIdx, bool immediate)
+		public void PerformSkill(int skillIdx, bool immediate = false)
 		{
 			if (skillIdx < 0 || skillIdx >= skills.Count)
 			{
