@@ -1,0 +1,24 @@
+// Stand-in for the Unity engine: Application (data folder, network reachability).
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Application
+	{
+		// The folder named by PERSISTENT_DATA_PATH, else persistent/ in the working folder.
+		public static string persistentDataPath
+		{
+			get
+			{
+				string path = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+				if(string.IsNullOrEmpty(path)) { path = Path.Combine(Directory.GetCurrentDirectory(), "persistent"); }
+				path = Path.GetFullPath(path);
+				Directory.CreateDirectory(path);
+				return path;
+			}
+		}
+
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+	}
+}
