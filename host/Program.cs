@@ -1,0 +1,113 @@
+// The host: runs the engine stand-in's player loop over the game, loads the boot scene and takes typed commands.
+using System;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static class Program
+	{
+		public static void Main()
+		{
+			EngineLoop.Start(typeof(Torrobex.Game.SceneBuilder).Assembly);
+			SceneManager.LoadScene("Boot");
+			string line;
+			while((line = Console.ReadLine()) != null)
+			{
+				string[] parts = line.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+				if(parts.Length == 0) { continue; }
+				Console.WriteLine("> " + line.Trim());
+				if(parts[0] == "quit") { break; }
+				try
+				{
+					Run(parts);
+				}
+				catch(Exception e)
+				{
+					Debug.LogException(e);
+				}
+			}
+		}
+
+		private static void Run(string[] parts)
+		{
+			switch(parts[0])
+			{
+				case "frames":
+					int n = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+					EngineLoop.Frames(n);
+					Console.WriteLine("advanced " + n + " frames, now frame " + Time.frameCount);
+					break;
+				case "send":
+					if(parts.Length < 3) { Console.WriteLine("usage: send PATH METHOD [ARG]"); break; }
+					GameObject target = Find(parts[1]);
+					if(target == null) { break; }
+					if(parts.Length > 3) { target.SendMessage(parts[2], Arg(parts[3])); }
+					else { target.SendMessage(parts[2]); }
+					Console.WriteLine("sent " + parts[2] + " to " + parts[1]);
+					break;
+				case "click":
+					if(parts.Length < 2) { Console.WriteLine("usage: click PATH"); break; }
+					GameObject go = Find(parts[1]);
+					Button button = go == null ? null : go.GetComponent<Button>();
+					if(go != null && button == null) { Console.WriteLine("no Button at " + parts[1]); }
+					if(button == null) { break; }
+					button.onClick.Invoke();
+					Console.WriteLine("clicked " + parts[1]);
+					break;
+				case "pause":
+				case "resume":
+					EngineLoop.Pause(parts[0] == "pause");
+					Console.WriteLine("OnApplicationPause(" + (parts[0] == "pause").ToString().ToLower() + ") sent");
+					break;
+				case "tree":
+					if(parts.Length > 1)
+					{
+						GameObject root = Find(parts[1]);
+						if(root != null) { Print(root.transform, ""); }
+						break;
+					}
+					foreach(GameObject r in Object.FindObjectsOfType<GameObject>())
+					{
+						if(r.transform.parent == null) { Print(r.transform, ""); }
+					}
+					break;
+				default:
+					Console.WriteLine("unknown command: " + parts[0] + " (frames N, send PATH METHOD [ARG], click PATH, pause, resume, tree [PATH], quit)");
+					break;
+			}
+		}
+
+		private static GameObject Find(string path)
+		{
+			GameObject go = GameObject.Find(path);
+			if(go == null) { Console.WriteLine("no active object at " + path); }
+			return go;
+		}
+
+		// A number is passed as int or float, anything else as text.
+		private static object Arg(string text)
+		{
+			int i;
+			float f;
+			if(int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out i)) { return i; }
+			if(float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) { return f; }
+			return text;
+		}
+
+		// One line per object: name, active state, its Text's text and its Button.
+		private static void Print(Transform t, string indent)
+		{
+			GameObject go = t.gameObject;
+			string line = indent + go.name + (go.activeSelf ? "" : " (inactive)");
+			Text text = go.GetComponent<Text>();
+			if(text != null) { line += " Text \"" + text.text + "\""; }
+			Button button = go.GetComponent<Button>();
+			if(button != null) { line += button.interactable ? " [Button]" : " [Button, not interactable]"; }
+			Console.WriteLine(line);
+			for(int i = 0; i < t.childCount; i++) { Print(t.GetChild(i), indent + "  "); }
+		}
+	}
+}
