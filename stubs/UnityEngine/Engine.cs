@@ -35,7 +35,7 @@ namespace UnityEngine
 
 		public static void Focus(bool focused) { Engine.Broadcast("OnApplicationFocus", focused); }
 
-		// A clean world: no objects, coroutines, loaded assets or scene handlers; time at zero.
+		// A clean world: every object gone (without calls), no coroutines, loaded assets or scene handlers; time at zero.
 		public static void Reset() { Engine.Reset(); }
 	}
 
@@ -145,6 +145,11 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
+			foreach(GameObject go in sceneObjects)
+			{
+				go.destroyed = true;
+				foreach(Component c in go.components) { c.destroyed = true; }
+			}
 			sceneObjects.Clear();
 			coroutines.Clear();
 			toDestroy.Clear();

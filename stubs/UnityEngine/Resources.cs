@@ -97,7 +97,7 @@ namespace UnityEngine
 
 		//____________________________________________________________________ Prefabs
 
-		// { "name", "components": [ { "type", "fields" } ], "children": [ ... ] }, built off the scene.
+		// { "name", "active", "tag", "components": [ { "type", "fields" } ], "children": [ ... ] }, built off the scene.
 		private static Object LoadPrefab(string path, string file)
 		{
 			using(JsonDocument doc = JsonDocument.Parse(System.IO.File.ReadAllText(file)))
@@ -136,6 +136,7 @@ namespace UnityEngine
 			JsonElement value;
 			GameObject go = new GameObject(json.TryGetProperty("name", out value) ? value.GetString() : defaultName);
 			if(json.TryGetProperty("active", out value)) { go.active = value.GetBoolean(); }
+			if(json.TryGetProperty("tag", out value)) { go.tag = value.GetString(); }
 			List<Component> used = new List<Component>();
 			if(json.TryGetProperty("components", out value))
 			{
