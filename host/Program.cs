@@ -69,7 +69,7 @@ namespace Host
 						if(root != null) { Print(root.transform, ""); }
 						break;
 					}
-					foreach(GameObject r in Object.FindObjectsOfType<GameObject>())
+					foreach(GameObject r in UnityEngine.Object.FindObjectsOfType<GameObject>())
 					{
 						if(r.transform.parent == null) { Print(r.transform, ""); }
 					}

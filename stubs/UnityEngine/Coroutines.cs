@@ -74,10 +74,8 @@ namespace UnityEngine
 
 		public bool isDone { get { return done; } }
 
-		public float progress { get; internal set; }
+		public float progress { get { return done ? 1f : 0f; } }
 
-		public bool allowSceneActivation { get; set; }
-
-		internal AsyncOperation() { allowSceneActivation = true; }
+		internal AsyncOperation() { }
 	}
 }

@@ -80,11 +80,7 @@ namespace UnityEngine
 			ResumeCoroutines(true);
 			inEndOfFrame = false;
 			DestroyDue();
-			if(pendingLoad != null)
-			{
-				pendingLoad.progress = pendingLoad.allowSceneActivation ? 1f : 0.9f;
-				if(pendingLoad.allowSceneActivation) { pendingScene = pendingLoad.sceneName; }
-			}
+			if(pendingLoad != null) { pendingScene = pendingLoad.sceneName; }
 			if(pendingScene != null)
 			{
 				string name = pendingScene;
@@ -354,11 +350,11 @@ namespace UnityEngine
 
 		//____________________________________________________________________ Scenes
 
-		// Inside a frame the load happens at its end; outside (host, tests) at once.
+		// The first load (the boot scene, from the host) happens at once, later ones at the end of the frame.
 		internal static void RequestScene(string name)
 		{
-			if(inFrame) { pendingScene = name; }
-			else { LoadScene(name); }
+			if(SceneManager.active.name == "" && !inFrame) { LoadScene(name); }
+			else { pendingScene = name; }
 		}
 
 		internal static AsyncOperation RequestSceneAsync(string name)

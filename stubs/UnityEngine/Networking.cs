@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -46,7 +45,6 @@ namespace UnityEngine.Networking
 	public class UploadHandler
 	{
 		public byte[] data { get; protected set; }
-		public string contentType { get; set; }
 	}
 
 	public class UploadHandlerRaw : UploadHandler
@@ -71,9 +69,7 @@ namespace UnityEngine.Networking
 
 		internal UnityWebRequestAsyncOperation(UnityWebRequest request) { this.request = request; }
 
-		public UnityWebRequest webRequest { get { return request; } }
-		public bool isDone { get { return request.isDone; } }
-		public override bool keepWaiting { get { return !request.isDone; } }
+		public override bool keepWaiting { get { return !request.done; } }
 	}
 
 	public class UnityWebRequest : IDisposable
@@ -82,18 +78,16 @@ namespace UnityEngine.Networking
 
 		private readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>();
 		private Dictionary<string, string> responseHeaders;
-		private volatile bool done;
+		internal volatile bool done;
 
-		public string url;
-		public string method;
+		private readonly string url;
+		private readonly string method;
 		public UploadHandler uploadHandler;
 		public DownloadHandler downloadHandler;
 
 		public long responseCode { get; private set; }
 		public string error { get; private set; }
 		public bool isNetworkError { get; private set; }
-		public bool isHttpError { get { return responseCode >= 400; } }
-		public bool isDone { get { return done; } }
 
 		public UnityWebRequest(string url, string method)
 		{
@@ -102,46 +96,7 @@ namespace UnityEngine.Networking
 			responseCode = -1;
 		}
 
-		public static UnityWebRequest Get(string uri)
-		{
-			var req = new UnityWebRequest(uri, "GET");
-			req.downloadHandler = new DownloadHandlerBuffer();
-			return req;
-		}
-
-		public static UnityWebRequest Post(string uri, WWWForm formData)
-		{
-			var req = new UnityWebRequest(uri, "POST");
-			req.uploadHandler = new UploadHandlerRaw(formData.data);
-			req.uploadHandler.contentType = formData.headers["Content-Type"];
-			req.downloadHandler = new DownloadHandlerBuffer();
-			return req;
-		}
-
-		public static UnityWebRequest Put(string uri, byte[] bodyData)
-		{
-			var req = new UnityWebRequest(uri, "PUT");
-			req.uploadHandler = new UploadHandlerRaw(bodyData);
-			req.downloadHandler = new DownloadHandlerBuffer();
-			return req;
-		}
-
-		public static UnityWebRequest Put(string uri, string bodyData)
-		{
-			return Put(uri, Encoding.UTF8.GetBytes(bodyData));
-		}
-
 		public void SetRequestHeader(string name, string value) { requestHeaders[name] = value; }
-
-		public string GetResponseHeader(string name)
-		{
-			if(responseHeaders == null) { return null; }
-			foreach(var pair in responseHeaders)
-			{
-				if(string.Equals(pair.Key, name, StringComparison.OrdinalIgnoreCase)) { return pair.Value; }
-			}
-			return null;
-		}
 
 		public Dictionary<string, string> GetResponseHeaders() { return responseHeaders; }
 
@@ -161,10 +116,6 @@ namespace UnityEngine.Networking
 				if(uploadHandler != null && uploadHandler.data != null)
 				{
 					message.Content = new ByteArrayContent(uploadHandler.data);
-					if(!string.IsNullOrEmpty(uploadHandler.contentType))
-					{
-						message.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(uploadHandler.contentType);
-					}
 				}
 				foreach(var pair in requestHeaders)
 				{

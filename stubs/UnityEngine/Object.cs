@@ -50,8 +50,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
 
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-
 		public static void DontDestroyOnLoad(Object target) { Engine.KeepOnLoad(target); }
 
 		//____________________________________________________________________ Find

@@ -20,17 +20,15 @@ namespace UnityEngine.SceneManagement
 
 	public static class SceneManager
 	{
-		private static Scene active = new Scene("");
+		internal static Scene active = new Scene("");
 
 		// The program's start builds the scene's objects here.
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-		public static Scene GetActiveScene() { return active; }
-
-		// Loaded at the end of the current frame (at once when no frame is running).
+		// Loaded at the end of the frame (the first load, the boot scene, at once).
 		public static void LoadScene(string sceneName) { Engine.RequestScene(sceneName); }
 
-		// Loaded at the end of the frame once allowSceneActivation is true.
+		// Loaded at the end of the frame.
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.RequestSceneAsync(sceneName); }
 
 		internal static void Loaded(string name)

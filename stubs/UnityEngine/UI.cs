@@ -48,6 +48,7 @@ namespace UnityEngine.UI
 
 	public class Dropdown : Selectable
 	{
+		[Serializable]
 		public class OptionData
 		{
 			public string text;
