@@ -5,9 +5,19 @@ namespace UnityEngine
 	{
 	}
 
+	// Holds what it is given; it plays nothing, so it is never playing.
 	public class AudioSource : Behaviour
 	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public bool loop;
+
+		public bool isPlaying { get { return false; } }
+
 		public void Play() {}
+
+		public void Stop() {}
 	}
 
 	// Keeps its play state; no particle is emitted.
