@@ -115,7 +115,7 @@ public class CaptainsLogSystem : MonoBehaviour {
                 report.crittersKilled += 1;
                 // Only the first maxCoinDrops kills in the whole report earn coins.
                 if (report.crittersKilled <= config.maxCoinDrops)
-                    totalCoins += Mathf.FloorToInt(Progression.CritterCoinsLoot(level + 1));
+                    totalCoins += Mathf.FloorToInt((float)Progression.CritterCoinsLoot(level + 1));
                 crittersRemainingCount -= 1;
                 secondsRemaining -= critterSeconds;
                 keepKilling = secondsRemaining > 0 && (crittersRemainingCount > 0 || levelData.hasBoss);

@@ -5,6 +5,7 @@ using System.Text;
 using Torrobex.API;
 using Torrobex.Game;
 using Flight.Utils;
+using Json = Flight.Utils.Json;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -82,7 +82,7 @@ public class UIStashBusy : MonoBehaviour
                 {
                     var currLevel = PlayerData.Instance.GetCurrentGameLevel();
                     var cteerLoot = Progression.CritterCoinsLoot(currLevel + 1);
-                    var rate = Mathf.FloorToInt(tierInfo.GoldMultiplier * cteerLoot);
+                    var rate = Mathf.FloorToInt((float)(tierInfo.GoldMultiplier * cteerLoot));
                     gold = new MinMax(rate, rate);
                 }
 

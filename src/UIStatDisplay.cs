@@ -82,10 +82,10 @@ public class UIStatDisplay : MonoBehaviour
                 break;
             case Perk.Type.Reward:
                 // Reward stats use coin loot for the level after the current one.
-                baseAmount = Mathf.Floor(Progression.CritterCoinsLoot(level + 1));
+                baseAmount = Mathf.Floor((float)Progression.CritterCoinsLoot(level + 1));
                 break;
             case Perk.Type.OfflineReward:
-                baseAmount = Mathf.Floor(Progression.CritterCoinsLoot(level + 1));
+                baseAmount = Mathf.Floor((float)Progression.CritterCoinsLoot(level + 1));
                 break;
             case Perk.Type.Defence:
                 baseAmount = 100f;
