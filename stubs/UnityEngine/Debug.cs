@@ -9,6 +9,8 @@ namespace UnityEngine
 
 		public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
 
+		public static void LogFormat(Object context, string format, params object[] args) { Write("", string.Format(format, args)); }
+
 		public static void LogWarning(object message) { Write("Warning: ", message); }
 
 		public static void LogError(object message) { Write("Error: ", message); }
