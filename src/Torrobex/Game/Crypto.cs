@@ -11,7 +11,7 @@ namespace Torrobex.Game
 	/// </summary>
 	public static class Crypto
 	{
-		static readonly byte[] key = SHA256.HashData(Encoding.UTF8.GetBytes("Torrobex.SecurePrefs"));
+		static readonly byte[] key = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("Torrobex.SecurePrefs"));
 
 		public static byte[] Encrypt(string text)
 		{
