@@ -6,5 +6,9 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 
 		public static bool GetMouseButton(int button) { return false; }
+
+		public static bool GetMouseButtonDown(int button) { return false; }
+
+		public static bool GetMouseButtonUp(int button) { return false; }
 	}
 }
