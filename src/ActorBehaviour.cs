@@ -1,23 +1,16 @@
 using Torrobex.Game;
+using NodeCanvas.Framework;
+using System.Collections.Generic;
 using UnityEngine;
-using DG.Tweening;
 
 /// <summary>
-/// The state machine of one actor. Out of combat the ship follows its path, a support follows the
-/// ship and an enemy waits. Once a target is in sight the actor approaches it, takes its attack
-/// stance, attacks, waits for the attack to end and repeats until the target is dead or out of
-/// sight. Its steps are the actions of the FSM tasks (ApproachTask, FaceEnemyTask, ...).
+/// The state machine of one actor, run each frame on the actor itself with the FSM tasks. Out of
+/// combat the ship follows its path, a support follows the ship and an enemy waits. Once a target
+/// is in sight the actor slows down and repeats Approach, Face Enemy, auto attack and Wait for idle
+/// until the target is dead or out of sight.
 /// </summary>
 public class ActorBehaviour : MonoBehaviour
 {
-	enum State
-	{
-		Roam,
-		Approach,
-		FaceEnemy,
-		WaitAttackEnd
-	}
-
 	[SerializeField]
 	private float sightRange = 60f;
 	[SerializeField]
@@ -30,9 +23,17 @@ public class ActorBehaviour : MonoBehaviour
 	Actor actor = null;
 	BaseMover mover = null;
 	Actor currentEnemy = null;
-	State state = State.Roam;
-	bool approachStarted = false;
+	bool inCombat = false;
 	bool fsmStopped = false;
+	int combatStep = 0;
+
+	readonly List<BaseEnemy> enemiesBuffer = new List<BaseEnemy>();
+
+	readonly ActionTask followPathTask = new FollowPathTask();
+	readonly ActionTask followPlayerTask = new FollowPlayerTask();
+	readonly ActionTask stopTask = new StopTask();
+	readonly ActionTask slowdownTask = new SlowdownTask();
+	readonly ActionTask[] combatTasks = { new ApproachTask(), new FaceEnemyTask(), new AutoAttackTask(), new WaitAttackEndTask() };
 
 	public float SightRange
 	{
@@ -72,51 +73,33 @@ public class ActorBehaviour : MonoBehaviour
 			return;
 		}
 
-		if (state != State.Roam && !IsValidEnemy(currentEnemy))
+		if (!inCombat)
 		{
-			EndCombat();
-		}
-
-		switch (state)
-		{
-		case State.Roam:
 			ChooseNewTarget();
 			if (currentEnemy != null)
 			{
-				SlowDown(true);
-				approachStarted = Approach();
-				state = State.Approach;
+				inCombat = true;
+				combatStep = 0;
+				slowdownTask.Execute(this);
 			}
-			break;
+			return;
+		}
 
-		case State.Approach:
-			if (!approachStarted)
-			{
-				approachStarted = Approach();
-			}
-			// The stance is taken only when there is an attack to make.
-			if (EnemyInRange && (actor.IsAutoSkillAvailable || actor.HasEnqueuedSkill))
-			{
-				PrepareAttackStance();
-				state = State.FaceEnemy;
-			}
-			break;
+		if (!IsValidEnemy(currentEnemy))
+		{
+			EndCombat();
+			return;
+		}
 
-		case State.FaceEnemy:
-			if (!DOTween.IsTweening(transform))
-			{
-				PerformAttack();
-				state = State.WaitAttackEnd;
-			}
-			break;
-
-		case State.WaitAttackEnd:
-			if (IsIdle)
-			{
-				approachStarted = Approach();
-				state = State.Approach;
-			}
-			break;
+		ActionTask task = combatTasks[combatStep];
+		// The stance is taken only when there is an attack to make.
+		if (task is FaceEnemyTask && !actor.IsAutoSkillAvailable && !actor.HasEnqueuedSkill)
+		{
+			return;
+		}
+		if (!task.Execute(this))
+		{
+			combatStep = (combatStep + 1) % combatTasks.Length;
 		}
 	}
 
@@ -126,9 +109,8 @@ public class ActorBehaviour : MonoBehaviour
 	/// </summary>
 	public void Reset()
 	{
-		currentEnemy = null;
 		fsmStopped = false;
-		SlowDown(false);
+		EndCombatTasks();
 		Roam();
 	}
 
@@ -160,17 +142,23 @@ public class ActorBehaviour : MonoBehaviour
 			return;
 		}
 
+		float bestDist = sightRange;
 		if (actor.IsPlayerTeam)
 		{
-			BaseEnemy enemy = level.NearestEnemy(transform.position, sightRange);
-			if (enemy != null && IsValidEnemy(enemy.Actor))
+			enemiesBuffer.Clear();
+			level.CollectNearbyEnemies(enemiesBuffer, transform.position, sightRange);
+			foreach (BaseEnemy enemy in enemiesBuffer)
 			{
-				currentEnemy = enemy.Actor;
+				float dist = FlatDistance(enemy.transform.position);
+				if (dist <= bestDist && IsValidEnemy(enemy.Actor))
+				{
+					currentEnemy = enemy.Actor;
+					bestDist = dist;
+				}
 			}
 			return;
 		}
 
-		float bestDist = sightRange;
 		if (level.TheShip != null && IsValidEnemy(level.TheShip.Actor))
 		{
 			currentEnemy = level.TheShip.Actor;
@@ -262,27 +250,40 @@ public class ActorBehaviour : MonoBehaviour
 	/// </summary>
 	void Roam()
 	{
-		state = State.Roam;
 		switch (actor.Type)
 		{
 		case ActorType.Player:
-			FollowPath();
+			followPathTask.Execute(this);
 			break;
 		case ActorType.Support:
-			ApproachPlayer();
+			followPlayerTask.Execute(this);
 			break;
 		default:
-			Stop();
+			stopTask.Execute(this);
 			break;
 		}
 	}
 
 	void EndCombat()
 	{
-		currentEnemy = null;
-		SlowDown(false);
+		EndCombatTasks();
 		Roam();
 		EventBus.Instance.ActorNoTargets(actor);
+	}
+
+	/// <summary>
+	/// Drops the target and ends the running combat task, so the next fight starts afresh.
+	/// </summary>
+	void EndCombatTasks()
+	{
+		currentEnemy = null;
+		if (inCombat)
+		{
+			combatTasks[combatStep].EndAction(false);
+			SlowDown(false);
+		}
+		inCombat = false;
+		combatStep = 0;
 	}
 
 	bool IsValidEnemy(Actor other)

@@ -87,7 +87,7 @@ public class ChestOpenSystem : MonoBehaviour
 		else
 		{
 			reward = chestObj.GenerateReward();
-			PlayerData.Instance.GiveReward(reward);
+			PlayerData.Instance.GiveReward(reward, chestObj.transform.position);
 		}
 
 		bus.ChestOpenRewardsEnd(chestObj, reward);

@@ -43,6 +43,16 @@ public class Tappable : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A whole tap on the object, a touch down and up, for a sender that has no screen position
+	/// (SendMessage "OnTap").
+	/// </summary>
+	public void OnTap()
+	{
+		HandleTouchDown(Vector2.zero);
+		HandleTouchUp(Vector2.zero);
+	}
+
+	/// <summary>
 	/// Returns false to let go of the touch; the default keeps it.
 	/// </summary>
 	public virtual bool HandleTouchMove(Vector2 screenPos)
