@@ -1,3 +1,4 @@
+// Stand-in for the billing service (PurchaseMgr): purchases go through the publisher SDK stand-in, which answers unpaid.
 using System;
 
 /// <summary>
