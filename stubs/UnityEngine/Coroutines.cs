@@ -52,9 +52,9 @@ namespace UnityEngine
 	{
 		private readonly float waitUntil;
 
-		public WaitForSecondsRealtime(float time) { waitUntil = Time.realtimeSinceStartup + time; }
+		public WaitForSecondsRealtime(float time) { waitUntil = Time.unscaledTime + time; }
 
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < waitUntil; } }
+		public override bool keepWaiting { get { return Time.unscaledTime < waitUntil; } }
 	}
 
 	public sealed class WaitUntil : CustomYieldInstruction

@@ -60,7 +60,6 @@ namespace UnityEngine
 		{
 			inFrame = true;
 			Time.frameCount++;
-			Time.unscaledDelta = FrameTime;
 			Time.unscaledNow += FrameTime;
 			Time.delta = FrameTime * Time.timeScale;
 			Time.now += Time.delta;

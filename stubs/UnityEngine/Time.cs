@@ -3,7 +3,7 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		internal static float now, delta, unscaledNow, unscaledDelta, fixedNow;
+		internal static float now, delta, unscaledNow, fixedNow;
 		internal static bool inFixed;
 		private static float scale = 1f;
 
@@ -15,10 +15,6 @@ namespace UnityEngine
 
 		public static float unscaledTime { get { return unscaledNow; } }
 
-		public static float unscaledDeltaTime { get { return unscaledDelta; } }
-
-		public static float realtimeSinceStartup { get { return unscaledNow; } }
-
 		public static float fixedTime { get { return fixedNow; } }
 
 		public static float fixedDeltaTime { get { return 0.02f; } }
@@ -27,7 +23,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			now = delta = unscaledNow = unscaledDelta = fixedNow = 0f;
+			now = delta = unscaledNow = fixedNow = 0f;
 			inFixed = false;
 			scale = 1f;
 			frameCount = 0;
