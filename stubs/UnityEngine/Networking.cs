@@ -44,7 +44,7 @@ namespace UnityEngine.Networking
 {
 	public class UploadHandler
 	{
-		public byte[] data { get; protected set; }
+		internal byte[] data { get; set; }
 	}
 
 	public class UploadHandlerRaw : UploadHandler
@@ -54,7 +54,7 @@ namespace UnityEngine.Networking
 
 	public class DownloadHandler
 	{
-		public byte[] data { get; internal set; }
+		internal byte[] data { get; set; }
 		public string text { get { return data == null ? null : Encoding.UTF8.GetString(data); } }
 	}
 

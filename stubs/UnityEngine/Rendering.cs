@@ -48,7 +48,6 @@ namespace UnityEngine
 				if(m_Material == null) { m_Material = new Material(); }
 				return m_Material;
 			}
-			set { m_Material = value; }
 		}
 	}
 
