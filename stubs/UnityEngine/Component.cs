@@ -63,7 +63,5 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine, null); }
 
 		public void StopCoroutine(string methodName) { Engine.StopCoroutine(this, null, methodName); }
-
-		public void StopAllCoroutines() { Engine.StopCoroutine(this, null, null); }
 	}
 }
