@@ -44,7 +44,7 @@ namespace UnityEngine
 			return deg < 0f ? deg + 360f : deg + 0f;
 		}
 
-		public static Quaternion Euler(float x, float y, float z)
+		private static Quaternion Euler(float x, float y, float z)
 		{
 			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
 		}

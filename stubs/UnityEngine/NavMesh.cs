@@ -23,7 +23,7 @@ namespace UnityEngine.AI
 	public class NavMeshAgent : Behaviour
 	{
 		public float stoppingDistance;
-		public Vector3 destination;
+		private Vector3 destination;
 
 		public bool isOnNavMesh { get { return false; } }
 		public Vector3 velocity { get { return Vector3.zero; } }

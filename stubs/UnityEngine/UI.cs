@@ -55,7 +55,7 @@ namespace UnityEngine.UI
 			public Sprite image;
 		}
 
-		public List<OptionData> options = new List<OptionData>();
+		private readonly List<OptionData> options = new List<OptionData>();
 		public int value;
 
 		public void AddOptions(List<OptionData> options) { this.options.AddRange(options); }
