@@ -8,21 +8,24 @@ namespace Torrobex.Game
 	public class WaitGameplayTime : CustomYieldInstruction
 	{
 		readonly float duration;
+		readonly int startFrame;
 		float elapsed;
 
 		public WaitGameplayTime(float seconds)
 		{
 			duration = seconds;
+			startFrame = Time.frameCount;
 		}
 
 		/// <summary>
-		/// Asked once a frame, which adds that frame's gameplay time.
+		/// Asked once a frame; each frame after the one it started in adds its gameplay time.
 		/// </summary>
 		public override bool keepWaiting
 		{
 			get
 			{
-				elapsed += GameplayTime.DeltaTime;
+				if (Time.frameCount != startFrame)
+					elapsed += GameplayTime.DeltaTime;
 				return elapsed < duration;
 			}
 		}
