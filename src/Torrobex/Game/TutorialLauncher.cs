@@ -1,7 +1,8 @@
 namespace Torrobex.Game
 {
 	/// <summary>
-	/// Starts the tutorials. This code holds no tutorial of its own, so Init has none to start.
+	/// Starts the tutorials, which bring in the player's features. This code holds no tutorial of its
+	/// own, so Init brings in every feature at once.
 	/// </summary>
 	public class TutorialLauncher
 	{
@@ -21,6 +22,11 @@ namespace Torrobex.Game
 
 		public void Init()
 		{
+			foreach (PlayerFeature feature in System.Enum.GetValues(typeof(PlayerFeature)))
+			{
+				PlayerData.Instance.UnlockFeature(feature);
+				PlayerData.Instance.ShowFeature(feature);
+			}
 		}
 	}
 }
