@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Port screen: the ship's stats, the player's crowns and every prestige upgrade, grouped by the
-/// level that unlocks it. Opened from the port button, it offers the return to port; opened after
+/// Port screen: the ship's stats, the player's crowns, the prestige milestones of this adventure
+/// and every prestige upgrade, grouped by the level that unlocks it. Opened from the port button, it offers the return to port; opened after
 /// a prestige, it welcomes the player back instead.
 /// </summary>
 public class UIPortPrestige : MonoBehaviour
@@ -37,6 +37,12 @@ public class UIPortPrestige : MonoBehaviour
 
     [SerializeField]
     UIPrestigeItemDisplay itemPrefab = null;
+
+    [SerializeField]
+    RectTransform milestonesRoot = null;
+
+    [SerializeField]
+    UIMilestoneDisplay milestonePrefab = null;
 
     [SerializeField]
     GameObject returnToPortRoot = null;
@@ -82,8 +88,9 @@ public class UIPortPrestige : MonoBehaviour
             afterPrestigeRoot.SetActive(afterPrestige);
         }
 
-        PopulateItems();
         UpdateCrowns();
+        PopulateMilestones();
+        PopulateItems();
     }
 
     //_____________________________________________________________________________________________
@@ -104,6 +111,27 @@ public class UIPortPrestige : MonoBehaviour
 
         bus.OnCurrencySpent -= OnCurrencySpent;
         bus.OnCurrencyGiven -= OnCurrencyGiven;
+    }
+
+    //_____________________________________________________________________________________________
+    /// <summary>
+    /// Filling a milestone marks it seen, which clears the prestige button's alert.
+    /// </summary>
+    void PopulateMilestones()
+    {
+        if (milestonesRoot == null) return;
+        if (milestonePrefab == null) return;
+
+        milestonePrefab.gameObject.SetActive(false);
+        Torrobex.Game.Util.DestroyAllChildrenClones(milestonesRoot.gameObject);
+
+        foreach (var milestone in PlayerData.Instance.prestiges.milestones)
+        {
+            var display = Instantiate(milestonePrefab);
+            display.gameObject.SetActive(true);
+            display.transform.SetParent(milestonesRoot, false);
+            display.Fill(milestone);
+        }
     }
 
     //_____________________________________________________________________________________________
