@@ -44,10 +44,12 @@ public class FlyToUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Flies from where the object is into the target, shrinking to nothing on the way.
+	/// Flies from where the object is into the target, shrinking to nothing on the way. Its scale
+	/// comes back after onComplete, so a pooled object is whole when it is used again.
 	/// </summary>
 	public IEnumerator ToButtonCR(GameObject target, Action onComplete)
 	{
+		Vector3 scale = transform.localScale;
 		if (target != null)
 		{
 			transform.DOMove(target.transform.position, flyDuration);
@@ -59,6 +61,7 @@ public class FlyToUI : MonoBehaviour
 		{
 			onComplete();
 		}
+		transform.localScale = scale;
 	}
 
 	public void ForcePlaceAtScreenCenter()
