@@ -221,6 +221,7 @@ public class CloudSystem : MonoBehaviour
                         // Create fake for feedback
                         var fakePlayerData = new FakePlayerData();
                         fakePlayerData.FromJsonOverwrite(cloudJsonString);
+                        fakePlayerData.OnAfterDeserialize();
 
                         // Compare times to see which save is most recent
                         if (fakePlayerData.lastSaveTime > PlayerData.Instance.lastSaveTime ||
