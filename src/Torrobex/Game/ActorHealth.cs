@@ -4,13 +4,15 @@ namespace Torrobex.Game
 {
 	/// <summary>
 	/// Hit points of one actor. The maximum follows the actor: the ship's armor for the player's
-	/// side, the progression curves at the actor's level for critters and bosses.
+	/// side, the progression curves at the actor's level for critters and bosses. It is taken on
+	/// each refill, so an armor upgrade or a new level counts from the next refill.
 	/// </summary>
 	public class ActorHealth
 	{
 		public float hp = 0f;
 
 		readonly Actor actor = null;
+		float maxHp = 0f;
 
 		public ActorHealth(Actor owner)
 		{
@@ -18,17 +20,23 @@ namespace Torrobex.Game
 			RefillHP();
 		}
 
-		/// <summary>
-		/// Read fresh on every call, so armor upgrades and level changes apply at once.
-		/// </summary>
 		public float MaxHP()
+		{
+			return maxHp;
+		}
+
+		/// <summary>
+		/// Armor perks may depend on the health itself (low health), so they read the maximum of
+		/// the previous refill.
+		/// </summary>
+		float CalcMaxHP()
 		{
 			if (actor == null)
 			{
 				return 0f;
 			}
 
-			float maxHp = 0f;
+			float max = 0f;
 			switch (actor.Type)
 			{
 			case ActorType.Player:
@@ -36,22 +44,22 @@ namespace Torrobex.Game
 				PlayerData playerData = PlayerData.Instance;
 				if (playerData != null)
 				{
-					maxHp = playerData.ship.shipBase.TotalArmor();
+					max = playerData.ship.shipBase.TotalArmor();
 				}
 				if (actor.PerksSystem != null)
 				{
-					maxHp = actor.PerksSystem.ModifyArmor(maxHp);
+					max = actor.PerksSystem.ModifyArmor(max);
 				}
 				break;
 			case ActorType.Critter:
-				maxHp = (float)Progression.CritterMaxHP(actor.CharLevel);
+				max = (float)Progression.CritterMaxHP(actor.CharLevel);
 				break;
 			case ActorType.Boss:
-				maxHp = (float)Progression.BossMaxHP(actor.CharLevel);
+				max = (float)Progression.BossMaxHP(actor.CharLevel);
 				break;
 			}
 
-			return maxHp;
+			return max;
 		}
 
 		/// <summary>
@@ -72,7 +80,6 @@ namespace Torrobex.Game
 		/// </summary>
 		public float HPPercent()
 		{
-			float maxHp = MaxHP();
 			if (maxHp <= 0f)
 			{
 				return 0f;
@@ -82,7 +89,9 @@ namespace Torrobex.Game
 
 		public void RefillHP()
 		{
-			hp = MaxHP();
+			float max = CalcMaxHP();
+			maxHp = max;
+			hp = max;
 		}
 	}
 }
