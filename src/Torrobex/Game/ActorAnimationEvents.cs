@@ -26,5 +26,17 @@ namespace Torrobex.Game
 		{
 			EventBus.Instance.AnimEvtShootCannons(actor);
 		}
+		public void AnimEvtActorAppearStart()
+		{
+			EventBus.Instance.AnimEvtActorAppearStart(actor);
+		}
+		public void AnimEvtActorAppearEnd()
+		{
+			EventBus.Instance.AnimEvtActorAppearEnd(actor);
+		}
+		public void AnimEvtActorDieEnd()
+		{
+			EventBus.Instance.AnimEvtActorDieEnd(actor);
+		}
 	}
 }
