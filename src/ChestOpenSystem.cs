@@ -42,6 +42,7 @@ public class ChestOpenSystem : MonoBehaviour
 
 		bus.OnChestPickup += OnChestPickup;
 		bus.OnStashChestOpen += OnStashChestOpen;
+		bus.OnStashChestForceFinish += OnStashChestForceFinish;
 	}
 
 	void OnDisable()
@@ -54,6 +55,7 @@ public class ChestOpenSystem : MonoBehaviour
 
 		bus.OnChestPickup -= OnChestPickup;
 		bus.OnStashChestOpen -= OnStashChestOpen;
+		bus.OnStashChestForceFinish -= OnStashChestForceFinish;
 	}
 
 	//_____________________________________________________________________________________________
@@ -136,6 +138,15 @@ public class ChestOpenSystem : MonoBehaviour
 		StartCoroutine(OpenCR(playerChest.GenerateReward(), playerChest, chestFlow));
 	}
 
+	/// <summary>
+	/// A stash chest paid for is done opening at once, as when its timer runs out.
+	/// </summary>
+	void OnStashChestForceFinish(PlayerChest playerChest)
+	{
+		playerChest.lockType = PlayerChest.LockType.Unlocked;
+	}
+
+	//_____________________________________________________________________________________________
 	/// <summary>
 	/// The prestige chest holds the given reward rather than a roll of its tier.
 	/// </summary>
