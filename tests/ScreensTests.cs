@@ -1,0 +1,462 @@
+using System;
+using System.Collections.Generic;
+using Torrobex.Game;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The start (issue 9) and the screens (issue 7), each reached as the player reaches it: the splash's
+// animation event, then the HUD's buttons and the game's own flows; button presses are the messages
+// a prefab's button listener sends.
+public class ScreensTests : IDisposable
+{
+    readonly TestWorld world = new TestWorld();
+
+    public void Dispose()
+    {
+        world.Dispose();
+    }
+
+    // Boot scene, the splash's animation event, loading, the level, until the map name card is gone.
+    static void StartGame()
+    {
+        EngineLoop.Start(typeof(Level).Assembly);
+        SceneManager.LoadScene("Boot");
+        EngineLoop.Frames(5);
+        GameObject.Find("UISplash").SendMessage("OnClose");
+        RunUntil(() => Level.current != null && UIMgr.IsOpen("UIMapName"));
+        RunUntil(() => !UIMgr.IsOpen("UIMapName"));
+    }
+
+    static void RunUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 600 && !done(); i++)
+        {
+            EngineLoop.Frame();
+        }
+        Assert.True(done());
+    }
+
+    // The object at path, shown or not; the first name is an active root.
+    static GameObject Obj(string path)
+    {
+        int cut = path.IndexOf('/');
+        GameObject root = GameObject.Find(cut < 0 ? path : path.Substring(0, cut));
+        Transform t = root == null || cut < 0 ? (root == null ? null : root.transform) : root.transform.Find(path.Substring(cut + 1));
+        Assert.True(t != null, "no object at " + path);
+        return t.gameObject;
+    }
+
+    static bool Shown(string path)
+    {
+        return Obj(path).activeInHierarchy;
+    }
+
+    static string Txt(string path)
+    {
+        return Obj(path).GetComponent<Text>().text;
+    }
+
+    // The shown copies that a screen made under root.
+    static List<Transform> Rows(string root)
+    {
+        List<Transform> rows = new List<Transform>();
+        Transform t = Obj(root).transform;
+        for (int i = 0; i < t.childCount; i++)
+        {
+            if (t.GetChild(i).gameObject.activeSelf && t.GetChild(i).name.Contains("(Clone)"))
+                rows.Add(t.GetChild(i));
+        }
+        return rows;
+    }
+
+    static string RowTxt(Transform row, string path)
+    {
+        return row.Find(path).GetComponent<Text>().text;
+    }
+
+    static void Press(string path, string method)
+    {
+        Obj(path).SendMessage(method);
+        EngineLoop.Frames(2);
+    }
+
+    static PlayerData Data
+    {
+        get { return PlayerData.Instance; }
+    }
+
+    //_____________________________________________________________________________________________
+    [Fact]
+    public void TheGameGoesFromTheSplashIntoTheLevelAndTheHudShowsThePlayersCurrenciesAndLevel()
+    {
+        EngineLoop.Start(typeof(Level).Assembly);
+        SceneManager.LoadScene("Boot");
+        EngineLoop.Frames(5);
+        List<string> events = new List<string>();
+        EventBus bus = EventBus.Instance;
+        bus.OnLevelAwake += () => events.Add("awake");
+        bus.OnGameplayStarted += () => events.Add("started");
+        bus.OnFadeInDone += () => events.Add("faded in");
+
+        // The splash holds the start until its animation event.
+        EngineLoop.Frames(60);
+        Assert.True(Level.current == null);
+        Obj("UISplash").SendMessage("OnClose");
+        RunUntil(() => events.Contains("faded in"));
+        EngineLoop.Frames(10);
+
+        Assert.Equal(new[] { "awake", "started", "faded in" }, events);
+        Assert.True(GameObject.Find("UISplash") == null);
+        Assert.NotNull(Level.current.TheShip);
+        Price start = GlobalConfig.GetInstance().startCurrency;
+        foreach (CcyType type in new[] { CcyType.Coins, CcyType.Gems, CcyType.Crowns })
+        {
+            Assert.Equal(start.GetAmount(type), Data.currency.GetAmount(type));
+            Assert.Equal(start.GetAmount(type).ToString(), Txt("UITopPanel/Panel/" + type + "/Amount"));
+        }
+        int shown = Data.GetCurrentGameLevel() + 1;
+        Assert.Equal(shown.ToString(), Txt("UIBase/MainPanel/LevelBar/CurrLevel"));
+        Assert.Equal((shown + 1).ToString(), Txt("UIBase/MainPanel/LevelBar/NextLevel"));
+    }
+
+    //_____________________________________________________________________________________________
+    [Fact]
+    public void TheStashButtonOpensTheStashWithThePlayersChestsAndOneConsumableRowPerKind()
+    {
+        StartGame();
+        Data.chests.AddChest(new PlayerChest() { tierId = "wooden", lockType = PlayerChest.LockType.Locked, openTime = 60f });
+        Data.consumables.AddToInventory("gold_x2");
+        Data.consumables.AddToInventory("revive");
+        Data.consumables.AddToInventory("gold_x2");
+
+        Press("UIBase", "OnStashBtn");
+
+        const string slots = "UI_v2_Stash/slotsRoot/slotPrefab(Clone) ";
+        Assert.Equal(Data.chests.slots.Count, Rows("UI_v2_Stash/slotsRoot").Count);
+        Assert.True(Shown(slots + "0/chestDisplay/lockedRoot"));
+        Assert.False(Shown(slots + "0/emptyRoot"));
+        Assert.True(Shown(slots + "1/emptyRoot"));
+        Assert.False(Shown(slots + "1/chestDisplay"));
+        Assert.True(Shown(slots + "3/lockedRoot"));
+        Assert.False(Shown("UI_v2_Stash/consumablesRoot"));
+
+        Press("UI_v2_Stash", "SwitchToConsumables");
+        List<Transform> rows = Rows("UI_v2_Stash/consumablesRoot/entriesRoot");
+        Assert.Equal(2, rows.Count);
+        Assert.Equal("x2", RowTxt(rows[0], "countTxt"));
+        Assert.Equal("x1", RowTxt(rows[1], "countTxt"));
+        Assert.False(Shown("UI_v2_Stash/consumablesRoot/emptyRoot"));
+    }
+
+    [Fact]
+    public void UsingAConsumableFromTheStashSpendsOneOfItsKindAndTheRowsFollow()
+    {
+        StartGame();
+        Data.consumables.AddToInventory("gold_x2");
+        Data.consumables.AddToInventory("gold_x2");
+        Data.consumables.AddToInventory("revive");
+        Press("UIBase", "OnStashBtn");
+        Press("UI_v2_Stash", "SwitchToConsumables");
+        List<Transform> rows = Rows("UI_v2_Stash/consumablesRoot/entriesRoot");
+
+        // A revive is never used by hand.
+        Assert.False(rows[1].Find("useButton").GetComponent<Button>().interactable);
+        rows[1].gameObject.SendMessage("OnUseBtn");
+        Assert.Equal(3, Data.consumables.inventory.Count);
+
+        rows[0].gameObject.SendMessage("OnUseBtn");
+        EngineLoop.Frames(2);
+        Assert.Equal("gold_x2", Data.consumables.active[0].consumableId);
+        rows = Rows("UI_v2_Stash/consumablesRoot/entriesRoot");
+        Assert.Equal("x1", RowTxt(rows[0], "countTxt"));
+        // An active one of the same kind does not stack.
+        Assert.False(rows[0].Find("useButton").GetComponent<Button>().interactable);
+    }
+
+    [Fact]
+    public void TappingAStashChestOpensAReadyOneAndOffersToFinishAnOpeningOne()
+    {
+        StartGame();
+        PlayerChest ready = new PlayerChest() { tierId = "wooden", lockType = PlayerChest.LockType.Unlocked };
+        PlayerChest opening = new PlayerChest() { tierId = "wooden", lockType = PlayerChest.LockType.Locked, openTime = 600f };
+        Data.chests.AddChest(ready);
+        Data.chests.AddChest(opening);
+        opening.StartOpening();
+        List<PlayerChest> opened = new List<PlayerChest>();
+        EventBus.Instance.OnStashChestOpen += (chest, flow) => opened.Add(chest);
+        Press("UIBase", "OnStashBtn");
+        const string slots = "UI_v2_Stash/slotsRoot/slotPrefab(Clone) ";
+        Assert.True(Shown(slots + "1/chestDisplay/openingRoot"));
+
+        Press(slots + "1/chestDisplay", "OnClick");
+        Assert.True(UIMgr.IsOpen(UIStashBusy.uiName));
+        Assert.Empty(opened);
+
+        Press(slots + "0/chestDisplay", "OnClick");
+        Assert.Equal(new[] { ready }, opened);
+        Assert.True(Data.chests.slots[0].empty);
+    }
+
+    //_____________________________________________________________________________________________
+    // The locked slot's unlock button opens the confirmation with the next slot's price.
+    static void OpenExpandConfirm()
+    {
+        Press("UIBase", "OnStashBtn");
+        Press("UI_v2_Stash/slotsRoot/slotPrefab(Clone) 2", "OnUnlockBtn");
+        Assert.True(UIMgr.IsOpen(UIExpandConfirm.uiName));
+    }
+
+    [Fact]
+    public void BuyingAStashSlotTakesTheShownGemsAndUnlocksTheSlot()
+    {
+        StartGame();
+        int price = Data.chests.GetNextSlotPrice().GetAmount(CcyType.Gems);
+        Data.currency.Add(CcyType.Gems, price + 5 - Data.currency.GetAmount(CcyType.Gems));
+        ChestStashSlot slot = Data.chests.slots[2];
+        int unlocked = 0;
+        EventBus.Instance.OnStashSlotUnlocked += x => unlocked++;
+        OpenExpandConfirm();
+        Assert.Equal(price.ToString(), Txt("UIExpandConfirm/Confirm/Price/Ccy(Clone)/Amount"));
+
+        Press("UIExpandConfirm", "OnConfirmBtn");
+        EngineLoop.Frames(15);
+
+        Assert.Equal(5, Data.currency.GetAmount(CcyType.Gems));
+        Assert.False(slot.locked);
+        Assert.Equal(1, unlocked);
+        Assert.False(UIMgr.IsOpen(UIExpandConfirm.uiName));
+        Assert.Equal("5", Txt("UITopPanel/Panel/Gems/Amount"));
+        Assert.False(Shown("UI_v2_Stash/slotsRoot/slotPrefab(Clone) 2/lockedRoot"));
+    }
+
+    [Fact]
+    public void AStashSlotIsNotBoughtWithoutEnoughGems()
+    {
+        StartGame();
+        int gems = Data.chests.GetNextSlotPrice().GetAmount(CcyType.Gems) - 1;
+        Data.currency.Add(CcyType.Gems, gems - Data.currency.GetAmount(CcyType.Gems));
+        OpenExpandConfirm();
+
+        Press("UIExpandConfirm", "OnConfirmBtn");
+
+        Assert.Equal(gems, Data.currency.GetAmount(CcyType.Gems));
+        Assert.True(Data.chests.slots[2].locked);
+        Assert.True(UIMgr.IsOpen(UIExpandConfirm.uiName));
+    }
+
+    //_____________________________________________________________________________________________
+    [Fact]
+    public void TheUpgradeButtonOpensTheMenuWithTheShipsPartsOfTheChosenType()
+    {
+        StartGame();
+        Press("UIBase", "OnUpgradeBtn");
+
+        const string menu = "UIShipUpgradeMenu";
+        List<Transform> equipped = Rows(menu + "/Equipped");
+        Assert.Single(equipped);
+        Assert.Equal("HS/Part/CannonIron", RowTxt(equipped[0], "Title"));
+        Assert.Empty(Rows(menu + "/Parts"));
+        Assert.True(Shown(menu + "/NoParts"));
+        Assert.True(Shown(menu + "/Tabs/Attack/Active"));
+
+        Obj(menu + "/Tabs/Armor").SendMessage("OnEnabled", true);
+        EngineLoop.Frames(2);
+        Assert.False(Shown(menu + "/Tabs/Attack/Active"));
+        Assert.True(Shown(menu + "/Tabs/Armor/Active"));
+        equipped = Rows(menu + "/Equipped");
+        Assert.Single(equipped);
+        Assert.Equal("HS/PartType/Armor", RowTxt(equipped[0], "Category"));
+    }
+
+    [Fact]
+    public void EquippingASparePartInTheMenuSwapsItWithTheEquippedOne()
+    {
+        StartGame();
+        Data.parts.Add(PartInstance.NewInstance("cannon_bronze", 1));
+        Press("UIBase", "OnUpgradeBtn");
+        const string menu = "UIShipUpgradeMenu";
+        Assert.False(Shown(menu + "/NoParts"));
+        List<Transform> spare = Rows(menu + "/Parts");
+        Assert.Single(spare);
+
+        spare[0].gameObject.SendMessage("OnEquipBtn");
+        EngineLoop.Frames(2);
+
+        Assert.Equal("HS/Part/CannonBronze", RowTxt(Rows(menu + "/Equipped")[0], "Title"));
+        spare = Rows(menu + "/Parts");
+        Assert.Single(spare);
+        Assert.Equal("HS/Part/CannonIron", RowTxt(spare[0], "Title"));
+    }
+
+    //_____________________________________________________________________________________________
+    [Fact]
+    public void TheCrewButtonOpensTheListOfEveryCrewWithTheDeckCount()
+    {
+        StartGame();
+        Press("UIBase", "OnCrewBtn");
+
+        List<Transform> rows = Rows("UICrew/List");
+        Assert.Equal(Data.crewDeck.crew.Count, rows.Count);
+        Assert.Equal("HS/Crew/Gunner", RowTxt(rows[0], "Name"));
+        Assert.Equal("0", RowTxt(rows[0], "Level"));
+        Assert.Equal("0/1", RowTxt(rows[0], "Contracts"));
+        Assert.True(rows[0].Find("Locked").gameObject.activeSelf);
+        Assert.Equal("0/" + CrewConfig.GetInstance().crewDeckSize, Txt("UICrew/DeckCount"));
+    }
+
+    [Fact]
+    public void ACrewUnlockedByAContractIsAnnouncedAndSeenOnTheCrewScreenWhoseDeckButtonTogglesIt()
+    {
+        StartGame();
+        Data.crewDeck.AddContract("gunner");
+        RunUntil(() => UIMgr.IsOpen(UICrewJoins.uiName));
+        EngineLoop.Frames(2);
+        Assert.Equal("HS/Crew/Gunner", Txt("UICrewJoins/Crew/Name"));
+        Assert.Equal("1", Txt("UICrewJoins/Crew/Level"));
+        Assert.True(Shown("UICrewJoins/Crew/InDeck"));
+        Press("UICrewJoins", "OnCloseBtn");
+        Assert.True(Data.crewDeck.HasNew);
+
+        Press("UIBase", "OnCrewBtn");
+        Assert.False(Data.crewDeck.HasNew);
+        string size = "/" + CrewConfig.GetInstance().crewDeckSize;
+        Assert.Equal("1" + size, Txt("UICrew/DeckCount"));
+        Transform row = Rows("UICrew/List")[0];
+        row.gameObject.SendMessage("OnDeckBtn");
+        EngineLoop.Frames(2);
+        Assert.Equal("0" + size, Txt("UICrew/DeckCount"));
+        Assert.False(row.Find("InDeck").gameObject.activeSelf);
+        Assert.True(Data.crewDeck.IsEmpty);
+        row.gameObject.SendMessage("OnDeckBtn");
+        Assert.Equal("1" + size, Txt("UICrew/DeckCount"));
+    }
+
+    //_____________________________________________________________________________________________
+    [Fact]
+    public void ThePortButtonOpensThePortWithCrownsMilestonesAndUpgradesAndOffersTheReturn()
+    {
+        StartGame();
+        Press("UIBase", "OnPortBtn");
+
+        Assert.Equal("0", Txt("UIPortPrestige/Crowns"));
+        Assert.Equal(Data.prestiges.milestones.Count, Rows("UIPortPrestige/Milestones").Count);
+        int items = 0;
+        foreach (List<PrestigeItemInfo> group in PrestigeConfig.GetInstance().GetPrestigeGroups())
+            items += group.Count + 1;
+        Assert.Equal(items, Rows("UIPortPrestige/Items").Count);
+        Assert.True(Shown("UIPortPrestige/ReturnToPort"));
+        Assert.False(Shown("UIPortPrestige/Welcome"));
+
+        Price crowns = new Price();
+        crowns.Add(CcyType.Crowns, 3);
+        Data.GiveCurrency(crowns);
+        Assert.Equal("3", Txt("UIPortPrestige/Crowns"));
+
+        Press("UIPortPrestige", "OnReturnToPortBtn");
+        Assert.True(UIMgr.IsOpen(UIReturnToPort.uiName));
+    }
+
+    [Fact]
+    public void AfterAPrestigeThePortWelcomesThePlayerBackInsteadOfOfferingTheReturn()
+    {
+        StartGame();
+        Press("UIBase", "OnPortBtn");
+        Press("UIPortPrestige", "OnReturnToPortBtn");
+        Press(UIReturnToPort.uiName, "OnConfirmBtn");
+        RunUntil(() => UIMgr.GetActiveUICount() == 0);
+        // The prestige cinematic ends with its animation event.
+        foreach (PrestigeDirector director in UnityEngine.Object.FindObjectsOfType<PrestigeDirector>())
+        {
+            if (director.IsCinematicInProgress)
+                director.gameObject.SendMessage("AnimationDone");
+        }
+
+        RunUntil(() => UIMgr.IsOpen(UIPortPrestige.uiName));
+        EngineLoop.Frames(2);
+        Assert.True(Shown("UIPortPrestige/Welcome"));
+        Assert.False(Shown("UIPortPrestige/ReturnToPort"));
+    }
+
+    //_____________________________________________________________________________________________
+    [Fact]
+    public void TheQuestsButtonShowsEachQuestsProgressAndADoneQuestsRewardIsClaimedOnce()
+    {
+        StartGame();
+        Press("UIBase", "OnQuestBtn");
+        PlayerQuest quest = Data.quests.activeQuests[0];
+        List<Transform> rows = Rows("UIDailyQuest/questsRoot");
+        Assert.Equal(Data.quests.activeQuests.Count, rows.Count);
+        Assert.Equal("0/" + quest.Info.targetValue, RowTxt(rows[0], "progressTxt"));
+        Assert.False(rows[0].Find("claimButton").gameObject.activeSelf);
+
+        Data.stats.AlterStat(quest.Info.stat, StatScope.Global, quest.Info.targetValue);
+        EngineLoop.Frames(10);
+        Assert.True(rows[0].Find("claimButton").gameObject.activeSelf);
+        rows[0].gameObject.SendMessage("OnClaimBtn");
+        rows[0].gameObject.SendMessage("OnClaimBtn");
+
+        Assert.True(quest.rewardClaimed);
+        Assert.Single(Data.pendingRewards.rewards);
+        Assert.False(rows[0].Find("claimButton").gameObject.activeSelf);
+        Assert.True(rows[0].Find("claimedRoot").gameObject.activeSelf);
+    }
+
+    //_____________________________________________________________________________________________
+    [Fact]
+    public void TheMessageBoxShowsItsTextAndClosesBeforeItsActionRuns()
+    {
+        StartGame();
+        bool openInAction = true;
+        UIMsgBoxOK.Open("first", null, UIMsgBoxOK.Type.POSITIVE, () =>
+        {
+            openInAction = UIMgr.IsOpen(UIMsgBoxOK.uiName);
+            UIMsgBoxOK.Open("second", "title");
+        });
+        EngineLoop.Frames(2);
+        Assert.Equal("first", Txt("UIMsgBoxOK/Message"));
+        Assert.False(Shown("UIMsgBoxOK/Title"));
+
+        Press("UIMsgBoxOK", "OnOKBtn");
+        Assert.False(openInAction);
+        Assert.True(UIMgr.IsOpen(UIMsgBoxOK.uiName));
+        Assert.Equal("second", Txt("UIMsgBoxOK/Message"));
+        Assert.Equal("title", Txt("UIMsgBoxOK/Title"));
+
+        Press("UIMsgBoxOK", "OnOKBtn");
+        Assert.False(UIMgr.IsOpen(UIMsgBoxOK.uiName));
+    }
+
+    //_____________________________________________________________________________________________
+    [Fact]
+    public void ReachingTheLevelThatUnlocksASkillAnnouncesTheSkill()
+    {
+        StartGame();
+        SkillConfig ram = SkillLinesConfig.GetInstance().GetSkill("ram");
+        Data.xp.GainXp(Progression.XpForLevelUp(1) + Progression.XpForLevelUp(2));
+        Assert.Equal(3, Data.xp.level);
+
+        RunUntil(() => UIMgr.IsOpen(UISkillUnlock.uiName));
+        EngineLoop.Frames(2);
+        Assert.Equal(I2.Loc.I2LocUtil.Get(ram.titleLoc), Txt("UISkillUnlock/Title"));
+        Assert.Equal(I2.Loc.I2LocUtil.Get(ram.descriptionLoc), Txt("UISkillUnlock/Desc"));
+        Press("UISkillUnlock", "OnCloseBtn");
+        Assert.False(UIMgr.IsOpen(UISkillUnlock.uiName));
+    }
+
+    [Fact]
+    public void ASkillLeftToAnnounceIsShownWhenTheNextStageStartsAndOnlyOnce()
+    {
+        PlayerData.Instance.Load();
+        PlayerData.Instance.skills.skillToShowOnFadeIn = "ram";
+        PlayerData.Instance.Save();
+        TestWorld.Restart();
+
+        StartGame();
+        RunUntil(() => UIMgr.IsOpen(UISkillUnlock.uiName));
+        EngineLoop.Frames(2);
+        Assert.Equal(I2.Loc.I2LocUtil.Get(SkillLinesConfig.GetInstance().GetSkill("ram").titleLoc), Txt("UISkillUnlock/Title"));
+        Assert.Null(Data.skills.skillToShowOnFadeIn);
+    }
+}
