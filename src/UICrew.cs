@@ -89,4 +89,10 @@ public class UICrew : MonoBehaviour
         var deck = PlayerData.Instance.crewDeck;
         deckCountTxt.text = string.Format("{0}/{1}", deck.currentDeck.Count, CrewConfig.GetInstance().crewDeckSize);
     }
+
+    //_____________________________________________________________________________________________
+    public void OnCloseBtn()
+    {
+        Torrobex.Game.UIMgr.Close(uiName);
+    }
 }

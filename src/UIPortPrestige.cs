@@ -197,4 +197,10 @@ public class UIPortPrestige : MonoBehaviour
     {
         UIReturnToPort.Open();
     }
+
+    //_____________________________________________________________________________________________
+    public void OnCloseBtn()
+    {
+        Torrobex.Game.UIMgr.Close(uiName);
+    }
 }

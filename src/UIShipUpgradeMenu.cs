@@ -117,4 +117,10 @@ public class UIShipUpgradeMenu : MonoBehaviour
             }
         }
     }
+
+    //_____________________________________________________________________________________________
+    public void OnCloseBtn()
+    {
+        Torrobex.Game.UIMgr.Close(uiName);
+    }
 }
