@@ -1,0 +1,533 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Torrobex.Game;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The gameplay jobs (issue 6), in the level the start builds after the splash: the ship sails its
+// cell's path, spawn points spawn what they hold, a summoned boss spawns, and tapped chests and
+// castaways go through their flows to their rewards; then the rules those jobs rest on.
+public class GameplayTests : IDisposable
+{
+    readonly TestWorld world = new TestWorld();
+
+    public void Dispose()
+    {
+        world.Dispose();
+    }
+
+    // As the player starts: the boot scene, the splash closed, the loading into the level; done
+    // once the ship has its path. A rigged config is the level's, e.g. to fix its chest.
+    static Level Boot(LevelConfig rigged = null)
+    {
+        EngineLoop.Start(typeof(Level).Assembly);
+        SceneManager.LoadScene("Boot");
+        EngineLoop.Frames(5);
+        Level.riggedLevelConfig = rigged;
+        GameObject.Find("UISplash").SendMessage("OnClose");
+        Assert.True(FramesUntil(() => Level.current != null && Level.current.TheShip.Actor.Mover.GetPath() != null, 600));
+        return Level.current;
+    }
+
+    // Level 1 with every chest point spawning the given preset.
+    static LevelConfig ChestLevel(string preset)
+    {
+        LevelConfig config = UnityEngine.Object.Instantiate(Resources.Load<LevelConfig>("Data/Levels/Level1"));
+        ValWeightChest entry = new ValWeightChest() { val = Preset(preset), weight = 1 };
+        config.chestSpawn = new ValWeightSetPreset() { set = new ValWeightChest[] { entry } };
+        return config;
+    }
+
+    static ChestSpawnPreset Preset(string name)
+    {
+        return Resources.Load<ChestSpawnPreset>("Data/Chests/Presets/" + name);
+    }
+
+    static bool FramesUntil(Func<bool> done, int maxFrames)
+    {
+        for (int i = 0; i < maxFrames && !done(); i++)
+        {
+            EngineLoop.Frame();
+        }
+        return done();
+    }
+
+    static SpawnPoint Point(string name)
+    {
+        return Level.current.WorldCell.transform.Find("Spawns/" + name).GetComponent<SpawnPoint>();
+    }
+
+    static T Spawned<T>(string point) where T : Component
+    {
+        GameObject go = Point(point).Spawned;
+        return go == null ? null : go.GetComponent<T>();
+    }
+
+    static int Coins()
+    {
+        return PlayerData.Instance.currency.GetAmount(CcyType.Coins);
+    }
+
+    // Every coin amount of the reward (a price may hold more than one of a type).
+    static int CoinsIn(Reward reward)
+    {
+        return reward.currency.Amounts.FindAll(x => x.type == CcyType.Coins).Sum(x => x.amount);
+    }
+
+    //_____________________________________________________________________________________________
+    // Jobs
+
+    [Fact]
+    public void TheShipSailsItsCellsPathWaypointByWaypointRoundToTheFirst()
+    {
+        Level level = Boot();
+        Ship ship = level.TheShip;
+        ship.Speed = 30f;
+        BaseMover mover = ship.Actor.Mover;
+        WaypointPath path = level.WorldCell.ShipPath;
+        Assert.Same(path, mover.GetPath());
+
+        List<Waypoint> reached = new List<Waypoint>();
+        Waypoint heading = mover.GetCurrentWaypoint();
+        Vector3 last = ship.transform.position;
+        float moved = 0f;
+        for (int i = 0; i < 2000 && reached.Count <= path.waypoints.Count; i++)
+        {
+            EngineLoop.Frame();
+            moved += Vector3.Distance(last, ship.transform.position);
+            last = ship.transform.position;
+            if (mover.GetCurrentWaypoint() != heading)
+            {
+                // A waypoint is handed over only once the ship is at it.
+                Assert.True(Vector3.Distance(ship.transform.position, heading.Position) <= 5.01f);
+                reached.Add(heading);
+                heading = mover.GetCurrentWaypoint();
+            }
+        }
+
+        int first = path.waypoints.IndexOf(reached[0]);
+        for (int i = 0; i < reached.Count; i++)
+        {
+            Assert.Same(path.waypoints[(first + i) % path.waypoints.Count], reached[i]);
+        }
+        Assert.Equal(path.waypoints.Count + 1, reached.Count);
+        Assert.True(moved > 500f);
+    }
+
+    [Fact]
+    public void ASpawnPointTheShipNearsSpawnsItsEnemyChestCastawayOrMerman()
+    {
+        Level level = Boot();
+        level.TheShip.Speed = 30f;
+        List<BaseEnemy> enemies = new List<BaseEnemy>();
+        List<CrewRescueObject> castaways = new List<CrewRescueObject>();
+        EventBus.Instance.OnEnemySpawned += enemies.Add;
+        EventBus.Instance.OnCrewSpawned += castaways.Add;
+        bool bossSpawned = false;
+        EventBus.Instance.OnBossSpawned += x => bossSpawned = true;
+
+        // What each point spawned, where, as it appears (the pool reuses objects later).
+        string[] names = { "Chest1", "Enemy2", "Passenger", "Merman", "Boss" };
+        Dictionary<string, GameObject> spawned = new Dictionary<string, GameObject>();
+        Dictionary<string, Vector3> at = new Dictionary<string, Vector3>();
+        Func<bool> watch = () =>
+        {
+            foreach (string name in names)
+            {
+                GameObject go = Point(name).Spawned;
+                if (go != null && !spawned.ContainsKey(name))
+                {
+                    spawned[name] = go;
+                    at[name] = go.transform.position;
+                }
+            }
+            return spawned.ContainsKey("Merman");
+        };
+
+        // The points far along the path wait for the ship.
+        Assert.True(FramesUntil(() => watch() || spawned.ContainsKey("Chest1"), 30));
+        Assert.Null(Point("Enemy3").Spawned);
+        Assert.False(spawned.ContainsKey("Merman"));
+
+        Assert.True(FramesUntil(watch, 1500));
+        foreach (string name in names)
+        {
+            if (name != "Boss")
+            {
+                Assert.Equal(Point(name).transform.position, at[name]);
+            }
+        }
+
+        IngameChestObject chest = spawned["Chest1"].GetComponent<IngameChestObject>();
+        Assert.NotNull(chest.PlayerChest);
+
+        BaseEnemy enemy = spawned["Enemy2"].GetComponent<BaseEnemy>();
+        Assert.Contains(enemy, enemies);
+        Assert.Equal(ActorType.Critter, enemy.Actor.Type);
+
+        CrewRescueObject castaway = spawned["Passenger"].GetComponent<CrewRescueObject>();
+        Assert.Equal(new[] { castaway }, castaways);
+        Assert.Equal(CrewRescueObject.Type.Passenger, castaway.type);
+        Assert.NotNull(castaway.info);
+
+        Assert.NotNull(spawned["Merman"].GetComponent<MermanObject>());
+
+        // The boss point passed on the way spawns nothing while no boss is summoned.
+        Assert.False(spawned.ContainsKey("Boss"));
+        Assert.False(bossSpawned);
+        Assert.Equal(Level.State.Map, level.CurrentState);
+    }
+
+    [Fact]
+    public void ASummonedBossSpawnsAtTheBossPointAndNormalPointsStopSpawning()
+    {
+        Level level = Boot();
+        List<BaseEnemy> enemies = new List<BaseEnemy>();
+        List<BaseEnemy> bosses = new List<BaseEnemy>();
+        EventBus.Instance.OnEnemySpawned += enemies.Add;
+        EventBus.Instance.OnBossSpawned += bosses.Add;
+
+        UIBase.current.GoToBoss();
+        Assert.Equal(Level.State.BossSummoned, level.CurrentState);
+
+        Assert.True(FramesUntil(() => bosses.Count > 0, 2000));
+        BaseEnemy boss = Assert.Single(bosses);
+        Assert.Same(boss.gameObject, Point("Boss").Spawned);
+        Assert.Equal(ActorType.Boss, boss.Actor.Type);
+        Assert.True(boss.Actor.IsAlive);
+        Assert.Same(boss, level.LastSpawnedBoss);
+        Assert.Contains(boss, level.activeEnemies);
+        Assert.Equal(Level.State.BossSpawned, level.CurrentState);
+
+        // Enemy2 lies nearer than the boss point: it was reached, and spawned nothing.
+        Assert.Empty(enemies);
+        Assert.Null(Point("Enemy2").Spawned);
+    }
+
+    [Fact]
+    public void ATappedChestOpensIntoItsRewardOnceAndLeavesTheLevel()
+    {
+        Boot(ChestLevel("WoodenOpen"));
+        Assert.True(FramesUntil(() => Point("Chest1").Spawned != null, 30));
+        IngameChestObject chest = Spawned<IngameChestObject>("Chest1");
+        List<string> events = new List<string>();
+        Reward given = null;
+        EventBus bus = EventBus.Instance;
+        bus.OnChestTap += x => events.Add("tap");
+        bus.OnChestOpen += x => events.Add("open");
+        bus.OnChestAddToStash += x => events.Add("stash");
+        bus.OnChestOpenRewardsEnd += (x, reward) => { events.Add("rewards end"); given = reward; };
+        int coins = Coins();
+
+        chest.gameObject.SendMessage("OnTap");
+        chest.gameObject.SendMessage("OnTap");
+        Assert.Equal(new[] { "tap", "open" }, events);
+        Assert.True(FramesUntil(() => events.Count == 3, 90));
+
+        Assert.Equal(new[] { "tap", "open", "rewards end" }, events);
+        int reward = CoinsIn(given);
+        Assert.True(reward > 0);
+        Assert.Equal(coins + reward, Coins());
+        Assert.DoesNotContain(chest, SpawnSystem.Current.chestSpawns);
+        EngineLoop.Frame();
+        Assert.False(chest.gameObject.activeSelf);
+        Assert.True(PlayerData.Instance.chests.slots.TrueForAll(x => x.empty));
+    }
+
+    [Fact]
+    public void ATappedCastawayIsRescuedThroughUIRescueForItsReward()
+    {
+        Level level = Boot();
+        level.TheShip.Speed = 30f;
+        Assert.True(FramesUntil(() => Point("Passenger").Spawned != null, 600));
+        CrewRescueObject castaway = Spawned<CrewRescueObject>("Passenger");
+        int rescued = 0;
+        int destroyed = 0;
+        EventBus.Instance.OnCastawayRescued += x => rescued++;
+        EventBus.Instance.OnCrewDestroy += x => destroyed++;
+        int coins = Coins();
+
+        castaway.gameObject.SendMessage("OnTap");
+        Assert.True(FramesUntil(() => UIMgr.IsOpen(UIRescue.uiName), 120));
+        Assert.Equal(1, rescued);
+        int reward = CoinsIn(castaway.CachedReward);
+        Assert.True(reward > 0);
+        Assert.Equal(coins, Coins());
+
+        GameObject.Find(UIRescue.uiName).SendMessage("OnHire");
+        Assert.False(UIMgr.IsOpen(UIRescue.uiName));
+        Assert.Equal(coins + reward, Coins());
+        Assert.True(FramesUntil(() => destroyed == 1, 120));
+        EngineLoop.Frame();
+        Assert.False(castaway.gameObject.activeSelf);
+        Assert.Equal(1, rescued);
+    }
+
+    //_____________________________________________________________________________________________
+    // Rules
+
+    [Fact]
+    public void AWeightedPickNeverTakesAZeroWeightAndFollowsTheShares()
+    {
+        ValWeightEnemy[] set = new ValWeightEnemy[3];
+        set[0] = new ValWeightEnemy() { weight = 0f };
+        set[1] = new ValWeightEnemy() { weight = 1f };
+        set[2] = new ValWeightEnemy() { weight = 3f };
+        BaseEnemy[] enemies = new BaseEnemy[3];
+        for (int i = 0; i < 3; i++)
+        {
+            enemies[i] = new GameObject("E" + i).AddComponent<BaseEnemy>();
+            set[i].val = enemies[i];
+        }
+
+        int[] picks = new int[3];
+        for (int i = 0; i < 4000; i++)
+        {
+            picks[Array.IndexOf(enemies, set.GetRandom())]++;
+        }
+        Assert.Equal(0, picks[0]);
+        Assert.InRange(picks[1], 850, 1150);
+        Assert.InRange(picks[2], 2850, 3150);
+
+        set[1].weight = 0f;
+        for (int i = 0; i < 200; i++)
+        {
+            Assert.Same(enemies[2], set.GetRandom());
+        }
+        set[2].weight = 0f;
+        Assert.Null(set.GetRandom());
+        Assert.Null(new ValWeightEnemy[0].GetRandom());
+        Assert.Null(((ValWeightEnemy[])null).GetRandom());
+    }
+
+    [Fact]
+    public void AHitNeverTakesHealthBelowZeroAndThePercentStaysInRange()
+    {
+        Boot();
+        EventBus.Instance.SpawnEnemy(Point("Enemy3"));
+        ActorHealth health = Spawned<BaseEnemy>("Enemy3").Actor.Health;
+        float max = health.MaxHP();
+        Assert.True(max > 0f);
+        Assert.Equal(1f, health.HPPercent());
+
+        health.Hit(max / 4f);
+        Assert.Equal(0.75f, health.HPPercent(), 4);
+        Assert.True(health.IsAlive());
+        health.Hit(max * 10f);
+        Assert.Equal(0f, health.hp);
+        Assert.Equal(0f, health.HPPercent());
+        Assert.False(health.IsAlive());
+
+        health.RefillHP();
+        Assert.Equal(max, health.hp);
+        Assert.Equal(0f, new ActorHealth(null).HPPercent());
+    }
+
+    [Fact]
+    public void LockedFeaturesStopChestCastawayAndMermanSpawns()
+    {
+        Boot();
+        PlayerData data = PlayerData.Instance;
+        PlayerFeature gated = PlayerFeature.ChestSpawn | PlayerFeature.Passenger | PlayerFeature.Merman;
+        data.unlockedFeatures &= ~gated;
+        int chests = SpawnSystem.Current.chestSpawns.Count;
+        EventBus bus = EventBus.Instance;
+
+        bus.SpawnChest(Point("Chest2"));
+        bus.SpawnPassenger(Point("Passenger"));
+        bus.SpawnMerman(Point("Merman"));
+        Assert.Null(Point("Chest2").Spawned);
+        Assert.Null(Point("Passenger").Spawned);
+        Assert.Null(Point("Merman").Spawned);
+        Assert.Equal(chests, SpawnSystem.Current.chestSpawns.Count);
+
+        data.UnlockFeature(gated);
+        bus.SpawnChest(Point("Chest2"));
+        bus.SpawnPassenger(Point("Passenger"));
+        bus.SpawnMerman(Point("Merman"));
+        Assert.NotNull(Spawned<IngameChestObject>("Chest2"));
+        Assert.NotNull(Spawned<CrewRescueObject>("Passenger"));
+        Assert.NotNull(Spawned<MermanObject>("Merman"));
+        Assert.Equal(chests + 1, SpawnSystem.Current.chestSpawns.Count);
+    }
+
+    [Fact]
+    public void ALockedChestGoesToTheStashAndWithTheStashFullIsDiscardedOnClose()
+    {
+        Boot(ChestLevel("SilverLocked"));
+        Assert.True(FramesUntil(() => Point("Chest1").Spawned != null, 30));
+        PlayerChests stash = PlayerData.Instance.chests;
+        EventBus bus = EventBus.Instance;
+        List<string> events = new List<string>();
+        bus.OnChestAddToStash += x => events.Add("stash");
+        bus.OnLockedChestPickup += x => events.Add("full");
+        bus.OnStashChestDiscarded += x => events.Add("discarded");
+        bus.OnChestOpenRewardsEnd += (x, reward) => events.Add(reward == null ? "no reward" : "reward");
+        int coins = Coins();
+
+        IngameChestObject chest = Spawned<IngameChestObject>("Chest1");
+        chest.OnTap();
+        Assert.True(FramesUntil(() => events.Count == 2, 90));
+        Assert.Equal(new[] { "stash", "no reward" }, events);
+        Assert.Same(chest.PlayerChest, stash.slots[0].chest);
+        Assert.True(stash.slots[0].chest.IsLocked);
+        Assert.Equal("silver", stash.slots[0].chest.tierId);
+        Assert.Equal(coins, Coins());
+
+        stash.AddChest(Preset("SilverLocked").GenerateChest());
+        Assert.False(stash.HasFreeSlot);
+        events.Clear();
+        bus.SpawnChest2(Vector3.zero, Preset("SilverLocked"));
+        IngameChestObject second = SpawnSystem.Current.chestSpawns.Find(x => !x.done);
+        second.OnTap();
+        Assert.True(FramesUntil(() => UIMgr.IsOpen(UIStashFull.uiName), 90));
+        Assert.Equal(new[] { "full" }, events);
+
+        UIMgr.Close(UIStashFull.uiName);
+        Assert.True(FramesUntil(() => events.Count == 3, 10));
+        Assert.Equal(new[] { "full", "discarded", "no reward" }, events);
+        Assert.DoesNotContain(stash.slots, x => x.chest == second.PlayerChest);
+        Assert.Equal(coins, Coins());
+    }
+
+    [Fact]
+    public void AStashChestPaidForIsDoneOpeningAtOnce()
+    {
+        Boot();
+        PlayerChests stash = PlayerData.Instance.chests;
+        PlayerChest chest = Preset("SilverLocked").GenerateChest();
+        stash.AddChest(chest);
+        stash.Update();
+        Assert.True(chest.IsOpening);
+        Assert.False(stash.HasNew);
+
+        EventBus.Instance.StashChestForceFinish(chest);
+        stash.Update();
+        Assert.False(chest.IsLocked);
+        Assert.False(chest.IsOpening);
+        Assert.True(stash.HasNew);
+    }
+
+    [Fact]
+    public void TheShipSlowsDownForTheNearestEnemyInSightAndSailsOnOnceNoneIsLeft()
+    {
+        Level level = Boot();
+        Ship ship = level.TheShip;
+        ship.Speed = 30f;
+        EngineLoop.Frames(5);
+        Func<float> step = () =>
+        {
+            Vector3 from = ship.transform.position;
+            EngineLoop.Frame();
+            return Vector3.Distance(from, ship.transform.position);
+        };
+        Assert.Equal(1f, step(), 3);
+
+        BaseEnemy[] enemies = new BaseEnemy[2];
+        string[] points = { "Enemy3", "Enemy4" };
+        for (int i = 0; i < 2; i++)
+        {
+            EventBus.Instance.SpawnEnemy(Point(points[i]));
+            enemies[i] = Spawned<BaseEnemy>(points[i]);
+            enemies[i].transform.position = ship.transform.position + new Vector3(5f, 0f, 20f + 25f * i);
+        }
+        step();
+        Assert.Same(enemies[0].Actor, ship.Actor.Behaviour.CurrentEnemy);
+        Assert.Equal(0.5f, step(), 3);
+
+        // The next one in sight is taken once the first is dead.
+        enemies[0].Actor.EditorKill();
+        EngineLoop.Frames(2);
+        Assert.Same(enemies[1].Actor, ship.Actor.Behaviour.CurrentEnemy);
+        Assert.Equal(0.5f, step(), 3);
+
+        enemies[1].Actor.EditorKill();
+        EngineLoop.Frames(2);
+        Assert.Null(ship.Actor.Behaviour.CurrentEnemy);
+        Assert.Equal(1f, step(), 3);
+    }
+
+    [Fact]
+    public void AKilledCritterDropsLootTheLevelAwaitsAndLeavesOnceItsDeathEnds()
+    {
+        Level level = Boot();
+        List<IngameChestObject> loot = new List<IngameChestObject>();
+        List<BaseEnemy> gone = new List<BaseEnemy>();
+        EventBus.Instance.OnLootSpawned += loot.Add;
+        EventBus.Instance.OnEnemyDestroyed += gone.Add;
+
+        EventBus.Instance.SpawnEnemy(Point("Enemy3"));
+        BaseEnemy killed = Spawned<BaseEnemy>("Enemy3");
+        killed.Actor.EditorKill();
+        IngameChestObject drop = Assert.Single(loot);
+        Assert.Equal(killed.transform.position, drop.transform.position);
+        Assert.Contains(drop, SpawnSystem.Current.chestSpawns);
+
+        // A dying enemy stays while the ship moves away from its point; the end of its death takes
+        // it back.
+        EventBus.Instance.SpawnPointUnTriggered(Point("Enemy3"));
+        Assert.Empty(gone);
+        killed.SendMessage("AnimEvtActorDieEnd");
+        Assert.Equal(new[] { killed }, gone);
+        Assert.DoesNotContain(killed, level.activeEnemies);
+
+        // A forced kill drops nothing.
+        EventBus.Instance.SpawnEnemy(Point("Enemy4"));
+        Spawned<BaseEnemy>("Enemy4").Kill();
+        Assert.Single(loot);
+
+        // The level, its goal reached, waits for the loot to be taken.
+        EventBus.Instance.LevelGoalReached();
+        Assert.Equal(Level.State.WaitingEndLoot, level.CurrentState);
+        drop.OnTap();
+        Assert.True(FramesUntil(() => level.CurrentState == Level.State.Completed, 90));
+    }
+
+    [Fact]
+    public void LeavingAPointTakesBackWhatItSpawnedUnlessItIsInUse()
+    {
+        Level level = Boot(ChestLevel("WoodenOpen"));
+        List<BaseEnemy> gone = new List<BaseEnemy>();
+        EventBus.Instance.OnEnemyDestroyed += gone.Add;
+        EventBus bus = EventBus.Instance;
+
+        bus.SpawnEnemy(Point("Enemy3"));
+        BaseEnemy enemy = Spawned<BaseEnemy>("Enemy3");
+        bus.SpawnPointUnTriggered(Point("Enemy3"));
+        Assert.Equal(new[] { enemy }, gone);
+        Assert.DoesNotContain(enemy, level.activeEnemies);
+
+        bus.SpawnChest(Point("Chest2"));
+        IngameChestObject untouched = Spawned<IngameChestObject>("Chest2");
+        bus.SpawnPointUnTriggered(Point("Chest2"));
+        Assert.DoesNotContain(untouched, SpawnSystem.Current.chestSpawns);
+        EngineLoop.Frame();
+        Assert.False(untouched.gameObject.activeSelf);
+
+        bus.SpawnChest(Point("Chest2"));
+        IngameChestObject tapped = Spawned<IngameChestObject>("Chest2");
+        int coins = Coins();
+        tapped.OnTap();
+        bus.SpawnPointUnTriggered(Point("Chest2"));
+        Assert.True(tapped.gameObject.activeSelf);
+        Assert.True(FramesUntil(() => Coins() > coins, 90));
+    }
+
+    [Fact(Skip = "Actor.Hit (Actor.cs:835) and PerksConditions.OnCriticalRolled (:147) read the skill of the skill-less chest explosion")]
+    public void AChestExplosionHitsAndPushesTheEnemiesAroundIt()
+    {
+        Boot();
+        EventBus.Instance.SpawnEnemy(Point("Enemy3"));
+        BaseEnemy enemy = Spawned<BaseEnemy>("Enemy3");
+        Vector3 at = enemy.transform.position;
+        EventBus.Instance.SpawnChest2(at + new Vector3(2f, 0f, 0f), Preset("WoodenOpen"));
+        IngameChestObject chest = SpawnSystem.Current.chestSpawns.Find(x => x.transform.position.x == at.x + 2f);
+
+        chest.DoExplosion();
+        EngineLoop.Frames(30);
+        Assert.True(enemy.Actor.HPPercent < 1f);
+        Assert.True(enemy.transform.position.x < at.x);
+    }
+}

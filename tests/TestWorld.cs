@@ -1,0 +1,54 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Torrobex.API;
+using UnityEngine;
+
+// A clean world for one test: the working folder at the repo root (Resources finds Assets/Resources
+// there), a temp PERSISTENT_DATA_PATH, and no engine objects, player record or cached SecurePrefs
+// profile left from an earlier test. Dispose puts it all back.
+public class TestWorld : IDisposable
+{
+    const BindingFlags PrivateStatic = BindingFlags.NonPublic | BindingFlags.Static;
+
+    public readonly string dataPath;
+    readonly string oldDataPath;
+    readonly string oldWorkDir;
+
+    public TestWorld()
+    {
+        oldWorkDir = Directory.GetCurrentDirectory();
+        Directory.SetCurrentDirectory(RepoRoot());
+        oldDataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+        dataPath = Path.Combine(Path.GetTempPath(), "tw-tests-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
+        Restart();
+    }
+
+    public void Dispose()
+    {
+        Restart();
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", oldDataPath);
+        Directory.SetCurrentDirectory(oldWorkDir);
+        if (Directory.Exists(dataPath))
+        {
+            Directory.Delete(dataPath, true);
+        }
+    }
+
+    static string RepoRoot([CallerFilePath] string thisFile = "")
+    {
+        return Path.GetDirectoryName(Path.GetDirectoryName(thisFile));
+    }
+
+    // What a new process starts from.
+    public static void Restart()
+    {
+        EngineLoop.Reset();
+        PlayerData.isSaveEnabled = false;
+        typeof(PlayerData).GetField("instance", PrivateStatic).SetValue(null, null);
+        ((IDictionary)typeof(SecurePrefs).GetField("localCache", PrivateStatic).GetValue(null)).Clear();
+    }
+}
