@@ -144,7 +144,7 @@ public class PerksConditions : MonoBehaviour
 
 	void OnCriticalRolled(Actor from, Actor to, IngameSkill skill, float finalDamage)
 	{
-		if (from == actor && skill.IsAuto)
+		if (from == actor && skill != null && skill.IsAuto)
 		{
 			ActivateSkillCondition(Perk.Condition.CriticalHit, from, to, skill, finalDamage);
 		}

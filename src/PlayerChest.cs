@@ -133,7 +133,10 @@ public class PlayerChest : ISerializationCallbackReceiver
 		if (tier.GoldMultiplier > 0f)
 		{
 			double loot = Progression.CritterCoinsLoot(PlayerData.Instance.GetCurrentGameLevel() + 1);
-			reward.currency.Add(CcyType.Coins, Mathf.FloorToInt(tier.GoldMultiplier * (float)loot));
+			// Added as a price, so the coins fold into the preset's coin entry.
+			Price coins = new Price();
+			coins.Add(CcyType.Coins, Mathf.FloorToInt(tier.GoldMultiplier * (float)loot));
+			reward.currency.Add(coins);
 		}
 		return reward;
 	}

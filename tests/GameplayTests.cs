@@ -229,6 +229,8 @@ public class GameplayTests : IDisposable
         Assert.Equal(new[] { "tap", "open", "rewards end" }, events);
         int reward = CoinsIn(given);
         Assert.True(reward > 0);
+        // One coin entry, as the loot stat and analytics read it.
+        Assert.Equal(reward, given.currency.GetAmount(CcyType.Coins));
         Assert.Equal(coins + reward, Coins());
         Assert.DoesNotContain(chest, SpawnSystem.Current.chestSpawns);
         EngineLoop.Frame();
@@ -515,7 +517,7 @@ public class GameplayTests : IDisposable
         Assert.True(FramesUntil(() => Coins() > coins, 90));
     }
 
-    [Fact(Skip = "Actor.Hit (Actor.cs:835) and PerksConditions.OnCriticalRolled (:147) read the skill of the skill-less chest explosion")]
+    [Fact]
     public void AChestExplosionHitsAndPushesTheEnemiesAroundIt()
     {
         Boot();

@@ -832,7 +832,7 @@ namespace Torrobex.Game
 				health.Hit(dmg);
 			}
 
-			if (skill.Config.hitParticles != null)
+			if (skill != null && skill.Config.hitParticles != null)
 			{
 				ParticleSystem particle = Instantiate(skill.Config.hitParticles);
 				particle.transform.position = transform.position;
