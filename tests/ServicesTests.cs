@@ -1,0 +1,366 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Torrobex.Game;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The program's jobs that run through the outside services (issue 3): the store's billing, the
+// cloud save and the live settings on the server stand-in, the sign-in prompt. And the jobs that
+// use the lines mended in existing files (issue 8).
+public class ServicesTests : IDisposable
+{
+    readonly TestWorld world = new TestWorld();
+
+    public ServicesTests()
+    {
+        Clean();
+    }
+
+    public void Dispose()
+    {
+        Clean();
+        world.Dispose();
+    }
+
+    // Outside state that a new process would not have: a signed-in player, a paid answer, a
+    // screen list or a level left over.
+    static void Clean()
+    {
+        bfgRave.logoutCurrentUser();
+        bfgPurchaseAndroid.answerPaid = false;
+        typeof(UIListConfig).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        Level.current = null;
+    }
+
+    // Frames until the condition holds, with a pause between them for work on other threads.
+    static bool RunUntil(Func<bool> done, int seconds)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (watch.Elapsed.TotalSeconds > seconds)
+            {
+                return false;
+            }
+            EngineLoop.Frame();
+            Thread.Sleep(5);
+        }
+        return true;
+    }
+
+    static T Add<T>() where T : Component
+    {
+        return new GameObject(typeof(T).Name).AddComponent<T>();
+    }
+
+    // An actor of the given type, as its prefab sets it; kept inactive, as only its type is read.
+    static Actor MakeActor(ActorType type)
+    {
+        GameObject go = new GameObject(type.ToString());
+        go.SetActive(false);
+        Actor actor = go.AddComponent<Actor>();
+        JsonUtility.FromJsonOverwrite("{\"type\":" + (int)type + "}", actor);
+        return actor;
+    }
+
+    static PlayerData LoadPlayer()
+    {
+        PlayerData.Instance.Load();
+        return PlayerData.Instance;
+    }
+
+    static string Captured(Action act)
+    {
+        TextWriter old = Console.Out;
+        StringWriter text = new StringWriter();
+        Console.SetOut(text);
+        try
+        {
+            act();
+        }
+        finally
+        {
+            Console.SetOut(old);
+        }
+        return text.ToString();
+    }
+
+    //_____________________________________________________________________________________________
+    [Fact]
+    public void AStorePurchaseLeftUnpaidGivesNothingAndOnlyAPaidOneGivesTheItem()
+    {
+        EventBus bus = Add<EventBus>();
+        AnalyticsMgr.Initialize();
+        Add<StoreSystem>();
+        PlayerData player = LoadPlayer();
+        EngineLoop.Frame();
+        StoreItemInfo pouch = Resources.Load<StoreItemInfo>("Data/StoreItems/GemPouch");
+        Assert.Equal(StoreItemInfo.Cost.RealMoney, pouch.cost);
+        List<StoreItemInfo> given = new List<StoreItemInfo>();
+        bus.OnStoreItemPurchased += info => given.Add(info);
+        int coins = player.currency.GetAmount(CcyType.Coins);
+
+        bus.StoreItemBeginPurchase(pouch);
+        Assert.Empty(given);
+        Assert.Equal(coins, player.currency.GetAmount(CcyType.Coins));
+        Assert.True(UIMgr.IsOpen("UICantPurchase"));
+
+        bfgPurchaseAndroid.answerPaid = true;
+        bus.StoreItemBeginPurchase(pouch);
+        Assert.Equal(new[] { pouch }, given);
+        Assert.Equal(coins + 10000, player.currency.GetAmount(CcyType.Coins));
+    }
+
+    //_____________________________________________________________________________________________
+    [Fact]
+    public void LiveSettingsAreFetchedFromTheServerOnceThePlayerIsLoaded()
+    {
+        using (TestServer server = new TestServer())
+        {
+            server.UseInPlatformConfig();
+            Add<EventBus>();
+            Add<LiveSystem>();
+            EngineLoop.Frame();
+            Assert.Null(PlayerData.Instance.mods.modified);
+
+            LoadPlayer();
+            Assert.True(RunUntil(() => PlayerData.Instance.mods.modified != null, 20));
+        }
+    }
+
+    //_____________________________________________________________________________________________
+    [Fact]
+    public void ACloudSaveIsKeptByTheServerAndHandedBackToAnotherDeviceThatChoosesIt()
+    {
+        using (TestServer server = new TestServer())
+        {
+            server.UseInPlatformConfig();
+            bfgRave.presentSignIn();
+            Add<EventBus>();
+            Add<CloudSystem>();
+            EngineLoop.Frame();
+            PlayerData player = LoadPlayer();
+            player.currency.Add(CcyType.Gems, 321);
+            bool? created = null;
+            CloudSystem.InitializeCloud(ok => created = ok);
+            Assert.True(RunUntil(() => created != null, 20));
+            Assert.True(created.Value);
+            string firstSync = player.lastSyncTimeStr;
+            Assert.NotEqual(string.Empty, firstSync);
+            int gems = player.currency.GetAmount(CcyType.Gems);
+
+            // Another device of the same signed-in player: its own storage, a new record.
+            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(world.dataPath, "other"));
+            TestWorld.Restart();
+            EventBus bus = Add<EventBus>();
+            Add<CloudSystem>();
+            EngineLoop.Frame();
+            int reloaded = 0;
+            bus.OnPlayerDataReloaded += () => reloaded++;
+            player = LoadPlayer();
+            Assert.NotEqual(gems, player.currency.GetAmount(CcyType.Gems));
+
+            bool? loaded = null;
+            CloudSystem.Instance.Load(ok => loaded = ok);
+            Assert.True(RunUntil(() => UIMgr.IsOpen(UIDataConflict.uiName), 20));
+            EngineLoop.Frame();
+            GameObject dialog = GameObject.Find(UIDataConflict.uiName);
+            Assert.Equal(gems.ToString(), dialog.transform.Find("Cloud/Gems").GetComponent<Text>().text);
+
+            dialog.GetComponent<UIDataConflict>().OnUseCloudBtn();
+            Assert.True(RunUntil(() => loaded != null, 20));
+            Assert.True(loaded.Value);
+            Assert.Equal(gems, player.currency.GetAmount(CcyType.Gems));
+            Assert.Equal(1, reloaded);
+            Assert.NotEqual(string.Empty, player.lastSyncTimeStr);
+            Assert.NotEqual(firstSync, player.lastSyncTimeStr);
+            Assert.True(RunUntil(() => CloudSystem.Instance.IsCloudEnabled, 5));
+        }
+    }
+
+    // Issue 8: the cloud copy's save time is read (FakePlayerData.OnAfterDeserialize).
+    [Fact]
+    public void ACloudCopySavedLaterThanTheDevicesIsOfferedWithItsSaveTime()
+    {
+        using (TestServer server = new TestServer())
+        {
+            server.UseInPlatformConfig();
+            bfgRave.presentSignIn();
+            Add<EventBus>();
+            Add<CloudSystem>();
+            EngineLoop.Frame();
+            PlayerData player = LoadPlayer();
+            bool? created = null;
+            CloudSystem.InitializeCloud(ok => created = ok);
+            Assert.True(RunUntil(() => created != null, 20));
+            Assert.True(created.Value);
+
+            // In sync with the server, but the device's copy is an hour older than the cloud's.
+            player.lastSaveTime = DateTime.Now.AddHours(-1);
+            CloudSystem.Instance.Load(ok => { });
+            Assert.True(RunUntil(() => UIMgr.IsOpen(UIDataConflict.uiName), 20));
+            EngineLoop.Frame();
+            string shown = GameObject.Find(UIDataConflict.uiName).transform.Find("Cloud/SaveTime").GetComponent<Text>().text;
+            DateTime cloudTime = DateTime.Parse(shown, CultureInfo.InvariantCulture);
+            Assert.InRange(cloudTime, DateTime.Now.AddMinutes(-5), DateTime.Now.AddMinutes(1));
+        }
+    }
+
+    //_____________________________________________________________________________________________
+    [Fact]
+    public void TheSignInPromptSignsInCreatesTheCloudSaveGivesTheIncentiveAndCloses()
+    {
+        using (TestServer server = new TestServer())
+        {
+            server.UseInPlatformConfig();
+            EventBus bus = Add<EventBus>();
+            Add<CloudSystem>();
+            EngineLoop.Frame();
+            PlayerData player = LoadPlayer();
+            List<PlayerChest> chests = new List<PlayerChest>();
+            List<ChestFlow> flows = new List<ChestFlow>();
+            bus.OnStashChestOpen += (chest, flow) => { chests.Add(chest); flows.Add(flow); };
+
+            Canvas prompt = UILoginPrompt.Open();
+            EngineLoop.Frame();
+            Assert.True(player.loginPromptSeen);
+            Assert.False(bfgRave.isAuthenticated());
+
+            prompt.GetComponent<UILoginPrompt>().Login();
+            Assert.True(RunUntil(() => player.currency.hasReceivedLoginGems, 20));
+            Assert.True(bfgRave.isAuthenticated());
+            Assert.False(UIMgr.IsOpen(UILoginPrompt.uiName));
+            Assert.NotEqual(string.Empty, player.lastSyncTimeStr);
+            Assert.Single(chests);
+            Assert.Equal(GlobalConfig.GetInstance().incentiveChest.id, chests[0].tierId);
+            Assert.Equal(new[] { ChestFlow.Auth }, flows);
+        }
+    }
+
+    //_____________________________________________________________________________________________
+    // Issue 8: the ship is ActorType.Player; the damage stats are AutoDamageDealt and SkillDamageDealt.
+    [Fact]
+    public void TheShipsDamageCountsAsAutoOrSkillDamageAndDamageToItAsTaken()
+    {
+        Add<EventBus>();
+        PlayerStatsSystem system = Add<PlayerStatsSystem>();
+        PlayerStats stats = LoadPlayer().stats;
+        Actor ship = MakeActor(ActorType.Player);
+        Actor crab = MakeActor(ActorType.Critter);
+        SkillConfig broadside = Resources.Load<SkillConfig>("Data/Skills/Broadside");
+        SkillConfig claw = Resources.Load<SkillConfig>("Data/Skills/CrabClaw");
+
+        system.DamageDealt(ship, crab, broadside.GenerateIngame(ship, true), 10.7f, false);
+        system.DamageDealt(ship, crab, broadside.GenerateIngame(ship, false), 5f, true);
+        system.DamageDealt(crab, ship, claw.GenerateIngame(crab, true), 3f, false);
+
+        foreach (StatScope scope in new[] { StatScope.Global, StatScope.Adventure, StatScope.Level })
+        {
+            Assert.Equal(10, stats.GetStat(StatType.AutoDamageDealt, scope));
+            Assert.Equal(5, stats.GetStat(StatType.SkillDamageDealt, scope));
+            Assert.Equal(3, stats.GetStat(StatType.TotalDamageTaken, scope));
+        }
+    }
+
+    // Issue 8: StatType.LockedChestsOpen.
+    [Fact]
+    public void ALockedChestOpenedCountsUnderLockedChestsOpen()
+    {
+        EventBus bus = Add<EventBus>();
+        Add<PlayerStatsSystem>();
+        PlayerStats stats = LoadPlayer().stats;
+        IngameChestObject chest = Add<IngameChestObject>();
+        chest.OnSpawn(Resources.Load<ChestSpawnPreset>("Data/Chests/Presets/SilverLocked"), null);
+
+        bus.ChestOpen(chest);
+        Assert.Equal(1, stats.GetStat(StatType.LockedChestsOpen, StatScope.Global));
+        Assert.Equal(0, stats.GetStat(StatType.ChestsOpen, StatScope.Global));
+    }
+
+    // Issue 8: the ship is ActorType.Player.
+    [Fact]
+    public void OnlyTheShipsDieAnimationEndingDefeatsThePlayer()
+    {
+        EventBus bus = Add<EventBus>();
+        Add<PlayerDefeatSystem>();
+        int defeated = 0;
+        bus.OnPlayerDefeated += () => defeated++;
+
+        bus.AnimEvtActorDieEnd(MakeActor(ActorType.Critter));
+        bus.AnimEvtActorDieEnd(MakeActor(ActorType.Boss));
+        Assert.Equal(0, defeated);
+        bus.AnimEvtActorDieEnd(MakeActor(ActorType.Player));
+        Assert.Equal(1, defeated);
+    }
+
+    [Fact]
+    public void KillsByTheShipInOneFrameMakeAMultikill()
+    {
+        EventBus bus = Add<EventBus>();
+        Add<MultikillSystem>();
+        LoadPlayer();
+        EngineLoop.Frame();
+        List<int> multikills = new List<int>();
+        bus.OnPlayerMultikill += count => multikills.Add(count);
+        int needed = GlobalConfig.GetInstance().minMultiKill;
+        Actor ship = MakeActor(ActorType.Player);
+        Actor boss = MakeActor(ActorType.Boss);
+
+        for (int i = 0; i < needed; i++)
+        {
+            bus.ActorDied(MakeActor(ActorType.Critter), boss, null, false);
+        }
+        EngineLoop.Frame();
+        Assert.Empty(multikills);
+
+        for (int i = 0; i < needed; i++)
+        {
+            bus.ActorDied(MakeActor(ActorType.Critter), ship, null, false);
+        }
+        EngineLoop.Frame();
+        Assert.Equal(new[] { needed }, multikills);
+    }
+
+    // Issue 8: PerformSkill(idx) queues the skill.
+    [Fact]
+    public void AnAIQueuesTheNextSkillOfItsSequence()
+    {
+        GameObject go = new GameObject("Boss");
+        go.SetActive(false);
+        Actor boss = go.AddComponent<Actor>();
+        SkillConfig slam = Resources.Load<SkillConfig>("Data/Skills/KrakenSlam");
+        boss.InitSkills(new List<IngameSkill> { slam.GenerateIngame(boss, true), slam.GenerateIngame(boss, false) });
+        BaseAI ai = go.AddComponent<BaseAI>();
+        JsonUtility.FromJsonOverwrite("{\"skillSequenceNormHP\":[1],\"skillSequenceMidHP\":[1],\"skillSequenceLowHP\":[1]}", ai);
+        go.SetActive(true);
+
+        EngineLoop.Frame();
+        Assert.True(boss.HasEnqueuedSkill);
+    }
+
+    //_____________________________________________________________________________________________
+    // Issue 8: the boss reminder's state check is Level.State.Map.
+    [Fact]
+    public void TheBossReminderIsScheduledOnPauseOnlyWhileOnTheMap()
+    {
+        PlayerData player = LoadPlayer();
+        player.UnlockFeature(PlayerFeature.Notification);
+        GameObject levelObject = new GameObject("Level");
+        levelObject.SetActive(false);
+        Level.current = levelObject.AddComponent<Level>();
+        Add<LocalNotifSystem>();
+        EngineLoop.Frame();
+        string title = I2.Loc.I2LocUtil.Get(LocalNotifConfig.GetInstance().offlineBossTitleLoc);
+
+        Assert.Contains("title=" + title, Captured(() => EngineLoop.Pause(true)));
+
+        typeof(Level).GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Level.current, Level.State.BossSummoned);
+        Assert.DoesNotContain("title=" + title, Captured(() => EngineLoop.Pause(true)));
+    }
+}
