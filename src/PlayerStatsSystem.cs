@@ -24,6 +24,7 @@ public class PlayerStatsSystem : MonoBehaviour
     bus.OnCastawayRescued += OnCastawayRescued;
     bus.OnChestOpenRewardsEnd += OnChestOpenRewardsEnd;
     bus.OnPartLevelUp += OnPartLevelUp;
+    bus.OnDamageDealt += DamageDealt;
   }
 
   void OnDisable()
@@ -44,6 +45,7 @@ public class PlayerStatsSystem : MonoBehaviour
     bus.OnCastawayRescued -= OnCastawayRescued;
     bus.OnChestOpenRewardsEnd -= OnChestOpenRewardsEnd;
     bus.OnPartLevelUp -= OnPartLevelUp;
+    bus.OnDamageDealt -= DamageDealt;
   }
 
   void OnActorDied(Actor actor, Actor killer, IngameSkill skill, bool forced)
@@ -215,7 +217,7 @@ public class PlayerStatsSystem : MonoBehaviour
   /// Damage is truncated to an int. Damage to the ship counts as damage taken. Damage by the ship
   /// counts only with a skill, split between auto and skill damage.
   /// </summary>
-  public void DamageDealt(Actor from, Actor to, IngameSkill skill, float finalDamage, bool critical)
+  public void DamageDealt(Actor from, Actor to, IngameSkill skill, float finalDamage, bool critical, Volley volley)
   {
 
     PlayerStats stats = PlayerData.Instance.stats;

@@ -248,17 +248,17 @@ public class ServicesTests : IDisposable
     [Fact]
     public void TheShipsDamageCountsAsAutoOrSkillDamageAndDamageToItAsTaken()
     {
-        Add<EventBus>();
-        PlayerStatsSystem system = Add<PlayerStatsSystem>();
+        EventBus bus = Add<EventBus>();
+        Add<PlayerStatsSystem>();
         PlayerStats stats = LoadPlayer().stats;
         Actor ship = MakeActor(ActorType.Player);
         Actor crab = MakeActor(ActorType.Critter);
         SkillConfig broadside = Resources.Load<SkillConfig>("Data/Skills/Broadside");
         SkillConfig claw = Resources.Load<SkillConfig>("Data/Skills/CrabClaw");
 
-        system.DamageDealt(ship, crab, broadside.GenerateIngame(ship, true), 10.7f, false);
-        system.DamageDealt(ship, crab, broadside.GenerateIngame(ship, false), 5f, true);
-        system.DamageDealt(crab, ship, claw.GenerateIngame(crab, true), 3f, false);
+        bus.DamageDealt(ship, crab, broadside.GenerateIngame(ship, true), 10.7f, false);
+        bus.DamageDealt(ship, crab, broadside.GenerateIngame(ship, false), 5f, true);
+        bus.DamageDealt(crab, ship, claw.GenerateIngame(crab, true), 3f, false);
 
         foreach (StatScope scope in new[] { StatScope.Global, StatScope.Adventure, StatScope.Level })
         {
