@@ -25,22 +25,6 @@ public class FrameworkTests : IDisposable
         world.Dispose();
     }
 
-    // Frames until the condition holds, with a pause between them for work on other threads.
-    static bool RunUntil(Func<bool> done, int seconds)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (!done())
-        {
-            if (watch.Elapsed.TotalSeconds > seconds)
-            {
-                return false;
-            }
-            EngineLoop.Frame();
-            Thread.Sleep(5);
-        }
-        return true;
-    }
-
     // Every screen name given opens the message box view.
     static UIListConfig UseScreens(params string[] names)
     {
@@ -185,7 +169,7 @@ public class FrameworkTests : IDisposable
         Assert.True(mgr.IsLoading());
         Assert.Equal(0f, mgr.GetProgress());
 
-        Assert.True(RunUntil(() => !mgr.IsLoading(), 5));
+        Assert.True(TestWorld.RunUntil(() => !mgr.IsLoading(), 5));
         Assert.Equal(new[] { "Next" }, loaded);
         Assert.Equal(1f, mgr.GetProgress());
         Assert.True(plain == null && child == null);
@@ -205,7 +189,7 @@ public class FrameworkTests : IDisposable
         Owner owner = new GameObject("Loader").AddComponent<Owner>();
         float progress = 0f;
         owner.StartCoroutine(PrefabPool.InitFromConfigCR(owner, true, x => progress = x));
-        Assert.True(RunUntil(() => progress == 1f, 5));
+        Assert.True(TestWorld.RunUntil(() => progress == 1f, 5));
 
         GameObject first = PrefabPool.Get(name);
         Assert.NotNull(first);
@@ -367,7 +351,7 @@ public class FrameworkTests : IDisposable
             bool tokenOk = false;
             bool called = false;
             Assert.NotNull(manager.GetAccessToken((r, ok) => { tokenResult = r; tokenOk = ok; called = true; }, true));
-            Assert.True(RunUntil(() => called, 20));
+            Assert.True(TestWorld.RunUntil(() => called, 20));
             Assert.Equal(ApiResponse.Success, tokenResult);
             Assert.True(tokenOk);
             Assert.Equal(32, PlatformData.accessToken.Length);
@@ -380,7 +364,7 @@ public class FrameworkTests : IDisposable
             Dictionary<string, object> inbox = null;
             called = false;
             manager.PlayerGetNotifications("p1", (r, d) => { inboxResult = r; inbox = d; called = true; });
-            Assert.True(RunUntil(() => called, 20));
+            Assert.True(TestWorld.RunUntil(() => called, 20));
             Assert.Equal(ApiResponse.Success, inboxResult);
             Assert.Empty((List<object>)inbox["notifications"]);
 
@@ -388,7 +372,7 @@ public class FrameworkTests : IDisposable
             called = false;
             manager.PlayerMarkNotifications("p1", new[] { 3, 7 }, (r, d) => { inboxResult = r; inbox = d; called = true; });
             UnityEngine.SceneManagement.SceneManager.LoadScene("Next");
-            Assert.True(RunUntil(() => called, 20));
+            Assert.True(TestWorld.RunUntil(() => called, 20));
             Assert.Equal(ApiResponse.Success, inboxResult);
             Assert.Equal(new object[] { 3, 7 }, ((List<object>)((Dictionary<string, object>)inbox["read_notifs"])["marked"]).ToArray());
 
@@ -396,7 +380,7 @@ public class FrameworkTests : IDisposable
             PlatformData.accessToken = "stale";
             called = false;
             manager.PlayerGetNotifications("p1", (r, d) => { inboxResult = r; inbox = d; called = true; });
-            Assert.True(RunUntil(() => called, 20));
+            Assert.True(TestWorld.RunUntil(() => called, 20));
             Assert.Equal(ApiResponse.AccessTokenInvalid, inboxResult);
             Assert.Null(inbox);
             Assert.Equal(0, PlatformData.accessTokenExpiry);
@@ -412,12 +396,12 @@ public class FrameworkTests : IDisposable
         List<ApiResponse> results = new List<ApiResponse>();
         bool tokenOk = true;
         manager.GetAccessToken((r, ok) => { results.Add(r); tokenOk = ok; }, true);
-        Assert.True(RunUntil(() => results.Count == 1, 20));
+        Assert.True(TestWorld.RunUntil(() => results.Count == 1, 20));
         Assert.Equal(ApiResponse.GatewayTimeout, results[0]);
         Assert.False(tokenOk);
         Assert.Equal(string.Empty, PlatformData.accessToken);
 
         Assert.NotNull(manager.GetAccessToken((r, ok) => results.Add(r), true));
-        Assert.True(RunUntil(() => results.Count == 2, 20));
+        Assert.True(TestWorld.RunUntil(() => results.Count == 2, 20));
     }
 }

@@ -27,7 +27,7 @@ public class GameplayTests : IDisposable
         EngineLoop.Frames(5);
         Level.riggedLevelConfig = rigged;
         GameObject.Find("UISplash").SendMessage("OnClose");
-        Assert.True(FramesUntil(() => Level.current != null && Level.current.TheShip.Actor.Mover.GetPath() != null, 600));
+        Assert.True(TestWorld.FramesUntil(() => Level.current != null && Level.current.TheShip.Actor.Mover.GetPath() != null, 600));
         return Level.current;
     }
 
@@ -43,15 +43,6 @@ public class GameplayTests : IDisposable
     static ChestSpawnPreset Preset(string name)
     {
         return Resources.Load<ChestSpawnPreset>("Data/Chests/Presets/" + name);
-    }
-
-    static bool FramesUntil(Func<bool> done, int maxFrames)
-    {
-        for (int i = 0; i < maxFrames && !done(); i++)
-        {
-            EngineLoop.Frame();
-        }
-        return done();
     }
 
     static SpawnPoint Point(string name)
@@ -147,11 +138,11 @@ public class GameplayTests : IDisposable
         };
 
         // The points far along the path wait for the ship.
-        Assert.True(FramesUntil(() => watch() || spawned.ContainsKey("Chest1"), 30));
+        Assert.True(TestWorld.FramesUntil(() => watch() || spawned.ContainsKey("Chest1"), 30));
         Assert.Null(Point("Enemy3").Spawned);
         Assert.False(spawned.ContainsKey("Merman"));
 
-        Assert.True(FramesUntil(watch, 1500));
+        Assert.True(TestWorld.FramesUntil(watch, 1500));
         foreach (string name in names)
         {
             if (name != "Boss")
@@ -192,7 +183,7 @@ public class GameplayTests : IDisposable
         UIBase.current.GoToBoss();
         Assert.Equal(Level.State.BossSummoned, level.CurrentState);
 
-        Assert.True(FramesUntil(() => bosses.Count > 0, 2000));
+        Assert.True(TestWorld.FramesUntil(() => bosses.Count > 0, 2000));
         BaseEnemy boss = Assert.Single(bosses);
         Assert.Same(boss.gameObject, Point("Boss").Spawned);
         Assert.Equal(ActorType.Boss, boss.Actor.Type);
@@ -210,7 +201,7 @@ public class GameplayTests : IDisposable
     public void ATappedChestOpensIntoItsRewardOnceAndLeavesTheLevel()
     {
         Boot(ChestLevel("WoodenOpen"));
-        Assert.True(FramesUntil(() => Point("Chest1").Spawned != null, 30));
+        Assert.True(TestWorld.FramesUntil(() => Point("Chest1").Spawned != null, 30));
         IngameChestObject chest = Spawned<IngameChestObject>("Chest1");
         List<string> events = new List<string>();
         Reward given = null;
@@ -224,7 +215,7 @@ public class GameplayTests : IDisposable
         chest.gameObject.SendMessage("OnTap");
         chest.gameObject.SendMessage("OnTap");
         Assert.Equal(new[] { "tap", "open" }, events);
-        Assert.True(FramesUntil(() => events.Count == 3, 90));
+        Assert.True(TestWorld.FramesUntil(() => events.Count == 3, 90));
 
         Assert.Equal(new[] { "tap", "open", "rewards end" }, events);
         int reward = CoinsIn(given);
@@ -243,7 +234,7 @@ public class GameplayTests : IDisposable
     {
         Level level = Boot();
         level.TheShip.Speed = 30f;
-        Assert.True(FramesUntil(() => Point("Passenger").Spawned != null, 600));
+        Assert.True(TestWorld.FramesUntil(() => Point("Passenger").Spawned != null, 600));
         CrewRescueObject castaway = Spawned<CrewRescueObject>("Passenger");
         int rescued = 0;
         int destroyed = 0;
@@ -252,7 +243,7 @@ public class GameplayTests : IDisposable
         int coins = Coins();
 
         castaway.gameObject.SendMessage("OnTap");
-        Assert.True(FramesUntil(() => UIMgr.IsOpen(UIRescue.uiName), 120));
+        Assert.True(TestWorld.FramesUntil(() => UIMgr.IsOpen(UIRescue.uiName), 120));
         Assert.Equal(1, rescued);
         int reward = CoinsIn(castaway.CachedReward);
         Assert.True(reward > 0);
@@ -261,7 +252,7 @@ public class GameplayTests : IDisposable
         GameObject.Find(UIRescue.uiName).SendMessage("OnHire");
         Assert.False(UIMgr.IsOpen(UIRescue.uiName));
         Assert.Equal(coins + reward, Coins());
-        Assert.True(FramesUntil(() => destroyed == 1, 120));
+        Assert.True(TestWorld.FramesUntil(() => destroyed == 1, 120));
         EngineLoop.Frame();
         Assert.False(castaway.gameObject.activeSelf);
         Assert.Equal(1, rescued);
@@ -359,7 +350,7 @@ public class GameplayTests : IDisposable
     public void ALockedChestGoesToTheStashAndWithTheStashFullIsDiscardedOnClose()
     {
         Boot(ChestLevel("SilverLocked"));
-        Assert.True(FramesUntil(() => Point("Chest1").Spawned != null, 30));
+        Assert.True(TestWorld.FramesUntil(() => Point("Chest1").Spawned != null, 30));
         PlayerChests stash = PlayerData.Instance.chests;
         EventBus bus = EventBus.Instance;
         List<string> events = new List<string>();
@@ -371,7 +362,7 @@ public class GameplayTests : IDisposable
 
         IngameChestObject chest = Spawned<IngameChestObject>("Chest1");
         chest.OnTap();
-        Assert.True(FramesUntil(() => events.Count == 2, 90));
+        Assert.True(TestWorld.FramesUntil(() => events.Count == 2, 90));
         Assert.Equal(new[] { "stash", "no reward" }, events);
         Assert.Same(chest.PlayerChest, stash.slots[0].chest);
         Assert.True(stash.slots[0].chest.IsLocked);
@@ -384,11 +375,11 @@ public class GameplayTests : IDisposable
         bus.SpawnChest2(Vector3.zero, Preset("SilverLocked"));
         IngameChestObject second = SpawnSystem.Current.chestSpawns.Find(x => !x.done);
         second.OnTap();
-        Assert.True(FramesUntil(() => UIMgr.IsOpen(UIStashFull.uiName), 90));
+        Assert.True(TestWorld.FramesUntil(() => UIMgr.IsOpen(UIStashFull.uiName), 90));
         Assert.Equal(new[] { "full" }, events);
 
         UIMgr.Close(UIStashFull.uiName);
-        Assert.True(FramesUntil(() => events.Count == 3, 10));
+        Assert.True(TestWorld.FramesUntil(() => events.Count == 3, 10));
         Assert.Equal(new[] { "full", "discarded", "no reward" }, events);
         Assert.DoesNotContain(stash.slots, x => x.chest == second.PlayerChest);
         Assert.Equal(coins, Coins());
@@ -484,7 +475,7 @@ public class GameplayTests : IDisposable
         EventBus.Instance.LevelGoalReached();
         Assert.Equal(Level.State.WaitingEndLoot, level.CurrentState);
         drop.OnTap();
-        Assert.True(FramesUntil(() => level.CurrentState == Level.State.Completed, 90));
+        Assert.True(TestWorld.FramesUntil(() => level.CurrentState == Level.State.Completed, 90));
     }
 
     [Fact]
@@ -514,7 +505,7 @@ public class GameplayTests : IDisposable
         tapped.OnTap();
         bus.SpawnPointUnTriggered(Point("Chest2"));
         Assert.True(tapped.gameObject.activeSelf);
-        Assert.True(FramesUntil(() => Coins() > coins, 90));
+        Assert.True(TestWorld.FramesUntil(() => Coins() > coins, 90));
     }
 
     [Fact]

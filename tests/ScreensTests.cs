@@ -25,17 +25,8 @@ public class ScreensTests : IDisposable
         SceneManager.LoadScene("Boot");
         EngineLoop.Frames(5);
         GameObject.Find("UISplash").SendMessage("OnClose");
-        RunUntil(() => Level.current != null && UIMgr.IsOpen("UIMapName"));
-        RunUntil(() => !UIMgr.IsOpen("UIMapName"));
-    }
-
-    static void RunUntil(Func<bool> done)
-    {
-        for (int i = 0; i < 600 && !done(); i++)
-        {
-            EngineLoop.Frame();
-        }
-        Assert.True(done());
+        Assert.True(TestWorld.FramesUntil(() => Level.current != null && UIMgr.IsOpen("UIMapName"), 600));
+        Assert.True(TestWorld.FramesUntil(() => !UIMgr.IsOpen("UIMapName"), 600));
     }
 
     // The object at path, shown or not; the first name is an active root.
@@ -104,7 +95,7 @@ public class ScreensTests : IDisposable
         EngineLoop.Frames(60);
         Assert.True(Level.current == null);
         Obj("UISplash").SendMessage("OnClose");
-        RunUntil(() => events.Contains("faded in"));
+        Assert.True(TestWorld.FramesUntil(() => events.Contains("faded in"), 600));
         EngineLoop.Frames(10);
 
         Assert.Equal(new[] { "awake", "started", "faded in" }, events);
@@ -311,7 +302,7 @@ public class ScreensTests : IDisposable
     {
         StartGame();
         Data.crewDeck.AddContract("gunner");
-        RunUntil(() => UIMgr.IsOpen(UICrewJoins.uiName));
+        Assert.True(TestWorld.FramesUntil(() => UIMgr.IsOpen(UICrewJoins.uiName), 600));
         EngineLoop.Frames(2);
         Assert.Equal("HS/Crew/Gunner", Txt("UICrewJoins/Crew/Name"));
         Assert.Equal("1", Txt("UICrewJoins/Crew/Level"));
@@ -365,7 +356,7 @@ public class ScreensTests : IDisposable
         Press("UIBase", "OnPortBtn");
         Press("UIPortPrestige", "OnReturnToPortBtn");
         Press(UIReturnToPort.uiName, "OnConfirmBtn");
-        RunUntil(() => UIMgr.GetActiveUICount() == 0);
+        Assert.True(TestWorld.FramesUntil(() => UIMgr.GetActiveUICount() == 0, 600));
         // The prestige cinematic ends with its animation event.
         foreach (PrestigeDirector director in UnityEngine.Object.FindObjectsOfType<PrestigeDirector>())
         {
@@ -373,7 +364,7 @@ public class ScreensTests : IDisposable
                 director.gameObject.SendMessage("AnimationDone");
         }
 
-        RunUntil(() => UIMgr.IsOpen(UIPortPrestige.uiName));
+        Assert.True(TestWorld.FramesUntil(() => UIMgr.IsOpen(UIPortPrestige.uiName), 600));
         EngineLoop.Frames(2);
         Assert.True(Shown("UIPortPrestige/Welcome"));
         Assert.False(Shown("UIPortPrestige/ReturnToPort"));
@@ -437,7 +428,7 @@ public class ScreensTests : IDisposable
         Data.xp.GainXp(Progression.XpForLevelUp(1) + Progression.XpForLevelUp(2));
         Assert.Equal(3, Data.xp.level);
 
-        RunUntil(() => UIMgr.IsOpen(UISkillUnlock.uiName));
+        Assert.True(TestWorld.FramesUntil(() => UIMgr.IsOpen(UISkillUnlock.uiName), 600));
         EngineLoop.Frames(2);
         Assert.Equal(I2.Loc.I2LocUtil.Get(ram.titleLoc), Txt("UISkillUnlock/Title"));
         Assert.Equal(I2.Loc.I2LocUtil.Get(ram.descriptionLoc), Txt("UISkillUnlock/Desc"));
@@ -454,7 +445,7 @@ public class ScreensTests : IDisposable
         TestWorld.Restart();
 
         StartGame();
-        RunUntil(() => UIMgr.IsOpen(UISkillUnlock.uiName));
+        Assert.True(TestWorld.FramesUntil(() => UIMgr.IsOpen(UISkillUnlock.uiName), 600));
         EngineLoop.Frames(2);
         Assert.Equal(I2.Loc.I2LocUtil.Get(SkillLinesConfig.GetInstance().GetSkill("ram").titleLoc), Txt("UISkillUnlock/Title"));
         Assert.Null(Data.skills.skillToShowOnFadeIn);

@@ -38,22 +38,6 @@ public class ServicesTests : IDisposable
         Level.current = null;
     }
 
-    // Frames until the condition holds, with a pause between them for work on other threads.
-    static bool RunUntil(Func<bool> done, int seconds)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (!done())
-        {
-            if (watch.Elapsed.TotalSeconds > seconds)
-            {
-                return false;
-            }
-            EngineLoop.Frame();
-            Thread.Sleep(5);
-        }
-        return true;
-    }
-
     static T Add<T>() where T : Component
     {
         return new GameObject(typeof(T).Name).AddComponent<T>();
@@ -130,7 +114,7 @@ public class ServicesTests : IDisposable
             Assert.Null(PlayerData.Instance.mods.modified);
 
             LoadPlayer();
-            Assert.True(RunUntil(() => PlayerData.Instance.mods.modified != null, 20));
+            Assert.True(TestWorld.RunUntil(() => PlayerData.Instance.mods.modified != null, 20));
         }
     }
 
@@ -149,7 +133,7 @@ public class ServicesTests : IDisposable
             player.currency.Add(CcyType.Gems, 321);
             bool? created = null;
             CloudSystem.InitializeCloud(ok => created = ok);
-            Assert.True(RunUntil(() => created != null, 20));
+            Assert.True(TestWorld.RunUntil(() => created != null, 20));
             Assert.True(created.Value);
             string firstSync = player.lastSyncTimeStr;
             Assert.NotEqual(string.Empty, firstSync);
@@ -168,19 +152,19 @@ public class ServicesTests : IDisposable
 
             bool? loaded = null;
             CloudSystem.Instance.Load(ok => loaded = ok);
-            Assert.True(RunUntil(() => UIMgr.IsOpen(UIDataConflict.uiName), 20));
+            Assert.True(TestWorld.RunUntil(() => UIMgr.IsOpen(UIDataConflict.uiName), 20));
             EngineLoop.Frame();
             GameObject dialog = GameObject.Find(UIDataConflict.uiName);
             Assert.Equal(gems.ToString(), dialog.transform.Find("Cloud/Gems").GetComponent<Text>().text);
 
             dialog.GetComponent<UIDataConflict>().OnUseCloudBtn();
-            Assert.True(RunUntil(() => loaded != null, 20));
+            Assert.True(TestWorld.RunUntil(() => loaded != null, 20));
             Assert.True(loaded.Value);
             Assert.Equal(gems, player.currency.GetAmount(CcyType.Gems));
             Assert.Equal(1, reloaded);
             Assert.NotEqual(string.Empty, player.lastSyncTimeStr);
             Assert.NotEqual(firstSync, player.lastSyncTimeStr);
-            Assert.True(RunUntil(() => CloudSystem.Instance.IsCloudEnabled, 5));
+            Assert.True(TestWorld.RunUntil(() => CloudSystem.Instance.IsCloudEnabled, 5));
         }
     }
 
@@ -198,13 +182,13 @@ public class ServicesTests : IDisposable
             PlayerData player = LoadPlayer();
             bool? created = null;
             CloudSystem.InitializeCloud(ok => created = ok);
-            Assert.True(RunUntil(() => created != null, 20));
+            Assert.True(TestWorld.RunUntil(() => created != null, 20));
             Assert.True(created.Value);
 
             // In sync with the server, but the device's copy is an hour older than the cloud's.
             player.lastSaveTime = DateTime.Now.AddHours(-1);
             CloudSystem.Instance.Load(ok => { });
-            Assert.True(RunUntil(() => UIMgr.IsOpen(UIDataConflict.uiName), 20));
+            Assert.True(TestWorld.RunUntil(() => UIMgr.IsOpen(UIDataConflict.uiName), 20));
             EngineLoop.Frame();
             string shown = GameObject.Find(UIDataConflict.uiName).transform.Find("Cloud/SaveTime").GetComponent<Text>().text;
             DateTime cloudTime = DateTime.Parse(shown, CultureInfo.InvariantCulture);
@@ -233,7 +217,7 @@ public class ServicesTests : IDisposable
             Assert.False(bfgRave.isAuthenticated());
 
             prompt.GetComponent<UILoginPrompt>().Login();
-            Assert.True(RunUntil(() => player.currency.hasReceivedLoginGems, 20));
+            Assert.True(TestWorld.RunUntil(() => player.currency.hasReceivedLoginGems, 20));
             Assert.True(bfgRave.isAuthenticated());
             Assert.False(UIMgr.IsOpen(UILoginPrompt.uiName));
             Assert.NotEqual(string.Empty, player.lastSyncTimeStr);

@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using Torrobex.API;
 using UnityEngine;
 
@@ -50,5 +52,31 @@ public class TestWorld : IDisposable
         PlayerData.isSaveEnabled = false;
         typeof(PlayerData).GetField("instance", PrivateStatic).SetValue(null, null);
         ((IDictionary)typeof(SecurePrefs).GetField("localCache", PrivateStatic).GetValue(null)).Clear();
+    }
+
+    // Frames until the condition holds, at most maxFrames.
+    public static bool FramesUntil(Func<bool> done, int maxFrames)
+    {
+        for (int i = 0; i < maxFrames && !done(); i++)
+        {
+            EngineLoop.Frame();
+        }
+        return done();
+    }
+
+    // Frames until the condition holds, with a pause between them for work on other threads.
+    public static bool RunUntil(Func<bool> done, int seconds)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (watch.Elapsed.TotalSeconds > seconds)
+            {
+                return false;
+            }
+            EngineLoop.Frame();
+            Thread.Sleep(5);
+        }
+        return true;
     }
 }
