@@ -1,9 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using Torrobex.API;
 using Torrobex.Game;
 using UnityEngine;
@@ -11,46 +8,16 @@ using Xunit;
 
 public class PlayerDataTests : IDisposable
 {
-    readonly string dataPath;
-    readonly string oldDataPath;
-    readonly string oldWorkDir;
+    readonly TestWorld world = new TestWorld();
 
     public PlayerDataTests()
     {
-        // Resources finds Assets/Resources up from the working folder; the tests may be built elsewhere.
-        oldWorkDir = Directory.GetCurrentDirectory();
-        Directory.SetCurrentDirectory(RepoRoot());
-        oldDataPath = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
-        dataPath = Path.Combine(Path.GetTempPath(), "pd-tests-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
-        Restart();
         ProgressionConfig.ChangeProgression(ScriptableObject.CreateInstance<ProgressionConfig>());
     }
 
     public void Dispose()
     {
-        Restart();
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", oldDataPath);
-        Directory.SetCurrentDirectory(oldWorkDir);
-        if (Directory.Exists(dataPath))
-        {
-            Directory.Delete(dataPath, true);
-        }
-    }
-
-    static string RepoRoot([CallerFilePath] string thisFile = "")
-    {
-        return Path.GetDirectoryName(Path.GetDirectoryName(thisFile));
-    }
-
-    // What a new process starts from: a clean world, no player record, no cached SecurePrefs profile.
-    static void Restart()
-    {
-        EngineLoop.Reset();
-        PlayerData.isSaveEnabled = false;
-        BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
-        typeof(PlayerData).GetField("instance", flags).SetValue(null, null);
-        ((IDictionary)typeof(SecurePrefs).GetField("localCache", flags).GetValue(null)).Clear();
+        world.Dispose();
     }
 
     static EventBus MakeBus()
@@ -100,9 +67,9 @@ public class PlayerDataTests : IDisposable
         PlayerData early = PlayerData.Instance;
         early.currency.Add(CcyType.Gems, 999);
         early.Save();
-        Assert.False(Directory.Exists(Path.Combine(dataPath, "_sp_player")));
+        Assert.False(Directory.Exists(Path.Combine(world.dataPath, "_sp_player")));
 
-        Restart();
+        TestWorld.Restart();
         PlayerData data = PlayerData.Instance;
         data.Load();
         data.currency.Add(CcyType.Gems, 7);
@@ -117,7 +84,7 @@ public class PlayerDataTests : IDisposable
         data.Save();
         string saved = data.ToJson();
 
-        Restart();
+        TestWorld.Restart();
         PlayerData.Instance.Load();
         PlayerData back = PlayerData.Instance;
 
