@@ -313,7 +313,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     string details2 = (string) null;
-    // Only Armor and Cannon have their own labels. Every other part type is reported as "sail".
+    // Only Armor and Attack (the cannons) have their own labels. Every other part type is reported as "sail".
     switch (part.Info.type)
     {
       case PartType.Armor:

@@ -89,7 +89,7 @@ public class LocalNotifSystem : MonoBehaviour
       return;
     }
 
-    // The boss reminder is scheduled only in the Normal state, with no boss available now and no
+    // The boss reminder is scheduled only in the Map state (plain sailing), with no boss available now and no
     // boss tickets left.
     if (level.CurrentState != Level.State.Map)
     {
