@@ -33,8 +33,6 @@ namespace UnityEngine
 
 		public static void Pause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
 
-		public static void Focus(bool focused) { Engine.Broadcast("OnApplicationFocus", focused); }
-
 		// A clean world: every object gone (without calls), no coroutines, loaded assets or scene handlers; time at zero.
 		public static void Reset() { Engine.Reset(); }
 	}
