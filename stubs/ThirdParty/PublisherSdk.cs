@@ -217,13 +217,8 @@ public class NotificationCenter
 }
 
 /// <summary>
-/// The object the native SDK sends its messages to (by SendMessage); each message names a
-/// notification, which is posted to the NotificationCenter.
+/// The object the native SDK sends its messages to; no native SDK runs here, so none arrive.
 /// </summary>
 public class UnityMessageHandler : MonoBehaviour
 {
-	public void HandleNotification(string notificationName)
-	{
-		NotificationCenter.Instance.PostNotification(notificationName);
-	}
 }
