@@ -54,6 +54,7 @@ namespace Host
 					Button button = go == null ? null : go.GetComponent<Button>();
 					if(go != null && button == null) { Console.WriteLine("no Button at " + parts[1]); }
 					if(button == null) { break; }
+					if(!button.interactable || !button.enabled) { Console.WriteLine("not interactable: " + parts[1]); break; }
 					button.onClick.Invoke();
 					Console.WriteLine("clicked " + parts[1]);
 					break;
