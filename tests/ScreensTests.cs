@@ -450,4 +450,49 @@ public class ScreensTests : IDisposable
         Assert.Equal(I2.Loc.I2LocUtil.Get(SkillLinesConfig.GetInstance().GetSkill("ram").titleLoc), Txt("UISkillUnlock/Title"));
         Assert.Null(Data.skills.skillToShowOnFadeIn);
     }
+
+    //_____________________________________________________________________________________________
+    // The views' buttons, clicked as a player clicks them: each calls the handler its view names.
+    static void Click(string path)
+    {
+        Button button = Obj(path).GetComponent<Button>();
+        Assert.True(button.gameObject.activeInHierarchy && button.interactable, path + " answers no click");
+        button.onClick.Invoke();
+        EngineLoop.Frames(2);
+    }
+
+    [Fact]
+    public void TheHudsCrewButtonOpensTheCrewScreenAndItsCloseButtonClosesIt()
+    {
+        StartGame();
+        Click("UIBase/MainPanel/BottomPanel/CrewBtn");
+        Assert.True(UIMgr.IsOpen(UICrew.uiName));
+        Click("UICrew/CloseBtn");
+        Assert.False(UIMgr.IsOpen(UICrew.uiName));
+    }
+
+    [Fact]
+    public void AStashRowsChestButtonOpensThatRowsChest()
+    {
+        StartGame();
+        PlayerChest ready = new PlayerChest() { tierId = "wooden", lockType = PlayerChest.LockType.Unlocked };
+        Data.chests.AddChest(ready);
+        List<PlayerChest> opened = new List<PlayerChest>();
+        EventBus.Instance.OnStashChestOpen += (chest, flow) => opened.Add(chest);
+        Click("UIBase/MainPanel/BottomPanel/StashBtn");
+        Click("UI_v2_Stash/slotsRoot/slotPrefab(Clone) 0/chestDisplay/button");
+        Assert.Equal(new[] { ready }, opened);
+        Assert.True(Data.chests.slots[0].empty);
+    }
+
+    [Fact]
+    public void ASkillButtonQueuesTheSkillOfItsSlot()
+    {
+        StartGame();
+        Data.skills.skills[0].isVisible = true;
+        EngineLoop.Frames(2);
+        Click("UIBase/MainPanel/Skills/Skill1");
+        Queue<int> queued = (Queue<int>)typeof(Actor).GetField("skillsQueue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Level.current.TheShip.Actor);
+        Assert.Equal(new[] { 1 }, queued);
+    }
 }
