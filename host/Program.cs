@@ -62,6 +62,18 @@ namespace Host
 					EngineLoop.Pause(parts[0] == "pause");
 					Console.WriteLine("OnApplicationPause(" + (parts[0] == "pause").ToString().ToLower() + ") sent");
 					break;
+				case "down":
+				case "move":
+					if(parts.Length < 3) { Console.WriteLine("usage: " + parts[0] + " X Y"); break; }
+					Vector3 at = new Vector3(float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture), 0f);
+					if(parts[0] == "down") { EngineLoop.TouchDown(at); }
+					else { EngineLoop.TouchMove(at); }
+					Console.WriteLine("pointer " + parts[0] + " at " + parts[1] + " " + parts[2]);
+					break;
+				case "up":
+					EngineLoop.TouchUp();
+					Console.WriteLine("pointer up");
+					break;
 				case "tree":
 					if(parts.Length > 1)
 					{
@@ -75,7 +87,7 @@ namespace Host
 					}
 					break;
 				default:
-					Console.WriteLine("unknown command: " + parts[0] + " (frames N, send PATH METHOD [ARG], click PATH, pause, resume, tree [PATH], quit)");
+					Console.WriteLine("unknown command: " + parts[0] + " (frames N, send PATH METHOD [ARG], click PATH, down X Y, move X Y, up, pause, resume, tree [PATH], quit)");
 					break;
 			}
 		}

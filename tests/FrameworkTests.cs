@@ -222,6 +222,28 @@ public class FrameworkTests : IDisposable
     }
 
     //_____________________________________________________________________________________________
+    // Issue 12: a touch on the scene, as the host gives it, reaches the level: a tap closes the
+    // open screen and a drag turns the free camera.
+    [Fact]
+    public void ATapOnTheSceneClosesTheOpenScreenAndADragTurnsTheCamera()
+    {
+        GameplayTests.Boot();
+        GameObject.Find("UIBase").SendMessage("OnStashBtn");
+        Assert.True(TestWorld.FramesUntil(() => UIMgr.IsOpen(UIStash.uiName), 10));
+        EngineLoop.TouchDown(new Vector3(640f, 360f, 0f));
+        EngineLoop.TouchUp();
+        Assert.True(TestWorld.FramesUntil(() => !UIMgr.IsOpen(UIStash.uiName), 10));
+
+        FreeRotateCam cam = Camera.main.GetComponent<ShipCamera>().FreeRotateMode;
+        float angle = cam.currAngle;
+        EngineLoop.TouchDown(new Vector3(400f, 300f, 0f));
+        EngineLoop.Frame();
+        EngineLoop.TouchMove(new Vector3(800f, 320f, 0f));
+        EngineLoop.Frame();
+        Assert.NotEqual(angle, cam.currAngle);
+    }
+
+    //_____________________________________________________________________________________________
     [Fact]
     public void JsonRoundTripGivesTheTypesTheCallersCast()
     {

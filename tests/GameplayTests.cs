@@ -20,7 +20,7 @@ public class GameplayTests : IDisposable
 
     // As the player starts: the boot scene, the splash closed, the loading into the level; done
     // once the ship has its path. A rigged config is the level's, e.g. to fix its chest.
-    static Level Boot(LevelConfig rigged = null)
+    internal static Level Boot(LevelConfig rigged = null)
     {
         EngineLoop.Start(typeof(Level).Assembly);
         SceneManager.LoadScene("Boot");

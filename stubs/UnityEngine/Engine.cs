@@ -33,6 +33,13 @@ namespace UnityEngine
 
 		public static void Pause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
 
+		// The pointer at a screen point (pixels, origin bottom left): pressed, moved while held, released; read from the next frame on.
+		public static void TouchDown(Vector3 at) { Input.Press(at); }
+
+		public static void TouchMove(Vector3 at) { Input.Move(at); }
+
+		public static void TouchUp() { Input.Release(); }
+
 		// A clean world: every object gone (without calls), no coroutines, loaded assets or scene handlers; time at zero.
 		public static void Reset() { Engine.Reset(); }
 	}
@@ -152,6 +159,7 @@ namespace UnityEngine
 			Time.Reset();
 			Resources.Reset();
 			PlayerPrefs.values = null;
+			Input.Reset();
 			SceneManager.Reset();
 		}
 
