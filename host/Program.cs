@@ -1,5 +1,6 @@
 // The host: runs the engine stand-in's player loop over the game, loads the boot scene and takes typed commands.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -16,7 +17,7 @@ namespace Host
 			string line;
 			while((line = Console.ReadLine()) != null)
 			{
-				string[] parts = line.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+				string[] parts = Split(line.Trim());
 				if(parts.Length == 0) { continue; }
 				Console.WriteLine("> " + line.Trim());
 				if(parts[0] == "quit") { break; }
@@ -90,6 +91,24 @@ namespace Host
 					Console.WriteLine("unknown command: " + parts[0] + " (frames N, send PATH METHOD [ARG], click PATH, down X Y, move X Y, up, pause, resume, tree [PATH], quit)");
 					break;
 			}
+		}
+
+		// At most four parts split on spaces, the last one the rest of the line; a part in quotes may hold spaces.
+		private static string[] Split(string line)
+		{
+			List<string> parts = new List<string>();
+			int i = 0;
+			while(i < line.Length && parts.Count < 4)
+			{
+				if(line[i] == ' ') { i++; continue; }
+				bool quoted = line[i] == '"';
+				int start = quoted ? i + 1 : i;
+				int end = quoted ? line.IndexOf('"', start) : (parts.Count == 3 ? line.Length : line.IndexOf(' ', start));
+				if(end < 0) { end = line.Length; }
+				parts.Add(line.Substring(start, end - start));
+				i = quoted ? end + 1 : end;
+			}
+			return parts.ToArray();
 		}
 
 		private static GameObject Find(string path)
