@@ -221,6 +221,25 @@ public class FrameworkTests : IDisposable
         Assert.True(stranger == null);
     }
 
+    // Issue 12: a fired shot falls under gravity below its limit and goes back to the pool.
+    [Fact]
+    public void AFiredCannonballFallsBelowItsLimitAndReturnsToThePool()
+    {
+        Owner owner = new GameObject("Loader").AddComponent<Owner>();
+        float progress = 0f;
+        owner.StartCoroutine(PrefabPool.InitFromConfigCR(owner, true, x => progress = x));
+        Assert.True(TestWorld.RunUntil(() => progress == 1f, 5));
+
+        GameObject ball = PrefabPool.Get("Cannonball");
+        ball.SetActive(true);
+        ball.GetComponent<Projectile>().Launch(null, null, new Vector3(0f, 1.5f, 0f), new Vector3(0f, 5f, 20f), null);
+        EngineLoop.Frames(10);
+        Assert.True(ball.activeSelf);
+        Assert.True(ball.transform.position.z > 5f);
+        Assert.True(TestWorld.FramesUntil(() => !ball.activeSelf, 90));
+        Assert.Same(ball, PrefabPool.Get("Cannonball"));
+    }
+
     //_____________________________________________________________________________________________
     // Issue 12: a touch on the scene, as the host gives it, reaches the level: a tap closes the
     // open screen and a drag turns the free camera.

@@ -75,6 +75,7 @@ namespace UnityEngine
 				Time.fixedNow += Time.fixedDeltaTime;
 				Time.inFixed = true;
 				CallAll("FixedUpdate");
+				MoveBodies();
 				Time.inFixed = false;
 			}
 			CallAll("Update");
@@ -108,6 +109,18 @@ namespace UnityEngine
 					IEnumerator routine = Call(mb, "Start") as IEnumerator;
 					if(routine != null && !mb.destroyed) { StartCoroutine(mb, routine); }
 				}
+			}
+		}
+
+		// The physics step after the scripts' FixedUpdate: each active non-kinematic body falls under gravity and moves by its velocity.
+		private static void MoveBodies()
+		{
+			foreach(GameObject go in sceneObjects.ToArray())
+			{
+				Rigidbody body = go.activeInHierarchy ? go.GetComponent<Rigidbody>() : null;
+				if(body == null || body.isKinematic) { continue; }
+				body.velocity += Physics.gravity * Time.fixedDeltaTime;
+				go.transform.position += body.velocity * Time.fixedDeltaTime;
 			}
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: physics types; nothing is simulated and every query reports no hit.
+// Stand-in for the Unity engine: physics types; a non-kinematic Rigidbody falls and moves by its velocity, every query reports no hit.
 namespace UnityEngine
 {
 	public enum ForceMode
@@ -100,7 +100,7 @@ namespace UnityEngine
 		public float radius = 0.5f;
 	}
 
-	// Holds its values; nothing moves it.
+	// Holds its values; when not kinematic the player loop's fixed step moves it under gravity (Engine.MoveBodies).
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
