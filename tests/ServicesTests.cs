@@ -33,6 +33,7 @@ public class ServicesTests : IDisposable
     static void Clean()
     {
         bfgRave.logoutCurrentUser();
+        Environment.SetEnvironmentVariable("SIGN_IN_ACCOUNT", null);
         bfgPurchaseAndroid.answerPaid = false;
         typeof(UIListConfig).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Level.current = null;
@@ -138,10 +139,19 @@ public class ServicesTests : IDisposable
             string firstSync = player.lastSyncTimeStr;
             Assert.NotEqual(string.Empty, firstSync);
             int gems = player.currency.GetAmount(CcyType.Gems);
+            string account = bfgRave.currentRaveId();
 
-            // Another device of the same signed-in player: its own storage, a new record.
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(world.dataPath, "other"));
+            // The device, started again, signs in to the account it keeps.
             TestWorld.Restart();
+            Assert.False(bfgRave.isAuthenticated());
+            bfgRave.presentSignIn();
+            Assert.Equal(account, bfgRave.currentRaveId());
+
+            // Another device that the setting signs in to the same player: its own storage, a new record.
+            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(world.dataPath, "other"));
+            Environment.SetEnvironmentVariable("SIGN_IN_ACCOUNT", account);
+            TestWorld.Restart();
+            bfgRave.presentSignIn();
             EventBus bus = Add<EventBus>();
             Add<CloudSystem>();
             EngineLoop.Frame();

@@ -51,6 +51,7 @@ public class TestWorld : IDisposable
         EngineLoop.Reset();
         PlayerData.isSaveEnabled = false;
         typeof(PlayerData).GetField("instance", PrivateStatic).SetValue(null, null);
+        typeof(bfgRave).GetField("raveId", PrivateStatic).SetValue(null, null);
         ((IDictionary)typeof(SecurePrefs).GetField("localCache", PrivateStatic).GetValue(null)).Clear();
     }
 

@@ -1,14 +1,22 @@
 // Stand-in for the publisher SDK: sign-in (bfgRave), reporting, rating, store purchases, notifications and the native message bridge.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Sign-in. Nobody is signed in at start; presenting sign-in signs in a new local player.
+/// Sign-in. Nobody is signed in at start; presenting sign-in signs in to the account that the
+/// setting SIGN_IN_ACCOUNT names, else the one kept in the device's saved data, else a new local
+/// player, and keeps it there (so a device, or two that the setting joins, signs in to it again).
 /// </summary>
 public static class bfgRave
 {
 	private static string raveId;
+
+	private static string AccountFile
+	{
+		get { return Path.Combine(Application.persistentDataPath, "SignInAccount.txt"); }
+	}
 
 	public static bool isAuthenticated()
 	{
@@ -27,7 +35,16 @@ public static class bfgRave
 	{
 		if (raveId == null)
 		{
-			raveId = "local" + Guid.NewGuid().ToString("N");
+			raveId = Environment.GetEnvironmentVariable("SIGN_IN_ACCOUNT");
+			if (string.IsNullOrEmpty(raveId) && File.Exists(AccountFile))
+			{
+				raveId = File.ReadAllText(AccountFile);
+			}
+			if (string.IsNullOrEmpty(raveId))
+			{
+				raveId = "local" + Guid.NewGuid().ToString("N");
+			}
+			File.WriteAllText(AccountFile, raveId);
 		}
 		Debug.Log("bfgRave.presentSignIn: signed in as " + raveId);
 	}
@@ -41,6 +58,7 @@ public static class bfgRave
 	{
 		Debug.Log("bfgRave.logoutCurrentUser: " + raveId + " signed out");
 		raveId = null;
+		File.Delete(AccountFile);
 	}
 
 	/// <summary>
