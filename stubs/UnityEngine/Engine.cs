@@ -33,6 +33,13 @@ namespace UnityEngine
 
 		public static void Pause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
 
+		// The pointer at a screen point (pixels, origin bottom left): pressed, moved while held, released; read from the next frame on.
+		public static void TouchDown(Vector3 at) { Input.Press(at); }
+
+		public static void TouchMove(Vector3 at) { Input.Move(at); }
+
+		public static void TouchUp() { Input.Release(); }
+
 		// A clean world: every object gone (without calls), no coroutines, loaded assets or scene handlers; time at zero.
 		public static void Reset() { Engine.Reset(); }
 	}
@@ -68,6 +75,7 @@ namespace UnityEngine
 				Time.fixedNow += Time.fixedDeltaTime;
 				Time.inFixed = true;
 				CallAll("FixedUpdate");
+				MoveBodies();
 				Time.inFixed = false;
 			}
 			CallAll("Update");
@@ -101,6 +109,18 @@ namespace UnityEngine
 					IEnumerator routine = Call(mb, "Start") as IEnumerator;
 					if(routine != null && !mb.destroyed) { StartCoroutine(mb, routine); }
 				}
+			}
+		}
+
+		// The physics step after the scripts' FixedUpdate: each active non-kinematic body falls under gravity and moves by its velocity.
+		private static void MoveBodies()
+		{
+			foreach(GameObject go in sceneObjects.ToArray())
+			{
+				Rigidbody body = go.activeInHierarchy ? go.GetComponent<Rigidbody>() : null;
+				if(body == null || body.isKinematic) { continue; }
+				body.velocity += Physics.gravity * Time.fixedDeltaTime;
+				go.transform.position += body.velocity * Time.fixedDeltaTime;
 			}
 		}
 
@@ -152,6 +172,7 @@ namespace UnityEngine
 			Time.Reset();
 			Resources.Reset();
 			PlayerPrefs.values = null;
+			Input.Reset();
 			SceneManager.Reset();
 		}
 
