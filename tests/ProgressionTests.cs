@@ -1,4 +1,9 @@
+using System;
+using System.Collections.Generic;
+using Torrobex.Game;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class ProgressionTests
@@ -34,5 +39,74 @@ public class ProgressionTests
         Assert.Equal((4800 + 3 * 200) * 5, Progression.BosssKillXp(3, true));
         Assert.Equal(50600, Progression.XpForLevelUp(1));
         Assert.Equal(30, Progression.PrestigeItemPrice(20, 1));
+    }
+}
+
+// Issue 14: the store's view and the data that makes rewards reach crowns, contracts and
+// consumables, and the texts that carry values, each in the level as the player reaches it.
+public class RewardDataTests : IDisposable
+{
+    readonly TestWorld world = new TestWorld();
+
+    public void Dispose()
+    {
+        world.Dispose();
+    }
+
+    static PlayerData Boot()
+    {
+        EngineLoop.Start(typeof(Level).Assembly);
+        SceneManager.LoadScene("Boot");
+        EngineLoop.Frames(5);
+        GameObject.Find("UISplash").SendMessage("OnClose");
+        Assert.True(TestWorld.FramesUntil(() => Level.current != null && Level.current.TheShip.Actor.Mover.GetPath() != null, 600));
+        return PlayerData.Instance;
+    }
+
+    // The rows a store page shows, and their item names.
+    static Transform Rows(string page)
+    {
+        return GameObject.Find("UIStorev2/" + page + "/category/itemsRoot").transform;
+    }
+
+    static List<string> Names(Transform rows)
+    {
+        List<string> names = new List<string>();
+        for (int i = 0; i < rows.childCount; i++)
+            names.Add(rows.GetChild(i).Find("txtItemName").GetComponent<Text>().text);
+        return names;
+    }
+
+    static int Count(PlayerData data, string consumableId)
+    {
+        return data.consumables.inventory.FindAll(x => x.consumableId == consumableId).Count;
+    }
+
+    [Fact]
+    public void TheStoreListsEachCategorysItemsAndARowsButtonBuysWithCoins()
+    {
+        PlayerData data = Boot();
+        GameObject.Find("UIBase").SendMessage("OnStoreBtn");
+        EngineLoop.Frames(5);
+        List<string> offers = Names(Rows("offerPage"));
+        Assert.Equal(3, offers.Count);
+        Assert.Equal("HS/Store/attack_boost", offers[0]);
+        Assert.Equal("HS/Store/gem_pouch", offers[2]);
+        Assert.Equal(new[] { "HS/Store/crew_crate" }, Names(Rows("crewPage")));
+        Transform boosts = Rows("boostPage");
+        Assert.Equal(new[] { "HS/Store/attack_boost", "HS/Store/gold_boost", "HS/Store/revive", "HS/Store/boss_ticket" }, Names(boosts));
+        Transform gems = Rows("gemPage");
+        Assert.Equal(new[] { "HS/Store/gem_pouch", "100 coins" }, Names(gems));
+        // Billing gives no price, so the real-money row is offline.
+        Assert.False(gems.GetChild(0).GetComponent<Button>().interactable);
+        Assert.True(gems.GetChild(0).Find("offlineRoot").gameObject.activeSelf);
+
+        int coins = data.currency.GetAmount(CcyType.Coins);
+        boosts.GetChild(3).GetComponent<Button>().onClick.Invoke();
+        Assert.True(UIMgr.IsOpen(UIStoreConfirm.uiName));
+        EngineLoop.Frames(2);
+        GameObject.Find(UIStoreConfirm.uiName).SendMessage("OnPurchase");
+        Assert.Equal(coins - 50, data.currency.GetAmount(CcyType.Coins));
+        Assert.Equal(1, Count(data, "boss_ticket"));
     }
 }
