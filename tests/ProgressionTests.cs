@@ -109,4 +109,27 @@ public class RewardDataTests : IDisposable
         Assert.Equal(coins - 50, data.currency.GetAmount(CcyType.Coins));
         Assert.Equal(1, Count(data, "boss_ticket"));
     }
+
+    [Fact]
+    public void APrestigePaysTheClaimedQuestsCrowns()
+    {
+        PlayerData data = Boot();
+        Assert.True(TestWorld.FramesUntil(() => data.quests.activeQuests.Count > 0, 30));
+        int crowns = 0;
+        foreach (PlayerQuest quest in data.quests.activeQuests)
+        {
+            crowns += quest.reward.currency.GetAmount(CcyType.Crowns);
+            quest.ClaimReward();
+        }
+        Assert.True(crowns > 0);
+        Assert.Equal(0, data.currency.GetAmount(CcyType.Crowns));
+
+        EventBus.Instance.PrestigeTriggered(data.GetCurrentGameLevel());
+        // The cinematic ends with its animation event.
+        Func<PrestigeDirector> playing = () => Array.Find(UnityEngine.Object.FindObjectsOfType<PrestigeDirector>(), x => x.IsCinematicInProgress);
+        Assert.True(TestWorld.FramesUntil(() => playing() != null, 600));
+        playing().gameObject.SendMessage("AnimationDone");
+        Assert.True(TestWorld.FramesUntil(() => data.currency.GetAmount(CcyType.Crowns) > 0, 600));
+        Assert.Equal(crowns, data.currency.GetAmount(CcyType.Crowns));
+    }
 }
