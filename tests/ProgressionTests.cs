@@ -132,4 +132,22 @@ public class RewardDataTests : IDisposable
         Assert.True(TestWorld.FramesUntil(() => data.currency.GetAmount(CcyType.Crowns) > 0, 600));
         Assert.Equal(crowns, data.currency.GetAmount(CcyType.Crowns));
     }
+
+    [Fact]
+    public void ARescuedCastawaysRewardGivesCrewContracts()
+    {
+        Boot();
+        Level.current.TheShip.Speed = 30f;
+        SpawnPoint point = Level.current.WorldCell.transform.Find("Spawns/Passenger").GetComponent<SpawnPoint>();
+        Assert.True(TestWorld.FramesUntil(() => point.Spawned != null, 600));
+        CrewRescueObject castaway = point.Spawned.GetComponent<CrewRescueObject>();
+        List<string> added = new List<string>();
+        EventBus.Instance.OnContractAdded += x => added.Add(x);
+
+        castaway.gameObject.SendMessage("OnTap");
+        Assert.True(TestWorld.FramesUntil(() => UIMgr.IsOpen(UIRescue.uiName), 120));
+        GameObject.Find(UIRescue.uiName).SendMessage("OnHire");
+        Assert.NotEmpty(added);
+        Assert.Equal(castaway.CachedReward.contracts, added);
+    }
 }
