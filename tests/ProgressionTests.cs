@@ -150,4 +150,17 @@ public class RewardDataTests : IDisposable
         Assert.NotEmpty(added);
         Assert.Equal(castaway.CachedReward.contracts, added);
     }
+
+    [Fact]
+    public void AWoodenChestsRewardRollsConsumables()
+    {
+        Boot();
+        UnityEngine.Random.InitState(14);
+        PlayerChest chest = new PlayerChest() { tierId = "wooden", spawnerActorType = ActorType.All };
+        List<string> rolled = new List<string>();
+        for (int i = 0; i < 40; i++)
+            rolled.AddRange(chest.GenerateReward().consumables);
+        Assert.NotEmpty(rolled);
+        Assert.True(rolled.Count < 40);
+    }
 }
