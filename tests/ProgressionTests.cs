@@ -163,4 +163,17 @@ public class RewardDataTests : IDisposable
         Assert.NotEmpty(rolled);
         Assert.True(rolled.Count < 40);
     }
+
+    [Fact]
+    public void TheSignInPromptsLaterShowsATitleAndAText()
+    {
+        Boot();
+        UILoginPrompt.Open();
+        EngineLoop.Frames(2);
+        GameObject.Find("UILoginPrompt/LaterBtn").GetComponent<Button>().onClick.Invoke();
+        EngineLoop.Frames(2);
+        Assert.False(UIMgr.IsOpen(UILoginPrompt.uiName));
+        Assert.Equal("Maybe later", GameObject.Find("UIMsgBoxOK/Title").GetComponent<Text>().text);
+        Assert.StartsWith("Sign in", GameObject.Find("UIMsgBoxOK/Message").GetComponent<Text>().text);
+    }
 }
