@@ -176,4 +176,17 @@ public class RewardDataTests : IDisposable
         Assert.Equal("Maybe later", GameObject.Find("UIMsgBoxOK/Title").GetComponent<Text>().text);
         Assert.StartsWith("Sign in", GameObject.Find("UIMsgBoxOK/Message").GetComponent<Text>().text);
     }
+
+    [Fact]
+    public void TextsThatCarryValuesShowThem()
+    {
+        Boot();
+        Assert.Equal("Sink 5 enemies", GameObject.Find("UIBase/MainPanel/LevelBar/PlayModeOnly/Goal/Title").GetComponent<Text>().text);
+        CaptainsLogReport report = new CaptainsLogReport() { crittersKilled = 4 };
+        report.reward.currency.Add(CcyType.Coins, 40);
+        UICaptainsLog.Open(report);
+        EngineLoop.Frames(2);
+        Assert.Equal("Gold found: 40", GameObject.Find("UICaptainsLog/goldTxt").GetComponent<Text>().text);
+        Assert.Equal("Critters sunk: 4", GameObject.Find("UICaptainsLog/crittersTxt").GetComponent<Text>().text);
+    }
 }
