@@ -4,9 +4,11 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Torrobex.Game;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -346,5 +348,54 @@ public class ServicesTests : IDisposable
 
         typeof(Level).GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Level.current, Level.State.BossSummoned);
         Assert.DoesNotContain("title=" + title, Captured(() => EngineLoop.Pause(true)));
+    }
+
+    //_____________________________________________________________________________________________
+    // Issue 13: the services sit once in the boot scene; the menu's entries; the save on pause.
+
+    // As the player starts: the boot scene, the splash's animation event, the level's first frames.
+    static void Boot()
+    {
+        EngineLoop.Start(typeof(Level).Assembly);
+        SceneManager.LoadScene("Boot");
+        EngineLoop.Frames(5);
+        GameObject.Find("UISplash").SendMessage("OnClose");
+        Assert.True(TestWorld.FramesUntil(() => Level.current != null, 600));
+    }
+
+    static void One<T>() where T : UnityEngine.Object
+    {
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<T>());
+    }
+
+    [Fact]
+    public void TheBootAsksForTheLiveSettingsOnce()
+    {
+        using (TestServer server = new TestServer())
+        {
+            server.UseInPlatformConfig();
+            string log = Captured(() =>
+            {
+                Boot();
+                Assert.True(TestWorld.RunUntil(() => PlayerData.Instance.mods.modified != null, 20));
+                EngineLoop.Frames(30);
+            });
+            Assert.Single(Regex.Matches(log, "Liveops Success!"));
+        }
+    }
+
+    [Fact]
+    public void AfterAStageLoadEachServiceLivesOnce()
+    {
+        Boot();
+        Level first = Level.current;
+        first.StartLoadNextLevel();
+        Assert.True(TestWorld.FramesUntil(() => Level.current != null && Level.current != first, 600));
+        One<EventBus>();
+        One<CloudSystem>();
+        One<StoreSystem>();
+        One<LiveSystem>();
+        One<LocalNotifSystem>();
+        One<CaptainsLogSystem>();
     }
 }
