@@ -385,7 +385,7 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void AfterAStageLoadEachServiceLivesOnce()
+    public void AfterAStageLoadEachServiceLivesOnceAndTheMemoryReportShows()
     {
         Boot();
         Level first = Level.current;
@@ -397,5 +397,7 @@ public class ServicesTests : IDisposable
         One<LiveSystem>();
         One<LocalNotifSystem>();
         One<CaptainsLogSystem>();
+        One<UIMemoryReporter>();
+        Assert.StartsWith("Heap:", GameObject.Find("UIMemoryReporter/Text").GetComponent<Text>().text);
     }
 }
