@@ -423,4 +423,17 @@ public class ServicesTests : IDisposable
         Click("UIMenu/CloseBtn");
         Assert.False(UIMgr.IsOpen(UIMenu.uiName));
     }
+
+    [Fact]
+    public void ThePlayersRecordIsSavedWhenTheApplicationPausesAndLoadsBack()
+    {
+        PlayerData player = LoadPlayer();
+        AsyncLoader.Instance.StartPlayerDataAutosave();
+        player.currency.Add(CcyType.Gems, 5);
+        int gems = player.currency.GetAmount(CcyType.Gems);
+        EngineLoop.Pause(true);
+
+        TestWorld.Restart();
+        Assert.Equal(gems, LoadPlayer().currency.GetAmount(CcyType.Gems));
+    }
 }

@@ -5,8 +5,9 @@ namespace Torrobex.Game
 {
 	/// <summary>
 	/// The background work of the start: Load begins what can run while the splash shows (the
-	/// server clock sync), StartPlayerDataAutosave then saves the player record every so often.
-	/// Made on first use and kept across scene loads.
+	/// server clock sync), StartPlayerDataAutosave then saves the player record every so often;
+	/// the record is also saved when the application pauses. Made on first use and kept across
+	/// scene loads.
 	/// </summary>
 	public class AsyncLoader : MonoBehaviour
 	{
@@ -55,6 +56,12 @@ namespace Torrobex.Game
 				if (PlayerData.Exists())
 					PlayerData.Instance.Save();
 			}
+		}
+
+		void OnApplicationPause(bool paused)
+		{
+			if (paused && PlayerData.Exists())
+				PlayerData.Instance.Save();
 		}
 	}
 }
