@@ -305,9 +305,10 @@ public class Level : MonoBehaviour
 		int currentLvl = playerData.GetCurrentGameLevel();
 		bool progress = PlayerFeature.CaptainLogProgress.IsUnlocked();
 		// LevelReached is set to the current level plus the levels completed offline, for example
-		// 12 + 3 = 15, and only when the progress feature is unlocked.
+		// 12 + 3 = 15, and only when the progress feature is unlocked. After a pause the end of
+		// this stage counts the first of them.
 		if (progress)
-			playerData.stats.SetStat(StatType.LevelReached, StatScope.Adventure, currentLvl + captainsLogReport.levelsCompleted);
+			playerData.stats.SetStat(StatType.LevelReached, StatScope.Adventure, currentLvl + captainsLogReport.levelsCompleted - (unpaused && captainsLogReport.levelsCompleted > 0 ? 1 : 0));
 
 		if (captainsLogReport.crittersKilledPerLevel.Count > 0)
 		{
@@ -321,9 +322,9 @@ public class Level : MonoBehaviour
 		if (null == report)
 			return;
 
-		// Only a report produced on resume with completed levels ends this stage. The first-launch
-		// report just displays.
-		if (report.afterPause && report.levelsCompleted > 0)
+		// Only a report produced on resume with completed levels ends this stage, unless the goal
+		// check has ended it already. The first-launch report just displays.
+		if (report.afterPause && report.levelsCompleted > 0 && currentState == State.Map)
 			DoEndLevel();
 	}
 

@@ -436,4 +436,20 @@ public class ServicesTests : IDisposable
         TestWorld.Restart();
         Assert.Equal(gems, LoadPlayer().currency.GetAmount(CcyType.Gems));
     }
+
+    // Issue 15: with one captain's log, one stage completed during a pause advances one stage.
+    [Fact]
+    public void OneStageCompletedDuringAPauseAdvancesOneStage()
+    {
+        Boot();
+        Level first = Level.current;
+        Assert.True(TestWorld.FramesUntil(() => first.CurrentState == Level.State.Map, 300));
+        PlayerData.Instance.lastPauseTime = TimeMgr.Now.AddSeconds(-170);
+        EngineLoop.Pause(false);
+        Assert.True(TestWorld.FramesUntil(() => UIMgr.IsOpen(UICaptainsLog.uiName), 300));
+
+        GameObject.Find(UICaptainsLog.uiName).SendMessage("OnDontDoubleBtn");
+        Assert.True(TestWorld.FramesUntil(() => Level.current != null && Level.current != first, 600));
+        Assert.Equal(1, PlayerData.Instance.GetCurrentGameLevel());
+    }
 }
