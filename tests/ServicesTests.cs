@@ -4,9 +4,11 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Torrobex.Game;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -356,5 +358,108 @@ public class ServicesTests : IDisposable
 
         typeof(Level).GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Level.current, Level.State.BossSummoned);
         Assert.DoesNotContain("title=" + title, Captured(() => EngineLoop.Pause(true)));
+    }
+
+    //_____________________________________________________________________________________________
+    // Issue 13: the services sit once in the boot scene; the menu's entries; the save on pause.
+
+    // As the player starts: the boot scene, the splash's animation event, the level's first frames.
+    static void Boot()
+    {
+        EngineLoop.Start(typeof(Level).Assembly);
+        SceneManager.LoadScene("Boot");
+        EngineLoop.Frames(5);
+        GameObject.Find("UISplash").SendMessage("OnClose");
+        Assert.True(TestWorld.FramesUntil(() => Level.current != null, 600));
+    }
+
+    static void One<T>() where T : UnityEngine.Object
+    {
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<T>());
+    }
+
+    [Fact]
+    public void TheBootAsksForTheLiveSettingsOnce()
+    {
+        using (TestServer server = new TestServer())
+        {
+            server.UseInPlatformConfig();
+            string log = Captured(() =>
+            {
+                Boot();
+                Assert.True(TestWorld.RunUntil(() => PlayerData.Instance.mods.modified != null, 20));
+                EngineLoop.Frames(30);
+            });
+            Assert.Single(Regex.Matches(log, "Liveops Success!"));
+        }
+    }
+
+    [Fact]
+    public void AfterAStageLoadEachServiceLivesOnceAndTheMemoryReportShows()
+    {
+        Boot();
+        Level first = Level.current;
+        first.StartLoadNextLevel();
+        Assert.True(TestWorld.FramesUntil(() => Level.current != null && Level.current != first, 600));
+        One<EventBus>();
+        One<CloudSystem>();
+        One<StoreSystem>();
+        One<LiveSystem>();
+        One<LocalNotifSystem>();
+        One<CaptainsLogSystem>();
+        One<UIMemoryReporter>();
+        Assert.StartsWith("Heap:", GameObject.Find("UIMemoryReporter/Text").GetComponent<Text>().text);
+    }
+
+    static void Click(string path)
+    {
+        GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
+        EngineLoop.Frames(2);
+    }
+
+    [Fact]
+    public void TheMenuOpensTheLevelTestPanelSignOutAndTheCheatPanelWithItsSaveSlots()
+    {
+        Boot();
+        UITopPanel.current.OnMenuBtn();
+        EngineLoop.Frames(2);
+        Click("UIMenu/LevelTestBtn");
+        Assert.NotNull(GameObject.Find("UIBase/UILevelTest"));
+        Assert.Null(GameObject.Find("UIBase/MainPanel/BottomPanel"));
+        Click("UIMenu/LogoutBtn");
+        Assert.True(UIMgr.IsOpen("UILogout"));
+        Click("UIMenu/CheatBtn");
+        Assert.Equal(10, GameObject.Find("UICheat/savesRoot").transform.childCount);
+        Click("UIMenu/CloseBtn");
+        Assert.False(UIMgr.IsOpen(UIMenu.uiName));
+    }
+
+    [Fact]
+    public void ThePlayersRecordIsSavedWhenTheApplicationPausesAndLoadsBack()
+    {
+        PlayerData player = LoadPlayer();
+        AsyncLoader.Instance.StartPlayerDataAutosave();
+        player.currency.Add(CcyType.Gems, 5);
+        int gems = player.currency.GetAmount(CcyType.Gems);
+        EngineLoop.Pause(true);
+
+        TestWorld.Restart();
+        Assert.Equal(gems, LoadPlayer().currency.GetAmount(CcyType.Gems));
+    }
+
+    // Issue 15: with one captain's log, one stage completed during a pause advances one stage.
+    [Fact]
+    public void OneStageCompletedDuringAPauseAdvancesOneStage()
+    {
+        Boot();
+        Level first = Level.current;
+        Assert.True(TestWorld.FramesUntil(() => first.CurrentState == Level.State.Map, 300));
+        PlayerData.Instance.lastPauseTime = TimeMgr.Now.AddSeconds(-170);
+        EngineLoop.Pause(false);
+        Assert.True(TestWorld.FramesUntil(() => UIMgr.IsOpen(UICaptainsLog.uiName), 300));
+
+        GameObject.Find(UICaptainsLog.uiName).SendMessage("OnDontDoubleBtn");
+        Assert.True(TestWorld.FramesUntil(() => Level.current != null && Level.current != first, 600));
+        Assert.Equal(1, PlayerData.Instance.GetCurrentGameLevel());
     }
 }
