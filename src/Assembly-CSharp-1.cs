@@ -775,14 +775,17 @@ public class PlayerSkills
 		{
 			return;
 		}
-		// If the line is already in another slot, that slot receives this slot's old line and
-		// selection, so the two slots swap rather than hold the same line twice.
+		// If the line is already in another slot, that slot receives this slot's old line,
+		// selection and enabled state, so the two slots swap rather than hold the same line twice.
 		PlayerSkill playerSkill2 = FindEquipped(id);
 		if (playerSkill2 != null)
 		{
 			playerSkill2.InvalidateCached();
 			playerSkill2.lineId = playerSkill.lineId;
 			playerSkill2.selectedSkill = playerSkill.selectedSkill;
+			bool isEnabled = playerSkill2.isEnabled;
+			playerSkill2.isEnabled = playerSkill.isEnabled;
+			playerSkill.isEnabled = isEnabled;
 		}
 		playerSkill.InvalidateCached();
 		playerSkill.lineId = id;

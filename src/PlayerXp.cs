@@ -83,6 +83,7 @@ public class PlayerXp
 				{
 					if (line.entries[i].unlockLevel == level)
 					{
+						PlayerData.Instance.skills.EnableSkill(line.id);
 						bus.SkillUnlocked(line.id, i);
 					}
 				}

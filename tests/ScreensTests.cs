@@ -450,4 +450,31 @@ public class ScreensTests : IDisposable
         Assert.Equal(I2.Loc.I2LocUtil.Get(SkillLinesConfig.GetInstance().GetSkill("ram").titleLoc), Txt("UISkillUnlock/Title"));
         Assert.Null(Data.skills.skillToShowOnFadeIn);
     }
+
+    //_____________________________________________________________________________________________
+    // Issue 15
+
+    // Skills shown from the start; a slot's enabled state goes with its line when the skills screen
+    // swaps lines; a line not yet enabled is enabled when the player's level unlocks it.
+    [Fact]
+    public void TheHudShowsTheSkillsTheirLockFollowsTheLineAndALineIsEnabledWhenItUnlocks()
+    {
+        StartGame();
+        string skills = "UIBase/MainPanel/Skills/";
+        Assert.True(Shown(skills + "Skill1") && Shown(skills + "Skill2"));
+        Assert.False(Shown(skills + "Skill1/Locked"));
+        Assert.True(Shown(skills + "Skill2/Locked"));
+
+        Data.skills.skills[1].isEnabled = false;
+        Press("UIBase", "OnSkillsBtn");
+        Obj("UI_v3_Skills").SendMessage("TabSelected", 1);
+        Press("UI_v3_Skills/skillLinesRoot/skillLinesPrefab(Clone)(1)/entriesRoot/entryPrefab(Clone)", "OnClick");
+        Press("UI_v3_Skills", "OnEquipBtn");
+        Assert.Equal("line_volley", Data.skills.skills[1].lineId);
+        Assert.False(Shown(skills + "Skill2/Locked"));
+
+        Data.xp.GainXp(Progression.XpForLevelUp(1) + Progression.XpForLevelUp(2));
+        EngineLoop.Frames(2);
+        Assert.False(Shown(skills + "Skill1/Locked"));
+    }
 }

@@ -1,8 +1,8 @@
 namespace Torrobex.Game
 {
 	/// <summary>
-	/// Starts the tutorials, which bring in the player's features. This code holds no tutorial of its
-	/// own, so Init brings in every feature at once.
+	/// Starts the tutorials, which bring in the player's features and skills. This code holds no
+	/// tutorial of its own, so Init brings in every feature and skill at once, as the cheat does.
 	/// </summary>
 	public class TutorialLauncher
 	{
@@ -26,6 +26,11 @@ namespace Torrobex.Game
 			{
 				PlayerData.Instance.UnlockFeature(feature);
 				PlayerData.Instance.ShowFeature(feature);
+			}
+			foreach (PlayerSkill skill in PlayerData.Instance.skills.skills)
+			{
+				skill.isEnabled = true;
+				skill.isVisible = true;
 			}
 		}
 	}
