@@ -102,9 +102,11 @@ public class WaypointPath : MonoBehaviour
         }
         else
         {
-            float lastPathDistance = waypoints.Last().PathDistance;
-            // Example: path length 10, from at 7, to at 2 gives 7 + 10 - 2.
-            result = from.PathDistance + lastPathDistance - to.PathDistance;
+            // The loop's length runs on from the last waypoint back to the first. Example: loop
+            // length 10, from at 7, to at 2 gives 10 - 7 + 2.
+            Waypoint last = waypoints.Last();
+            float loopLength = last.PathDistance + Vector3.Distance(last.Position, waypoints[0].Position);
+            result = loopLength - from.PathDistance + to.PathDistance;
         }
 
         return result;

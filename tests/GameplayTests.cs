@@ -523,4 +523,18 @@ public class GameplayTests : IDisposable
         Assert.True(enemy.Actor.HPPercent < 1f);
         Assert.True(enemy.transform.position.x < at.x);
     }
+
+    //_____________________________________________________________________________________________
+    // Issue 15
+
+    // Cell1's loop: the last waypoint (740 along) is 100 short of the first.
+    [Fact]
+    public void APathDistanceWrapsFromTheLastWaypointRoundToTheFirst()
+    {
+        WaypointPath path = Boot().WorldCell.ShipPath;
+        Waypoint last = path.waypoints[path.waypoints.Count - 1];
+        Assert.Equal(100f, path.ForwardDistance(last, path.waypoints[0]), 2);
+        Assert.Equal(220f, path.ForwardDistance(last, path.waypoints[1]), 2);
+        Assert.Equal(100f, path.ShortestDistance(path.waypoints[0], last), 2);
+    }
 }
