@@ -21,8 +21,8 @@ public class AnalyticsMgr : MonoBehaviour
   /// </summary>
   private Dictionary<object, object> relics = new Dictionary<object, object>();
   /// <summary>
-  /// Reused by GetBalances and both GetCollectOrSpend overloads. Each of these clears it before
-  /// filling it.
+  /// Set anew by GetBalances and both GetCollectOrSpend overloads, so the balances, collect and
+  /// spend of one event are each their own dictionary.
   /// </summary>
   private Dictionary<object, object> inventory = new Dictionary<object, object>();
 
@@ -743,7 +743,7 @@ public class AnalyticsMgr : MonoBehaviour
 
   private Dictionary<object, object> GetBalances()
   {
-    this.inventory.Clear();
+    this.inventory = new Dictionary<object, object>();
     PlayerData instance = PlayerData.Instance;
     // Each balance is nested under a category key. For example, 120 coins produce soft: {gold:
     // 120}.
@@ -787,7 +787,7 @@ public class AnalyticsMgr : MonoBehaviour
 
   private Dictionary<object, object> GetCollectOrSpend(ConsumableInfo info)
   {
-    this.inventory.Clear();
+    this.inventory = new Dictionary<object, object>();
     Dictionary<object, object> dictionary = new Dictionary<object, object>();
     // Records a quantity of 1 for this consumable. A missing analyticsId leaves "boost" as an
     // empty dictionary.
@@ -799,7 +799,7 @@ public class AnalyticsMgr : MonoBehaviour
 
   private Dictionary<object, object> GetCollectOrSpend(Price price)
   {
-    this.inventory.Clear();
+    this.inventory = new Dictionary<object, object>();
     List<CcyAmount> amounts = price.Amounts;
     // Walks the list backwards, so when a currency appears twice the earliest entry is written
     // last and wins. For example, [Coins 5, Coins 7] is reported as gold 5. Zero amounts are still

@@ -24,7 +24,9 @@ public class PlayerData : ISerializationCallbackReceiver
 	public static bool isSaveEnabled;
 
 	/// <summary>
-	/// Created on first use with the defaults of a new player; Load then fills it from the store.
+	/// Created on first use with the defaults of a new player, filled from the store when it holds
+	/// a record, so what runs before Load (analytics' session start) sees the saved one; Load then
+	/// reads it again.
 	/// </summary>
 	public static PlayerData Instance
 	{
@@ -33,6 +35,11 @@ public class PlayerData : ISerializationCallbackReceiver
 			if (instance == null)
 			{
 				instance = new PlayerData();
+				string json = SecurePrefs.Get<string>(profileName, dataKey);
+				if (!string.IsNullOrEmpty(json))
+				{
+					JsonUtility.FromJsonOverwrite(json, instance);
+				}
 			}
 			return instance;
 		}

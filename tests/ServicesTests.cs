@@ -347,4 +347,34 @@ public class ServicesTests : IDisposable
         typeof(Level).GetField("currentState", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Level.current, Level.State.BossSummoned);
         Assert.DoesNotContain("title=" + title, Captured(() => EngineLoop.Pause(true)));
     }
+
+    //_____________________________________________________________________________________________
+    // Issue 15
+
+    // The session start, logged before the loading screen loads the record, reports the saved
+    // balances; a spend reports the balances left apart from what was spent.
+    [Fact]
+    public void AnalyticsReportTheSavedBalancesAtSessionStartAndASpendApartFromTheBalances()
+    {
+        LoadPlayer().currency.Add(CcyType.Coins, 95);
+        PlayerData.Instance.Save();
+        TestWorld.Restart();
+
+        string start = Captured(() =>
+        {
+            EngineLoop.Start(typeof(Level).Assembly);
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
+            EngineLoop.Frames(5);
+            GameObject.Find("UISplash").SendMessage("OnClose");
+            Assert.True(TestWorld.FramesUntil(() => AnalyticsMgr.Instance != null, 600));
+        });
+        Assert.Contains("details1=session", start);
+        Assert.Contains("\"balances\":{\"soft\":{\"gold\":195},\"premium\":{\"gems\":10}", start);
+
+        Price price = new Price();
+        price.Add(CcyType.Coins, 3);
+        string spend = Captured(() => PlayerData.Instance.TryPay(price, null));
+        Assert.Contains("\"balances\":{\"soft\":{\"gold\":192},\"premium\":{\"gems\":10}", spend);
+        Assert.Contains("\"spend\":{\"soft\":{\"gold\":3}}", spend);
+    }
 }
