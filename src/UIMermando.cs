@@ -136,22 +136,22 @@ public class UIMermando : MonoBehaviour
             PlayerConsumable consumable = null;
             string strDesc = string.Empty;
 
-            // Checks run Large, Medium, Small, so if more than one is active the last match wins
-            // and Small takes precedence.
-            if (PlayerData.Instance.consumables.HasActiveOfInfo(config.boostMultiplierLarge))
+            // Checks run Small, Medium, Large, as on the HUD, so if more than one is active the
+            // largest wins.
+            if (PlayerData.Instance.consumables.HasActiveOfInfo(config.boostMultiplierSmall))
             {
-                consumable = PlayerData.Instance.consumables.active.Find(x => x.consumableId == config.boostMultiplierLarge.id);
-                strDesc = config.multiplierLargeLoc;
+                consumable = PlayerData.Instance.consumables.active.Find(x => x.consumableId == config.boostMultiplierSmall.id);
+                strDesc = config.multiplierSmallLoc;
             }
             if (PlayerData.Instance.consumables.HasActiveOfInfo(config.boostMultiplierMedium))
             {
                 consumable = PlayerData.Instance.consumables.active.Find(x => x.consumableId == config.boostMultiplierMedium.id);
                 strDesc = config.multiplierMediumLoc;
             }
-            if (PlayerData.Instance.consumables.HasActiveOfInfo(config.boostMultiplierSmall))
+            if (PlayerData.Instance.consumables.HasActiveOfInfo(config.boostMultiplierLarge))
             {
-                consumable = PlayerData.Instance.consumables.active.Find(x => x.consumableId == config.boostMultiplierSmall.id);
-                strDesc = config.multiplierSmallLoc;
+                consumable = PlayerData.Instance.consumables.active.Find(x => x.consumableId == config.boostMultiplierLarge.id);
+                strDesc = config.multiplierLargeLoc;
             }
 
             multiplierGroup.Fill(consumable, strDesc);

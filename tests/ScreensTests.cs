@@ -477,4 +477,19 @@ public class ScreensTests : IDisposable
         EngineLoop.Frames(2);
         Assert.False(Shown(skills + "Skill1/Locked"));
     }
+
+    // The wheel's x3 and the merman's x2 both on: the HUD and the wheel show the larger.
+    [Fact]
+    public void TheHudAndTheWheelShowTheSameLargestGoldBoost()
+    {
+        StartGame();
+        MermandoConfig config = MermandoConfig.GetInstance();
+        Data.consumables.UseConsumable(new PlayerConsumable { consumableId = config.boostMultiplierMedium.id });
+        Data.consumables.UseConsumable(new PlayerConsumable { consumableId = config.boostMultiplierSmall.id });
+        Press("UIBase", "OnMermandoBtn");
+
+        string x3 = I2.Loc.I2LocUtil.Get(config.multiplierMediumLoc);
+        Assert.Equal(x3, Txt("UIBase/MainPanel/MermandoBtn/Multiplier/Desc"));
+        Assert.Equal(x3, Txt("UIMermando/multiplierGroup/descTxt"));
+    }
 }
