@@ -89,6 +89,12 @@ public class ChestOpenSystem : MonoBehaviour
 		else
 		{
 			reward = chestObj.GenerateReward();
+			// The ship's Reward perks (the gold boosts among them) raise the chest's coins.
+			PerksSystem perks = HSUtil.GetPlayerPerksSystem();
+			if (perks != null)
+			{
+				reward.currency.Set(CcyType.Coins, perks.ModifyReward(reward.currency.GetAmount(CcyType.Coins)));
+			}
 			PlayerData.Instance.GiveReward(reward, chestObj.transform.position);
 		}
 

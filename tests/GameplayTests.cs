@@ -537,4 +537,25 @@ public class GameplayTests : IDisposable
         Assert.Equal(220f, path.ForwardDistance(last, path.waypoints[1]), 2);
         Assert.Equal(100f, path.ShortestDistance(path.waypoints[0], last), 2);
     }
+
+    // Under the wheel's x5 a tapped chest gives five times its coins.
+    [Fact]
+    public void ATappedChestsCoinsAreRaisedByTheGoldBoost()
+    {
+        Boot(ChestLevel("WoodenOpen"));
+        PlayerData.Instance.consumables.UseConsumable(new PlayerConsumable { consumableId = MermandoConfig.GetInstance().boostMultiplierLarge.id });
+        Assert.True(TestWorld.FramesUntil(() => Point("Chest1").Spawned != null, 30));
+        IngameChestObject chest = Spawned<IngameChestObject>("Chest1");
+        Reward given = null;
+        EventBus.Instance.OnChestOpenRewardsEnd += (x, reward) => given = reward;
+        int coins = Coins();
+
+        chest.gameObject.SendMessage("OnTap");
+        Assert.True(TestWorld.FramesUntil(() => given != null, 90));
+        ChestTierInfo tier = chest.PlayerChest.TierInfo;
+        int least = tier.RewardPreset.EstimateGold.min + Mathf.FloorToInt(tier.GoldMultiplier * (float)Progression.CritterCoinsLoot(1));
+        Assert.True(CoinsIn(given) >= 5 * least);
+        Assert.Equal(0, CoinsIn(given) % 5);
+        Assert.Equal(coins + CoinsIn(given), Coins());
+    }
 }
