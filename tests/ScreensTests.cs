@@ -482,6 +482,11 @@ public class ScreensTests : IDisposable
     [Fact]
     public void TheHudAndTheWheelShowTheSameLargestGoldBoost()
     {
+        // Both configs loaded in this world, as in one run of the game; copies kept from an earlier
+        // test's world hold other consumable assets, which the boost checks compare by reference.
+        System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+        typeof(MermandoConfig).GetField("instance", flags).SetValue(null, null);
+        typeof(ConsumablesConfig).GetField("instance", flags).SetValue(null, null);
         StartGame();
         MermandoConfig config = MermandoConfig.GetInstance();
         Data.consumables.UseConsumable(new PlayerConsumable { consumableId = config.boostMultiplierMedium.id });
