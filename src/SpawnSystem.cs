@@ -351,7 +351,8 @@ public class SpawnSystem : MonoBehaviour
 
 	//_____________________________________________________________________________________________
 	/// <summary>
-	/// A revived ship comes back where it sank; otherwise it goes back along its trail.
+	/// A revived ship comes back where it sank; otherwise it goes back along its trail, and a boss
+	/// still up is taken back, as when the ship leaves its point.
 	/// </summary>
 	void OnRespawnPlayer(bool revive)
 	{
@@ -359,6 +360,13 @@ public class SpawnSystem : MonoBehaviour
 		if (!revive)
 		{
 			ship.transform.position = ship.GetRespawnPosition();
+			foreach (SpawnPoint point in new List<SpawnPoint>(spawnedBy.Values))
+			{
+				if (point.spawnType == SpawnType.Boss)
+				{
+					OnSpawnPointUnTriggered(point);
+				}
+			}
 		}
 
 		ship.gameObject.SetActive(true);

@@ -558,4 +558,22 @@ public class GameplayTests : IDisposable
         Assert.Equal(0, CoinsIn(given) % 5);
         Assert.Equal(coins + CoinsIn(given), Coins());
     }
+
+    // A revive declined in boss mode: the ship respawns and the boss is taken back with it.
+    [Fact]
+    public void ADeclinedReviveInBossModeTakesTheBossBack()
+    {
+        Level level = Boot();
+        List<BaseEnemy> bosses = new List<BaseEnemy>();
+        EventBus.Instance.OnBossSpawned += bosses.Add;
+        UIBase.current.GoToBoss();
+        Assert.True(TestWorld.FramesUntil(() => bosses.Count > 0, 2000));
+        EngineLoop.Frames(30);
+        Assert.True(bosses[0].gameObject.activeSelf);
+
+        EventBus.Instance.RespawnPlayer(false);
+        EngineLoop.Frame();
+        Assert.False(bosses[0].gameObject.activeSelf);
+        Assert.Equal(Level.State.Map, level.CurrentState);
+    }
 }
