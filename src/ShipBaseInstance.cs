@@ -186,7 +186,7 @@ public class PlayerShip
 	}
 
 	/// <summary>
-	/// Back to the default base with every slot empty.
+	/// Back to the default base with each slot's default part at level 1.
 	/// </summary>
 	public void Reset()
 	{
@@ -209,7 +209,12 @@ public class PlayerShip
 		}
 		foreach (SlotInfo slotInfo in info.basePrefab.slots)
 		{
-			shipBase.slots.Add(new SlotInstance() { mountNode = slotInfo.mountNode });
+			SlotInstance slot = new SlotInstance() { mountNode = slotInfo.mountNode };
+			if (slotInfo.defaultPart != null)
+			{
+				slot.part = PartInstance.NewInstance(slotInfo.defaultPart.id, 1);
+			}
+			shipBase.slots.Add(slot);
 		}
 	}
 }

@@ -576,4 +576,18 @@ public class GameplayTests : IDisposable
         Assert.False(bosses[0].gameObject.activeSelf);
         Assert.Equal(Level.State.Map, level.CurrentState);
     }
+
+    // A prestige gives the ship its default parts back at once, before the next stage builds it.
+    [Fact]
+    public void APrestigeGivesTheShipItsDefaultPartsBack()
+    {
+        Boot();
+        ShipBaseInstance ship = PlayerData.Instance.ship.shipBase;
+        float attack = ship.TotalAttack(), armor = ship.TotalArmor(), skill = ship.TotalSkillPower();
+        Assert.True(attack > 0 && armor > 0 && skill > 0);
+
+        EventBus.Instance.PrestigeTriggered(PlayerData.Instance.GetCurrentGameLevel());
+        ship = PlayerData.Instance.ship.shipBase;
+        Assert.Equal(new[] { attack, armor, skill }, new[] { ship.TotalAttack(), ship.TotalArmor(), ship.TotalSkillPower() });
+    }
 }
