@@ -278,8 +278,15 @@ public class CloudSystem : MonoBehaviour
                         {
                             Debug.Log(string.Format("Conflict not triggered."));
                             isLocked = false;
+                            callback(true);
                         }
                     }
+                }
+                else
+                {
+                    Debug.LogWarning("Load cloud file failed: No save data.");
+                    isLocked = false;
+                    callback(false); // failed
                 }
             }
         });

@@ -377,4 +377,27 @@ public class ServicesTests : IDisposable
         Assert.Contains("\"balances\":{\"soft\":{\"gold\":192},\"premium\":{\"gems\":10}", spend);
         Assert.Contains("\"spend\":{\"soft\":{\"gold\":3}}", spend);
     }
+
+    // A device whose cloud record exists and is in sync: the sign-in prompt's Load finds no
+    // conflict, calls back and leaves the cloud unlocked, and the incentive is given.
+    [Fact]
+    public void TheSignInPromptGivesTheIncentiveOnADeviceWhoseCloudRecordExists()
+    {
+        using (TestServer server = new TestServer())
+        {
+            server.UseInPlatformConfig();
+            bfgRave.presentSignIn();
+            Add<EventBus>();
+            Add<CloudSystem>();
+            EngineLoop.Frame();
+            PlayerData player = LoadPlayer();
+            bool? created = null;
+            CloudSystem.InitializeCloud(ok => created = ok);
+            Assert.True(TestWorld.RunUntil(() => created == true, 20));
+
+            UILoginPrompt.Open().GetComponent<UILoginPrompt>().Login();
+            Assert.True(TestWorld.RunUntil(() => player.currency.hasReceivedLoginGems, 20));
+            Assert.True(CloudSystem.Instance.IsCloudEnabled);
+        }
+    }
 }
