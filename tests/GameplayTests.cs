@@ -523,4 +523,71 @@ public class GameplayTests : IDisposable
         Assert.True(enemy.Actor.HPPercent < 1f);
         Assert.True(enemy.transform.position.x < at.x);
     }
+
+    //_____________________________________________________________________________________________
+    // Issue 15
+
+    // Cell1's loop: the last waypoint (740 along) is 100 short of the first.
+    [Fact]
+    public void APathDistanceWrapsFromTheLastWaypointRoundToTheFirst()
+    {
+        WaypointPath path = Boot().WorldCell.ShipPath;
+        Waypoint last = path.waypoints[path.waypoints.Count - 1];
+        Assert.Equal(100f, path.ForwardDistance(last, path.waypoints[0]), 2);
+        Assert.Equal(220f, path.ForwardDistance(last, path.waypoints[1]), 2);
+        Assert.Equal(100f, path.ShortestDistance(path.waypoints[0], last), 2);
+    }
+
+    // Under the wheel's x5 a tapped chest gives five times its coins.
+    [Fact]
+    public void ATappedChestsCoinsAreRaisedByTheGoldBoost()
+    {
+        Boot(ChestLevel("WoodenOpen"));
+        PlayerData.Instance.consumables.UseConsumable(new PlayerConsumable { consumableId = MermandoConfig.GetInstance().boostMultiplierLarge.id });
+        Assert.True(TestWorld.FramesUntil(() => Point("Chest1").Spawned != null, 30));
+        IngameChestObject chest = Spawned<IngameChestObject>("Chest1");
+        Reward given = null;
+        EventBus.Instance.OnChestOpenRewardsEnd += (x, reward) => given = reward;
+        int coins = Coins();
+
+        chest.gameObject.SendMessage("OnTap");
+        Assert.True(TestWorld.FramesUntil(() => given != null, 90));
+        ChestTierInfo tier = chest.PlayerChest.TierInfo;
+        int least = tier.RewardPreset.EstimateGold.min + Mathf.FloorToInt(tier.GoldMultiplier * (float)Progression.CritterCoinsLoot(1));
+        Assert.True(CoinsIn(given) >= 5 * least);
+        Assert.Equal(0, CoinsIn(given) % 5);
+        Assert.Equal(coins + CoinsIn(given), Coins());
+    }
+
+    // A revive declined in boss mode: the ship respawns and the boss is taken back with it.
+    [Fact]
+    public void ADeclinedReviveInBossModeTakesTheBossBack()
+    {
+        Level level = Boot();
+        List<BaseEnemy> bosses = new List<BaseEnemy>();
+        EventBus.Instance.OnBossSpawned += bosses.Add;
+        UIBase.current.GoToBoss();
+        Assert.True(TestWorld.FramesUntil(() => bosses.Count > 0, 2000));
+        EngineLoop.Frames(30);
+        Assert.True(bosses[0].gameObject.activeSelf);
+
+        EventBus.Instance.RespawnPlayer(false);
+        EngineLoop.Frame();
+        Assert.False(bosses[0].gameObject.activeSelf);
+        Assert.Equal(Level.State.Map, level.CurrentState);
+    }
+
+    // A prestige gives the ship its default parts back at once, before the next stage builds it.
+    [Fact]
+    public void APrestigeGivesTheShipItsDefaultPartsBack()
+    {
+        Boot();
+        ShipBaseInstance ship = PlayerData.Instance.ship.shipBase;
+        float attack = ship.TotalAttack(), armor = ship.TotalArmor(), skill = ship.TotalSkillPower();
+        Assert.True(attack > 0 && armor > 0 && skill > 0);
+
+        EventBus.Instance.PrestigeTriggered(PlayerData.Instance.GetCurrentGameLevel());
+        ship = PlayerData.Instance.ship.shipBase;
+        Assert.Equal(new[] { attack, armor, skill }, new[] { ship.TotalAttack(), ship.TotalArmor(), ship.TotalSkillPower() });
+    }
 }

@@ -489,10 +489,56 @@ public class ScreensTests : IDisposable
     public void ASkillButtonQueuesTheSkillOfItsSlot()
     {
         StartGame();
-        Data.skills.skills[0].isVisible = true;
         EngineLoop.Frames(2);
         Click("UIBase/MainPanel/Skills/Skill1");
         Queue<int> queued = (Queue<int>)typeof(Actor).GetField("skillsQueue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Level.current.TheShip.Actor);
         Assert.Equal(new[] { 1 }, queued);
+    }
+
+    //_____________________________________________________________________________________________
+    // Issue 15
+
+    // Skills shown from the start; a slot's enabled state goes with its line when the skills screen
+    // swaps lines; a line not yet enabled is enabled when the player's level unlocks it.
+    [Fact]
+    public void TheHudShowsTheSkillsTheirLockFollowsTheLineAndALineIsEnabledWhenItUnlocks()
+    {
+        StartGame();
+        string skills = "UIBase/MainPanel/Skills/";
+        Assert.True(Shown(skills + "Skill1") && Shown(skills + "Skill2"));
+        Assert.False(Shown(skills + "Skill1/Locked"));
+        Assert.True(Shown(skills + "Skill2/Locked"));
+
+        Data.skills.skills[1].isEnabled = false;
+        Press("UIBase", "OnSkillsBtn");
+        Obj("UI_v3_Skills").SendMessage("TabSelected", 1);
+        Press("UI_v3_Skills/skillLinesRoot/skillLinesPrefab(Clone)(1)/entriesRoot/entryPrefab(Clone)", "OnClick");
+        Press("UI_v3_Skills", "OnEquipBtn");
+        Assert.Equal("line_volley", Data.skills.skills[1].lineId);
+        Assert.False(Shown(skills + "Skill2/Locked"));
+
+        Data.xp.GainXp(Progression.XpForLevelUp(1) + Progression.XpForLevelUp(2));
+        EngineLoop.Frames(2);
+        Assert.False(Shown(skills + "Skill1/Locked"));
+    }
+
+    // The wheel's x3 and the merman's x2 both on: the HUD and the wheel show the larger.
+    [Fact]
+    public void TheHudAndTheWheelShowTheSameLargestGoldBoost()
+    {
+        // Both configs loaded in this world, as in one run of the game; copies kept from an earlier
+        // test's world hold other consumable assets, which the boost checks compare by reference.
+        System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+        typeof(MermandoConfig).GetField("instance", flags).SetValue(null, null);
+        typeof(ConsumablesConfig).GetField("instance", flags).SetValue(null, null);
+        StartGame();
+        MermandoConfig config = MermandoConfig.GetInstance();
+        Data.consumables.UseConsumable(new PlayerConsumable { consumableId = config.boostMultiplierMedium.id });
+        Data.consumables.UseConsumable(new PlayerConsumable { consumableId = config.boostMultiplierSmall.id });
+        Press("UIBase", "OnMermandoBtn");
+
+        string x3 = I2.Loc.I2LocUtil.Get(config.multiplierMediumLoc);
+        Assert.Equal(x3, Txt("UIBase/MainPanel/MermandoBtn/Multiplier/Desc"));
+        Assert.Equal(x3, Txt("UIMermando/multiplierGroup/descTxt"));
     }
 }

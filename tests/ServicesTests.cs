@@ -462,4 +462,57 @@ public class ServicesTests : IDisposable
         Assert.True(TestWorld.FramesUntil(() => Level.current != null && Level.current != first, 600));
         Assert.Equal(1, PlayerData.Instance.GetCurrentGameLevel());
     }
+
+    //_____________________________________________________________________________________________
+    // Issue 15
+
+    // The session start, logged before the loading screen loads the record, reports the saved
+    // balances; a spend reports the balances left apart from what was spent.
+    [Fact]
+    public void AnalyticsReportTheSavedBalancesAtSessionStartAndASpendApartFromTheBalances()
+    {
+        LoadPlayer().currency.Add(CcyType.Coins, 95);
+        PlayerData.Instance.Save();
+        TestWorld.Restart();
+
+        string start = Captured(() =>
+        {
+            EngineLoop.Start(typeof(Level).Assembly);
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
+            EngineLoop.Frames(5);
+            GameObject.Find("UISplash").SendMessage("OnClose");
+            Assert.True(TestWorld.FramesUntil(() => AnalyticsMgr.Instance != null, 600));
+        });
+        Assert.Contains("details1=session", start);
+        Assert.Contains("\"balances\":{\"soft\":{\"gold\":195},\"premium\":{\"gems\":10}", start);
+
+        Price price = new Price();
+        price.Add(CcyType.Coins, 3);
+        string spend = Captured(() => PlayerData.Instance.TryPay(price, null));
+        Assert.Contains("\"balances\":{\"soft\":{\"gold\":192},\"premium\":{\"gems\":10}", spend);
+        Assert.Contains("\"spend\":{\"soft\":{\"gold\":3}}", spend);
+    }
+
+    // A device whose cloud record exists and is in sync: the sign-in prompt's Load finds no
+    // conflict, calls back and leaves the cloud unlocked, and the incentive is given.
+    [Fact]
+    public void TheSignInPromptGivesTheIncentiveOnADeviceWhoseCloudRecordExists()
+    {
+        using (TestServer server = new TestServer())
+        {
+            server.UseInPlatformConfig();
+            bfgRave.presentSignIn();
+            Add<EventBus>();
+            Add<CloudSystem>();
+            EngineLoop.Frame();
+            PlayerData player = LoadPlayer();
+            bool? created = null;
+            CloudSystem.InitializeCloud(ok => created = ok);
+            Assert.True(TestWorld.RunUntil(() => created == true, 20));
+
+            UILoginPrompt.Open().GetComponent<UILoginPrompt>().Login();
+            Assert.True(TestWorld.RunUntil(() => player.currency.hasReceivedLoginGems, 20));
+            Assert.True(CloudSystem.Instance.IsCloudEnabled);
+        }
+    }
 }
