@@ -496,7 +496,6 @@ public class GameplayTests : IDisposable
         IngameChestObject untouched = Spawned<IngameChestObject>("Chest2");
         bus.SpawnPointUnTriggered(Point("Chest2"));
         Assert.DoesNotContain(untouched, SpawnSystem.Current.chestSpawns);
-        EngineLoop.Frame();
         Assert.False(untouched.gameObject.activeSelf);
 
         bus.SpawnChest(Point("Chest2"));
