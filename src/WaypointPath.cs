@@ -102,10 +102,10 @@ public class WaypointPath : MonoBehaviour
         }
         else
         {
-            // The loop's length runs on from the last waypoint back to the first. Example: loop
-            // length 10, from at 7, to at 2 gives 10 - 7 + 2.
+            // The loop's length runs on from the last waypoint back to the first, in local space as
+            // PathDistance is. Example: loop length 10, from at 7, to at 2 gives 10 - 7 + 2.
             Waypoint last = waypoints.Last();
-            float loopLength = last.PathDistance + Vector3.Distance(last.Position, waypoints[0].Position);
+            float loopLength = last.PathDistance + Vector3.Distance(transform.InverseTransformPoint(last.Position), transform.InverseTransformPoint(waypoints[0].Position));
             result = loopLength - from.PathDistance + to.PathDistance;
         }
 
