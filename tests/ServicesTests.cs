@@ -62,6 +62,25 @@ public class ServicesTests : IDisposable
         return PlayerData.Instance;
     }
 
+    // A signed-in device with the bus and the cloud system, its record loaded.
+    static PlayerData SignedInDevice()
+    {
+        bfgRave.presentSignIn();
+        Add<EventBus>();
+        Add<CloudSystem>();
+        EngineLoop.Frame();
+        return LoadPlayer();
+    }
+
+    // The server creates the device's cloud save.
+    static void CreateCloudSave()
+    {
+        bool? created = null;
+        CloudSystem.InitializeCloud(ok => created = ok);
+        Assert.True(TestWorld.RunUntil(() => created != null, 20));
+        Assert.True(created.Value);
+    }
+
     static string Captured(Action act)
     {
         TextWriter old = Console.Out;
@@ -128,16 +147,9 @@ public class ServicesTests : IDisposable
         using (TestServer server = new TestServer())
         {
             server.UseInPlatformConfig();
-            bfgRave.presentSignIn();
-            Add<EventBus>();
-            Add<CloudSystem>();
-            EngineLoop.Frame();
-            PlayerData player = LoadPlayer();
+            PlayerData player = SignedInDevice();
             player.currency.Add(CcyType.Gems, 321);
-            bool? created = null;
-            CloudSystem.InitializeCloud(ok => created = ok);
-            Assert.True(TestWorld.RunUntil(() => created != null, 20));
-            Assert.True(created.Value);
+            CreateCloudSave();
             string firstSync = player.lastSyncTimeStr;
             Assert.NotEqual(string.Empty, firstSync);
             int gems = player.currency.GetAmount(CcyType.Gems);
@@ -187,15 +199,8 @@ public class ServicesTests : IDisposable
         using (TestServer server = new TestServer())
         {
             server.UseInPlatformConfig();
-            bfgRave.presentSignIn();
-            Add<EventBus>();
-            Add<CloudSystem>();
-            EngineLoop.Frame();
-            PlayerData player = LoadPlayer();
-            bool? created = null;
-            CloudSystem.InitializeCloud(ok => created = ok);
-            Assert.True(TestWorld.RunUntil(() => created != null, 20));
-            Assert.True(created.Value);
+            PlayerData player = SignedInDevice();
+            CreateCloudSave();
 
             // In sync with the server, but the device's copy is an hour older than the cloud's.
             player.lastSaveTime = DateTime.Now.AddHours(-1);
@@ -501,14 +506,8 @@ public class ServicesTests : IDisposable
         using (TestServer server = new TestServer())
         {
             server.UseInPlatformConfig();
-            bfgRave.presentSignIn();
-            Add<EventBus>();
-            Add<CloudSystem>();
-            EngineLoop.Frame();
-            PlayerData player = LoadPlayer();
-            bool? created = null;
-            CloudSystem.InitializeCloud(ok => created = ok);
-            Assert.True(TestWorld.RunUntil(() => created == true, 20));
+            PlayerData player = SignedInDevice();
+            CreateCloudSave();
 
             UILoginPrompt.Open().GetComponent<UILoginPrompt>().Login();
             Assert.True(TestWorld.RunUntil(() => player.currency.hasReceivedLoginGems, 20));
