@@ -35,11 +35,7 @@ public class PlayerData : ISerializationCallbackReceiver
 			if (instance == null)
 			{
 				instance = new PlayerData();
-				string json = SecurePrefs.Get<string>(profileName, dataKey);
-				if (!string.IsNullOrEmpty(json))
-				{
-					JsonUtility.FromJsonOverwrite(json, instance);
-				}
+				instance.ReadStored();
 			}
 			return instance;
 		}
@@ -102,8 +98,7 @@ public class PlayerData : ISerializationCallbackReceiver
 	/// </summary>
 	public void Load()
 	{
-		string json = SecurePrefs.Get<string>(profileName, dataKey);
-		if (string.IsNullOrEmpty(json))
+		if (!ReadStored())
 		{
 			Price startCurrency = GlobalConfig.GetInstance().startCurrency;
 			if (startCurrency != null)
@@ -114,10 +109,6 @@ public class PlayerData : ISerializationCallbackReceiver
 				}
 			}
 		}
-		else
-		{
-			JsonUtility.FromJsonOverwrite(json, this);
-		}
 
 		isLoaded = true;
 		isSaveEnabled = true;
@@ -127,6 +118,20 @@ public class PlayerData : ISerializationCallbackReceiver
 		{
 			bus.PlayerDataLoaded();
 		}
+	}
+
+	/// <summary>
+	/// Fills this record from the one in SecurePrefs; false when none is stored.
+	/// </summary>
+	bool ReadStored()
+	{
+		string json = SecurePrefs.Get<string>(profileName, dataKey);
+		if (string.IsNullOrEmpty(json))
+		{
+			return false;
+		}
+		JsonUtility.FromJsonOverwrite(json, this);
+		return true;
 	}
 
 	/// <summary>
