@@ -346,9 +346,9 @@ public class UICheat : MonoBehaviour
 
     public void MakeButtonPanel2(string text, System.Action action) {
         var button = Instantiate(buttonPanel2Prefab);
+        button.gameObject.SetActive(true);
         button.GetComponentInChildren<Text>().text = text;
         button.transform.SetParent(buttonPanel2Root.transform, false);
-        button.gameObject.SetActive(true);
         // The listener calls action when clicked, so the delegate passed in runs on each press.
         button.onClick.AddListener(() => 
                     {

@@ -435,6 +435,7 @@ public class ServicesTests : IDisposable
         Assert.True(UIMgr.IsOpen("UILogout"));
         Click("UIMenu/CheatBtn");
         Assert.Equal(10, GameObject.Find("UICheat/savesRoot").transform.childCount);
+        Assert.Equal("Bfg Start Service", GameObject.Find("UICheat/buttonPanel2Root").GetComponentInChildren<Text>().text);
         Click("UIMenu/CloseBtn");
         Assert.False(UIMgr.IsOpen(UIMenu.uiName));
     }
