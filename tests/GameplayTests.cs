@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Torrobex.Game;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // The gameplay jobs (issue 6), in the level the start builds after the splash: the ship sails its
@@ -22,11 +21,8 @@ public class GameplayTests : IDisposable
     // once the ship has its path. A rigged config is the level's, e.g. to fix its chest.
     internal static Level Boot(LevelConfig rigged = null)
     {
-        EngineLoop.Start(typeof(Level).Assembly);
-        SceneManager.LoadScene("Boot");
-        EngineLoop.Frames(5);
         Level.riggedLevelConfig = rigged;
-        GameObject.Find("UISplash").SendMessage("OnClose");
+        TestWorld.CloseSplash();
         Assert.True(TestWorld.FramesUntil(() => Level.current != null && Level.current.TheShip.Actor.Mover.GetPath() != null, 600));
         return Level.current;
     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Torrobex.Game;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -55,10 +54,7 @@ public class RewardDataTests : IDisposable
 
     static PlayerData Boot()
     {
-        EngineLoop.Start(typeof(Level).Assembly);
-        SceneManager.LoadScene("Boot");
-        EngineLoop.Frames(5);
-        GameObject.Find("UISplash").SendMessage("OnClose");
+        TestWorld.CloseSplash();
         Assert.True(TestWorld.FramesUntil(() => Level.current != null && Level.current.TheShip.Actor.Mover.GetPath() != null, 600));
         return PlayerData.Instance;
     }

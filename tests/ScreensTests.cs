@@ -21,10 +21,7 @@ public class ScreensTests : IDisposable
     // Boot scene, the splash's animation event, loading, the level, until the map name card is gone.
     static void StartGame()
     {
-        EngineLoop.Start(typeof(Level).Assembly);
-        SceneManager.LoadScene("Boot");
-        EngineLoop.Frames(5);
-        GameObject.Find("UISplash").SendMessage("OnClose");
+        TestWorld.CloseSplash();
         Assert.True(TestWorld.FramesUntil(() => Level.current != null && UIMgr.IsOpen("UIMapName"), 600));
         Assert.True(TestWorld.FramesUntil(() => !UIMgr.IsOpen("UIMapName"), 600));
     }

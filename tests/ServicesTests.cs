@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Torrobex.Game;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -371,10 +370,7 @@ public class ServicesTests : IDisposable
     // As the player starts: the boot scene, the splash's animation event, the level's first frames.
     static void Boot()
     {
-        EngineLoop.Start(typeof(Level).Assembly);
-        SceneManager.LoadScene("Boot");
-        EngineLoop.Frames(5);
-        GameObject.Find("UISplash").SendMessage("OnClose");
+        TestWorld.CloseSplash();
         Assert.True(TestWorld.FramesUntil(() => Level.current != null, 600));
     }
 
@@ -483,10 +479,7 @@ public class ServicesTests : IDisposable
 
         string start = Captured(() =>
         {
-            EngineLoop.Start(typeof(Level).Assembly);
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
-            EngineLoop.Frames(5);
-            GameObject.Find("UISplash").SendMessage("OnClose");
+            TestWorld.CloseSplash();
             Assert.True(TestWorld.FramesUntil(() => AnalyticsMgr.Instance != null, 600));
         });
         Assert.Contains("details1=session", start);

@@ -55,6 +55,16 @@ public class TestWorld : IDisposable
         ((IDictionary)typeof(SecurePrefs).GetField("localCache", PrivateStatic).GetValue(null)).Clear();
     }
 
+    // As the player starts: the boot scene, then the splash's animation event, which lets the
+    // loading into the level begin.
+    public static void CloseSplash()
+    {
+        EngineLoop.Start(typeof(Level).Assembly);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
+        EngineLoop.Frames(5);
+        GameObject.Find("UISplash").SendMessage("OnClose");
+    }
+
     // Frames until the condition holds, at most maxFrames.
     public static bool FramesUntil(Func<bool> done, int maxFrames)
     {
