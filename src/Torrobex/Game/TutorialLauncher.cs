@@ -22,16 +22,7 @@ namespace Torrobex.Game
 
 		public void Init()
 		{
-			foreach (PlayerFeature feature in System.Enum.GetValues(typeof(PlayerFeature)))
-			{
-				PlayerData.Instance.UnlockFeature(feature);
-				PlayerData.Instance.ShowFeature(feature);
-			}
-			foreach (PlayerSkill skill in PlayerData.Instance.skills.skills)
-			{
-				skill.isEnabled = true;
-				skill.isVisible = true;
-			}
+			UICheat.EnableAllFeatures();
 		}
 	}
 }
