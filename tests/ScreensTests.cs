@@ -450,21 +450,14 @@ public class ScreensTests : IDisposable
 
     //_____________________________________________________________________________________________
     // The views' buttons, clicked as a player clicks them: each calls the handler its view names.
-    static void Click(string path)
-    {
-        Button button = Obj(path).GetComponent<Button>();
-        Assert.True(button.gameObject.activeInHierarchy && button.interactable, path + " answers no click");
-        button.onClick.Invoke();
-        EngineLoop.Frames(2);
-    }
 
     [Fact]
     public void TheHudsCrewButtonOpensTheCrewScreenAndItsCloseButtonClosesIt()
     {
         StartGame();
-        Click("UIBase/MainPanel/BottomPanel/CrewBtn");
+        TestWorld.Click("UIBase/MainPanel/BottomPanel/CrewBtn");
         Assert.True(UIMgr.IsOpen(UICrew.uiName));
-        Click("UICrew/CloseBtn");
+        TestWorld.Click("UICrew/CloseBtn");
         Assert.False(UIMgr.IsOpen(UICrew.uiName));
     }
 
@@ -476,8 +469,8 @@ public class ScreensTests : IDisposable
         Data.chests.AddChest(ready);
         List<PlayerChest> opened = new List<PlayerChest>();
         EventBus.Instance.OnStashChestOpen += (chest, flow) => opened.Add(chest);
-        Click("UIBase/MainPanel/BottomPanel/StashBtn");
-        Click("UI_v2_Stash/slotsRoot/slotPrefab(Clone) 0/chestDisplay/button");
+        TestWorld.Click("UIBase/MainPanel/BottomPanel/StashBtn");
+        TestWorld.Click("UI_v2_Stash/slotsRoot/slotPrefab(Clone) 0/chestDisplay/button");
         Assert.Equal(new[] { ready }, opened);
         Assert.True(Data.chests.slots[0].empty);
     }
@@ -487,7 +480,7 @@ public class ScreensTests : IDisposable
     {
         StartGame();
         EngineLoop.Frames(2);
-        Click("UIBase/MainPanel/Skills/Skill1");
+        TestWorld.Click("UIBase/MainPanel/Skills/Skill1");
         Queue<int> queued = (Queue<int>)typeof(Actor).GetField("skillsQueue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Level.current.TheShip.Actor);
         Assert.Equal(new[] { 1 }, queued);
     }

@@ -412,27 +412,21 @@ public class ServicesTests : IDisposable
         Assert.StartsWith("Heap:", GameObject.Find("UIMemoryReporter/Text").GetComponent<Text>().text);
     }
 
-    static void Click(string path)
-    {
-        GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
-        EngineLoop.Frames(2);
-    }
-
     [Fact]
     public void TheMenuOpensTheLevelTestPanelSignOutAndTheCheatPanelWithItsSaveSlots()
     {
         Boot();
         UITopPanel.current.OnMenuBtn();
         EngineLoop.Frames(2);
-        Click("UIMenu/LevelTestBtn");
+        TestWorld.Click("UIMenu/LevelTestBtn");
         Assert.NotNull(GameObject.Find("UIBase/UILevelTest"));
         Assert.Null(GameObject.Find("UIBase/MainPanel/BottomPanel"));
-        Click("UIMenu/LogoutBtn");
+        TestWorld.Click("UIMenu/LogoutBtn");
         Assert.True(UIMgr.IsOpen("UILogout"));
-        Click("UIMenu/CheatBtn");
+        TestWorld.Click("UIMenu/CheatBtn");
         Assert.Equal(10, GameObject.Find("UICheat/savesRoot").transform.childCount);
         Assert.Equal("Bfg Start Service", GameObject.Find("UICheat/buttonPanel2Root").GetComponentInChildren<Text>().text);
-        Click("UIMenu/CloseBtn");
+        TestWorld.Click("UIMenu/CloseBtn");
         Assert.False(UIMgr.IsOpen(UIMenu.uiName));
     }
 

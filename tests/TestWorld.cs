@@ -7,6 +7,8 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using Torrobex.API;
 using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
 
 // A clean world for one test: the working folder at the repo root (Resources finds Assets/Resources
 // there), a temp PERSISTENT_DATA_PATH, and no engine objects, player record or cached SecurePrefs
@@ -63,6 +65,17 @@ public class TestWorld : IDisposable
         UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
         EngineLoop.Frames(5);
         GameObject.Find("UISplash").SendMessage("OnClose");
+    }
+
+    // A view's button, clicked as a player clicks it (only a shown, interactable one answers), and
+    // the frames in which what it opens comes up.
+    public static void Click(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Button button = go == null ? null : go.GetComponent<Button>();
+        Assert.True(button != null && button.interactable, path + " answers no click");
+        button.onClick.Invoke();
+        EngineLoop.Frames(2);
     }
 
     // Frames until the condition holds, at most maxFrames.
