@@ -211,6 +211,11 @@ public class UIMermando : MonoBehaviour
 		UIMgr.Open("UICantPurchase");
 	}
 
+	public void OnCloseBtn()
+	{
+		UIMgr.Close(uiName);
+	}
+
 	private void OnAdComplete(bool wasCompleted)
 	{
 		// A skipped or failed ad grants nothing and changes no state.

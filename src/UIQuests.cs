@@ -195,6 +195,11 @@ public class UIQuests : MonoBehaviour
         Torrobex.Game.UIMgr.Close(uiName);
     }
 
+    public void OnCloseBtn()
+    {
+        Torrobex.Game.UIMgr.Close(uiName);
+    }
+
     void OnDailyQuestsRefreshed()
     {
         PopulateList();

@@ -184,5 +184,11 @@ public class RewardDataTests : IDisposable
         EngineLoop.Frames(2);
         Assert.Equal("Gold found: 40", GameObject.Find("UICaptainsLog/goldTxt").GetComponent<Text>().text);
         Assert.Equal("Critters sunk: 4", GameObject.Find("UICaptainsLog/crittersTxt").GetComponent<Text>().text);
+
+        // The ad doubles the gold; the button shown then closes the log.
+        TestWorld.Click("UICaptainsLog/watchAdBtn");
+        Assert.Equal("Gold found: 80", GameObject.Find("UICaptainsLog/goldTxt").GetComponent<Text>().text);
+        TestWorld.Click("UICaptainsLog/watchAdDoneBtn");
+        Assert.False(UIMgr.IsOpen(UICaptainsLog.uiName));
     }
 }

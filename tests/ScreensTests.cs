@@ -389,6 +389,9 @@ public class ScreensTests : IDisposable
         Assert.Single(Data.pendingRewards.rewards);
         Assert.False(rows[0].Find("claimButton").gameObject.activeSelf);
         Assert.True(rows[0].Find("claimedRoot").gameObject.activeSelf);
+
+        TestWorld.Click("UIDailyQuest/mainCloseButton");
+        Assert.False(UIMgr.IsOpen(UIQuests.uiName));
     }
 
     //_____________________________________________________________________________________________
@@ -530,5 +533,19 @@ public class ScreensTests : IDisposable
         string x3 = I2.Loc.I2LocUtil.Get(config.multiplierMediumLoc);
         Assert.Equal(x3, Txt("UIBase/MainPanel/MermandoBtn/Multiplier/Desc"));
         Assert.Equal(x3, Txt("UIMermando/multiplierGroup/descTxt"));
+    }
+
+    // Issue 19: the wheel's close button is refused while the wheel spins, then closes it.
+    [Fact]
+    public void TheWheelClosesFromItsCloseButtonOnceTheSpinEnds()
+    {
+        StartGame();
+        Press("UIBase", "OnMermandoBtn");
+        TestWorld.Click("UIMermando/adWatchBtn");
+        Assert.False(Obj("UIMermando/closeBtn").GetComponent<Button>().interactable);
+
+        EventBus.Instance.AnimEvtMermandoStopSpin();
+        TestWorld.Click("UIMermando/closeBtn");
+        Assert.False(UIMgr.IsOpen(UIMermando.uiName));
     }
 }
