@@ -114,9 +114,37 @@ namespace Host
 
 		private static GameObject Find(string path)
 		{
-			GameObject go = GameObject.Find(path);
+			GameObject go = path.Contains("#") ? FindNth(path) : GameObject.Find(path);
 			if(go == null) { Console.WriteLine("no active object at " + path); }
 			return go;
+		}
+
+		// A path whose part ends in "#N" takes the Nth (from 1) active object of that name there.
+		private static GameObject FindNth(string path)
+		{
+			List<Transform> level = new List<Transform>();
+			foreach(GameObject r in UnityEngine.Object.FindObjectsOfType<GameObject>())
+			{
+				if(r.transform.parent == null) { level.Add(r.transform); }
+			}
+			Transform found = null;
+			foreach(string part in path.Split('/'))
+			{
+				int hash = part.LastIndexOf('#');
+				int n;
+				string name = part;
+				if(hash >= 0 && int.TryParse(part.Substring(hash + 1), out n)) { name = part.Substring(0, hash); }
+				else { n = 1; }
+				found = null;
+				foreach(Transform t in level)
+				{
+					if(t.name == name && t.gameObject.activeInHierarchy && --n == 0) { found = t; break; }
+				}
+				if(found == null) { return null; }
+				level.Clear();
+				for(int i = 0; i < found.childCount; i++) { level.Add(found.GetChild(i)); }
+			}
+			return found.gameObject;
 		}
 
 		// A number is passed as int or float, anything else as text.

@@ -166,7 +166,8 @@ public class PlayerData : ISerializationCallbackReceiver
 	}
 
 	/// <summary>
-	/// Takes the record from a cheat save slot. An empty slot changes nothing.
+	/// Takes the record from a cheat save slot and stores it, so the reload reads it. An empty
+	/// slot changes nothing.
 	/// </summary>
 	public void LoadCheat(int saveNum)
 	{
@@ -176,6 +177,7 @@ public class PlayerData : ISerializationCallbackReceiver
 			return;
 		}
 		JsonUtility.FromJsonOverwrite(json, this);
+		SecurePrefs.Set(profileName, dataKey, json);
 	}
 
 	//_____________________________________________________________________________________________

@@ -430,6 +430,54 @@ public class ServicesTests : IDisposable
         Assert.False(UIMgr.IsOpen(UIMenu.uiName));
     }
 
+    // Issue 19: the cheat panel's buttons give what they name; the slot saved before and loaded after
+    // is what the reload reads, and the reload starts no second copy of the splash's services.
+    [Fact]
+    public void TheCheatPanelGivesAndTheSlotItLoadsIsWhatTheReloadReads()
+    {
+        Boot();
+        UICheat.Open();
+        EngineLoop.Frames(2);
+        PlayerData player = PlayerData.Instance;
+        int coins = player.currency.GetAmount(CcyType.Coins);
+        Transform slot = GameObject.Find("UICheat/savesRoot").transform.GetChild(0);
+        slot.Find("saveBtn").GetComponent<Button>().onClick.Invoke();
+        TestWorld.Click("UICheat/panels0/GiveCoinsBtn");
+        TestWorld.Click("UICheat/panels0/NextStageUpBtn");
+        Assert.Equal(coins + 1000, player.currency.GetAmount(CcyType.Coins));
+        Assert.Equal("3", GameObject.Find("UICheat/nextStageText").GetComponent<Text>().text);
+        EngineLoop.Pause(true);
+        EngineLoop.Pause(false);
+
+        TestWorld.Click("UICheat/savesRoot/savePrefab(Clone)/loadBtn");
+        Assert.True(TestWorld.FramesUntil(() => GameObject.Find("UILoading") != null, 60));
+        Assert.Null(GameObject.Find("UISplash"));
+        GameObject.Find("UILoading").SendMessage("DoLoading");
+        Assert.True(TestWorld.FramesUntil(() => Level.current != null, 600));
+        Assert.Equal(coins, PlayerData.Instance.currency.GetAmount(CcyType.Coins));
+        Assert.Equal(0, PlayerData.Instance.GetCurrentGameLevel());
+    }
+
+    // Issue 20: a host path's "#N" reaches the Nth of same-named rows: the second slot's Save.
+    [Fact]
+    public void AHostPathReachesTheNthOfSameNamedRows()
+    {
+        string[] commands = { "frames 5", "send UISplash OnClose", "frames 300", "click UITopPanel/Panel/MenuBtn", "frames 2",
+            "click UIMenu/CheatBtn", "frames 2", "click \"UICheat/savesRoot/savePrefab(Clone)#2/saveBtn\"", "quit" };
+        TextReader oldIn = Console.In;
+        Console.SetIn(new StringReader(string.Join("\n", commands)));
+        try
+        {
+            Captured(Host.Program.Main);
+        }
+        finally
+        {
+            Console.SetIn(oldIn);
+        }
+        Assert.Equal(DateTime.MinValue, SaveMgr.CheatSaveTime(0));
+        Assert.NotEqual(DateTime.MinValue, SaveMgr.CheatSaveTime(1));
+    }
+
     [Fact]
     public void ThePlayersRecordIsSavedWhenTheApplicationPausesAndLoadsBack()
     {
