@@ -259,7 +259,8 @@ public class FrameworkTests : IDisposable
         EngineLoop.Frame();
         EngineLoop.TouchMove(new Vector3(800f, 320f, 0f));
         EngineLoop.Frame();
-        Assert.NotEqual(angle, cam.currAngle);
+        // Issue 19: with the sensitivity inside its range, a 400-point drag turns it over 10 degrees.
+        Assert.InRange(Mathf.Abs(Mathf.Repeat(cam.currAngle - angle + 180f, 360f) - 180f), 10f, 180f);
     }
 
     //_____________________________________________________________________________________________

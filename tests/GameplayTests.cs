@@ -167,6 +167,32 @@ public class GameplayTests : IDisposable
         Assert.Equal(Level.State.Map, level.CurrentState);
     }
 
+    // Issue 19: a gunner in the crew deck brings its drone into the next stage, armed with its skill.
+    [Fact]
+    public void AGunnerInTheCrewDeckBringsItsArmedDroneIntoTheNextStage()
+    {
+        Level first = Boot();
+        PlayerData.Instance.crewDeck.AddContract("gunner");
+        first.StartLoadNextLevel();
+        Assert.True(TestWorld.FramesUntil(() => Level.current != first && GameObject.Find("GunnerDrone(Clone)") != null, 900));
+        Actor drone = GameObject.Find("GunnerDrone(Clone)").GetComponent<Actor>();
+        Assert.Equal("drone_shot", drone.Skills.Single().Config.id);
+    }
+
+    // Issue 19: a boss ticket left summons the next stage's boss at its start; the ship, started
+    // before the level, takes the boss speed.
+    [Fact]
+    public void ABossTicketLeftSummonsTheNextStagesBossAndTheShipTakesTheBossSpeed()
+    {
+        Level first = Boot();
+        PlayerData.Instance.consumables.bossTicketsLeft = 2;
+        first.StartLoadNextLevel();
+        Assert.True(TestWorld.FramesUntil(() => Level.current != first && Level.current.IsBossModeActive(), 900));
+        PathMover mover = Level.current.TheShip.GetComponent<PathMover>();
+        object speed = typeof(PathMover).GetField("fullSpeed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(mover);
+        Assert.Equal(GlobalConfig.GetInstance().shipBossSpeed, (float)speed);
+    }
+
     [Fact]
     public void ASummonedBossSpawnsAtTheBossPointAndNormalPointsStopSpawning()
     {
