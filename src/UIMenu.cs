@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The in-game menu, opened from the top panel: sign-out, the cheat panel and the level test
-/// panel.
+/// The in-game menu, opened from the top panel: sign-out (sign-in while nobody is signed in), the
+/// cheat panel and the level test panel.
 /// </summary>
 public class UIMenu : MonoBehaviour
 {
@@ -11,7 +11,14 @@ public class UIMenu : MonoBehaviour
     //_____________________________________________________________________________________________
     public void OnLogoutBtn()
     {
-        UILogout.Open();
+        if (bfgRave.isAuthenticated())
+        {
+            UILogout.Open();
+        }
+        else
+        {
+            UILoginPrompt.Open();
+        }
     }
 
     //_____________________________________________________________________________________________

@@ -154,10 +154,8 @@ public class ServicesTests : IDisposable
             int gems = player.currency.GetAmount(CcyType.Gems);
             string account = bfgRave.currentRaveId();
 
-            // The device, started again, signs in to the account it keeps.
+            // The device, started again, is signed in to the account it keeps (issue 20).
             TestWorld.Restart();
-            Assert.False(bfgRave.isAuthenticated());
-            bfgRave.presentSignIn();
             Assert.Equal(account, bfgRave.currentRaveId());
 
             // Another device that the setting signs in to the same player: its own storage, a new record.
@@ -413,9 +411,10 @@ public class ServicesTests : IDisposable
     }
 
     [Fact]
-    public void TheMenuOpensTheLevelTestPanelSignOutAndTheCheatPanelWithItsSaveSlots()
+    public void TheMenuOpensTheLevelTestPanelSignOutOrSignInAndTheCheatPanelWithItsSaveSlots()
     {
         Boot();
+        bfgRave.presentSignIn();
         UITopPanel.current.OnMenuBtn();
         EngineLoop.Frames(2);
         TestWorld.Click("UIMenu/LevelTestBtn");
@@ -423,6 +422,10 @@ public class ServicesTests : IDisposable
         Assert.Null(GameObject.Find("UIBase/MainPanel/BottomPanel"));
         TestWorld.Click("UIMenu/LogoutBtn");
         Assert.True(UIMgr.IsOpen("UILogout"));
+        TestWorld.Click("UILogout/LogoutBtn");
+        Assert.False(bfgRave.isAuthenticated());
+        TestWorld.Click("UIMenu/LogoutBtn");
+        Assert.True(UIMgr.IsOpen(UILoginPrompt.uiName));
         TestWorld.Click("UIMenu/CheatBtn");
         Assert.Equal(10, GameObject.Find("UICheat/savesRoot").transform.childCount);
         Assert.Equal("Bfg Start Service", GameObject.Find("UICheat/buttonPanel2Root").GetComponentInChildren<Text>().text);

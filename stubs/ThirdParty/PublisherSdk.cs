@@ -5,9 +5,10 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// Sign-in. Nobody is signed in at start; presenting sign-in signs in to the account that the
-/// setting SIGN_IN_ACCOUNT names, else the one kept in the device's saved data, else a new local
-/// player, and keeps it there (so a device, or two that the setting joins, signs in to it again).
+/// Sign-in. As a device's SDK keeps its session, a start is signed in to the account kept in the
+/// device's saved data (nobody on a new device); presenting sign-in signs in to the account that
+/// the setting SIGN_IN_ACCOUNT names, else the kept one, else a new local player, and keeps it
+/// there (so two devices that the setting joins share it). Sign-out forgets it.
 /// </summary>
 public static class bfgRave
 {
@@ -18,9 +19,22 @@ public static class bfgRave
 		get { return Path.Combine(Application.persistentDataPath, "SignInAccount.txt"); }
 	}
 
+	// The session: the account kept on the device, read when first asked for.
+	private static string RaveId
+	{
+		get
+		{
+			if (raveId == null && File.Exists(AccountFile))
+			{
+				raveId = File.ReadAllText(AccountFile);
+			}
+			return raveId;
+		}
+	}
+
 	public static bool isAuthenticated()
 	{
-		return raveId != null;
+		return RaveId != null;
 	}
 
 	/// <summary>
@@ -28,18 +42,14 @@ public static class bfgRave
 	/// </summary>
 	public static string currentRaveId()
 	{
-		return raveId;
+		return RaveId;
 	}
 
 	public static void presentSignIn()
 	{
-		if (raveId == null)
+		if (RaveId == null)
 		{
 			raveId = Environment.GetEnvironmentVariable("SIGN_IN_ACCOUNT");
-			if (string.IsNullOrEmpty(raveId) && File.Exists(AccountFile))
-			{
-				raveId = File.ReadAllText(AccountFile);
-			}
 			if (string.IsNullOrEmpty(raveId))
 			{
 				raveId = "local" + Guid.NewGuid().ToString("N");
