@@ -443,8 +443,7 @@ public class ServicesTests : IDisposable
         EngineLoop.Frames(2);
         PlayerData player = PlayerData.Instance;
         int coins = player.currency.GetAmount(CcyType.Coins);
-        Transform slot = GameObject.Find("UICheat/savesRoot").transform.GetChild(0);
-        slot.Find("saveBtn").GetComponent<Button>().onClick.Invoke();
+        TestWorld.Click("UICheat/savesRoot/savePrefab(Clone)/saveBtn");
         TestWorld.Click("UICheat/panels0/GiveCoinsBtn");
         TestWorld.Click("UICheat/panels0/NextStageUpBtn");
         Assert.Equal(coins + 1000, player.currency.GetAmount(CcyType.Coins));
