@@ -167,9 +167,11 @@ public class GameplayTests : IDisposable
         Assert.Equal(Level.State.Map, level.CurrentState);
     }
 
-    // Issue 19: a gunner in the crew deck brings its drone into the next stage, armed with its skill.
+    // Issues 19 and 23: a gunner in the crew deck brings its drone into the next stage, armed with
+    // its skill; the drone keeps up with the sailing ship and shoots from its muzzle at an enemy in
+    // its sight.
     [Fact]
-    public void AGunnerInTheCrewDeckBringsItsArmedDroneIntoTheNextStage()
+    public void AGunnerInTheCrewDeckBringsItsDroneWhichFollowsTheShipAndShoots()
     {
         Level first = Boot();
         PlayerData.Instance.crewDeck.AddContract("gunner");
@@ -177,6 +179,16 @@ public class GameplayTests : IDisposable
         Assert.True(TestWorld.FramesUntil(() => Level.current != first && GameObject.Find("GunnerDrone(Clone)") != null, 900));
         Actor drone = GameObject.Find("GunnerDrone(Clone)").GetComponent<Actor>();
         Assert.Equal("drone_shot", drone.Skills.Single().Config.id);
+        Vector3 spawn = drone.transform.position;
+        Transform muzzle = drone.transform.Find("CannonSlot/DroneCannon/Muzzle");
+        bool shot = false;
+        EventBus.Instance.OnSkillExecutionMoment += (source, target, skill) =>
+            shot |= source == drone && target != null && UnityEngine.Object.FindObjectsOfType<Projectile>().Any(p => p.transform.position == muzzle.position);
+
+        Assert.True(TestWorld.FramesUntil(() => shot, 3000));
+        Vector3 ship = Level.current.TheShip.transform.position;
+        Assert.True(Vector3.Distance(ship, spawn) > 40);
+        Assert.True(Vector3.Distance(ship, drone.transform.position) < 20);
     }
 
     // Issue 19: a boss ticket left summons the next stage's boss at its start; the ship, started

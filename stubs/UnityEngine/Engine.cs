@@ -79,6 +79,7 @@ namespace UnityEngine
 				Time.inFixed = false;
 			}
 			CallAll("Update");
+			MoveAgents();
 			ResumeCoroutines(false);
 			CallAll("LateUpdate");
 			inEndOfFrame = true;
@@ -121,6 +122,16 @@ namespace UnityEngine
 				if(body == null || body.isKinematic) { continue; }
 				body.velocity += Physics.gravity * Time.fixedDeltaTime;
 				go.transform.position += body.velocity * Time.fixedDeltaTime;
+			}
+		}
+
+		// After the scripts' Update: each active nav agent walks toward its destination.
+		private static void MoveAgents()
+		{
+			foreach(GameObject go in sceneObjects.ToArray())
+			{
+				AI.NavMeshAgent agent = go.activeInHierarchy ? go.GetComponent<AI.NavMeshAgent>() : null;
+				if(agent != null) { agent.Walk(Time.deltaTime); }
 			}
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: navigation; there is no nav mesh, so nothing is found or walked.
+// Stand-in for the Unity engine: navigation; no nav mesh is built, so no position is found on one, and an agent walks straight.
 namespace UnityEngine.AI
 {
 	public struct NavMeshHit
@@ -19,26 +19,47 @@ namespace UnityEngine.AI
 		}
 	}
 
-	// Holds its destination; off any nav mesh, so it never moves.
+	// Once placed (Warp) and while enabled, it is on the mesh and walks straight toward its destination at its speed each
+	// frame (Engine.MoveAgents), stopping at it; Stop holds it and Resume lets it go on.
 	public class NavMeshAgent : Behaviour
 	{
+		public float speed = 3.5f;
 		public float stoppingDistance;
 		private Vector3 destination;
+		private bool placed;
+		private bool held;
+		private Vector3 lastVelocity;
 
-		public bool isOnNavMesh { get { return false; } }
-		public Vector3 velocity { get { return Vector3.zero; } }
-		public float remainingDistance { get { return 0f; } }
+		public bool isOnNavMesh { get { return placed && enabled; } }
+		public Vector3 velocity { get { return lastVelocity; } }
+		public float remainingDistance { get { return Vector3.Distance(transform.position, destination); } }
 
 		public bool SetDestination(Vector3 target)
 		{
 			destination = target;
-			return false;
+			return isOnNavMesh;
 		}
 
-		public bool Warp(Vector3 newPosition) { return false; }
+		public bool Warp(Vector3 newPosition)
+		{
+			transform.position = newPosition;
+			destination = newPosition;
+			placed = true;
+			return true;
+		}
 
-		public void Stop() {}
+		public void Stop() { held = true; }
 
-		public void Resume() {}
+		public void Resume() { held = false; }
+
+		internal void Walk(float deltaTime)
+		{
+			lastVelocity = Vector3.zero;
+			if(!isOnNavMesh || held || deltaTime <= 0f) { return; }
+			Vector3 way = destination - transform.position;
+			Vector3 next = way.magnitude <= speed * deltaTime ? destination : transform.position + way.normalized * speed * deltaTime;
+			lastVelocity = (next - transform.position) / deltaTime;
+			transform.position = next;
+		}
 	}
 }
