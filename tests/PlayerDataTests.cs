@@ -274,9 +274,10 @@ public class PlayerDataTests : IDisposable
     {
         ProgressionConfig config = ProgressionConfig.GetInstance();
         double before = config.xpExponentCoeff;
+        List<PrestigeItemInfo> prestigeItems = new List<PrestigeItemInfo>(PrestigeConfig.GetInstance().prestigeItems);
         PlayerMods mods = new PlayerMods();
 
-        mods.Modify(new PlayerMods.Profile() { progressionConfigStr = "{\"xpExponentCoeff\":1000}" });
+        mods.Modify(new PlayerMods.Profile() { progressionConfigStr = "{\"xpExponentCoeff\":1000}", prestigeConfigStr = "{\"minPrestigeFloor\":0}" });
         Assert.Equal(1000, config.xpExponentCoeff);
         Assert.True(mods.IsModified());
         mods.Modify(new PlayerMods.Profile() { progressionConfigStr = "{\"xpExponentBase\":2}" });
@@ -285,6 +286,8 @@ public class PlayerDataTests : IDisposable
 
         mods.Unmodify();
         Assert.Equal(1.1, config.xpExponentBase);
+        // Issue 23: the configs' references to other assets come back as the same assets.
+        Assert.Equal(prestigeItems, PrestigeConfig.GetInstance().prestigeItems);
         Assert.False(mods.IsModified());
         Assert.NotNull(mods.modified);
 

@@ -415,6 +415,7 @@ public class ServicesTests : IDisposable
     {
         Boot();
         bfgRave.presentSignIn();
+        string account = bfgRave.currentRaveId();
         UITopPanel.current.OnMenuBtn();
         EngineLoop.Frames(2);
         TestWorld.Click("UIMenu/LevelTestBtn");
@@ -426,9 +427,18 @@ public class ServicesTests : IDisposable
         Assert.False(bfgRave.isAuthenticated());
         TestWorld.Click("UIMenu/LogoutBtn");
         Assert.True(UIMgr.IsOpen(UILoginPrompt.uiName));
+        // Issue 23: signing in again on the device is the same player.
+        TestWorld.Click("UILoginPrompt/LoginBtn");
+        Assert.Equal(account, bfgRave.currentRaveId());
+        // The cheat panel shows one of its panels at a time.
         TestWorld.Click("UIMenu/CheatBtn");
-        Assert.Equal(10, GameObject.Find("UICheat/savesRoot").transform.childCount);
-        Assert.Equal("Bfg Start Service", GameObject.Find("UICheat/buttonPanel2Root").GetComponentInChildren<Text>().text);
+        Assert.Null(GameObject.Find("UICheat/panels1"));
+        TestWorld.Click("UICheat/NextPanelBtn");
+        Assert.Null(GameObject.Find("UICheat/panels0"));
+        Assert.Equal("Bfg Start Service", GameObject.Find("UICheat/panels1/buttonPanel2Root").GetComponentInChildren<Text>().text);
+        TestWorld.Click("UICheat/NextPanelBtn");
+        Assert.Null(GameObject.Find("UICheat/panels1"));
+        Assert.Equal(10, GameObject.Find("UICheat/panels2/savesRoot").transform.childCount);
         TestWorld.Click("UIMenu/CloseBtn");
         Assert.False(UIMgr.IsOpen(UIMenu.uiName));
     }
@@ -443,15 +453,18 @@ public class ServicesTests : IDisposable
         EngineLoop.Frames(2);
         PlayerData player = PlayerData.Instance;
         int coins = player.currency.GetAmount(CcyType.Coins);
-        TestWorld.Click("UICheat/savesRoot/savePrefab(Clone)/saveBtn");
+        TestWorld.Click("UICheat/PrevPanelBtn");
+        TestWorld.Click("UICheat/panels2/savesRoot/savePrefab(Clone)/saveBtn");
+        TestWorld.Click("UICheat/NextPanelBtn");
         TestWorld.Click("UICheat/panels0/GiveCoinsBtn");
         TestWorld.Click("UICheat/panels0/NextStageUpBtn");
         Assert.Equal(coins + 1000, player.currency.GetAmount(CcyType.Coins));
-        Assert.Equal("3", GameObject.Find("UICheat/nextStageText").GetComponent<Text>().text);
+        Assert.Equal("3", GameObject.Find("UICheat/panels0/nextStageText").GetComponent<Text>().text);
         EngineLoop.Pause(true);
         EngineLoop.Pause(false);
 
-        TestWorld.Click("UICheat/savesRoot/savePrefab(Clone)/loadBtn");
+        TestWorld.Click("UICheat/PrevPanelBtn");
+        TestWorld.Click("UICheat/panels2/savesRoot/savePrefab(Clone)/loadBtn");
         Assert.True(TestWorld.FramesUntil(() => GameObject.Find("UILoading") != null, 60));
         Assert.Null(GameObject.Find("UISplash"));
         GameObject.Find("UILoading").SendMessage("DoLoading");
@@ -465,7 +478,7 @@ public class ServicesTests : IDisposable
     public void AHostPathReachesTheNthOfSameNamedRows()
     {
         string[] commands = { "frames 5", "send UISplash OnClose", "frames 300", "click UITopPanel/Panel/MenuBtn", "frames 2",
-            "click UIMenu/CheatBtn", "frames 2", "click \"UICheat/savesRoot/savePrefab(Clone)#2/saveBtn\"", "quit" };
+            "click UIMenu/CheatBtn", "frames 2", "click UICheat/PrevPanelBtn", "click \"UICheat/panels2/savesRoot/savePrefab(Clone)#2/saveBtn\"", "quit" };
         TextReader oldIn = Console.In;
         Console.SetIn(new StringReader(string.Join("\n", commands)));
         try

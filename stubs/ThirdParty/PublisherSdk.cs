@@ -8,25 +8,33 @@ using UnityEngine;
 /// Sign-in. As a device's SDK keeps its session, a start is signed in to the account kept in the
 /// device's saved data (nobody on a new device); presenting sign-in signs in to the account that
 /// the setting SIGN_IN_ACCOUNT names, else the kept one, else a new local player, and keeps it
-/// there (so two devices that the setting joins share it). Sign-out forgets it.
+/// there (so two devices that the setting joins share it). Sign-out ends the session but keeps
+/// whose account it was, so the next sign-in on the device is the same player; a launch after
+/// sign-out starts signed out.
 /// </summary>
 public static class bfgRave
 {
 	private static string raveId;
 
+	// The kept account's id, and a second line once its session has ended.
 	private static string AccountFile
 	{
 		get { return Path.Combine(Application.persistentDataPath, "SignInAccount.txt"); }
 	}
 
-	// The session: the account kept on the device, read when first asked for.
+	private static string[] Kept
+	{
+		get { return File.Exists(AccountFile) ? File.ReadAllLines(AccountFile) : new string[0]; }
+	}
+
+	// The session: the account kept on the device while its session goes on, read when first asked for.
 	private static string RaveId
 	{
 		get
 		{
-			if (raveId == null && File.Exists(AccountFile))
+			if (raveId == null && Kept.Length == 1)
 			{
-				raveId = File.ReadAllText(AccountFile);
+				raveId = Kept[0];
 			}
 			return raveId;
 		}
@@ -52,7 +60,7 @@ public static class bfgRave
 			raveId = Environment.GetEnvironmentVariable("SIGN_IN_ACCOUNT");
 			if (string.IsNullOrEmpty(raveId))
 			{
-				raveId = "local" + Guid.NewGuid().ToString("N");
+				raveId = Kept.Length > 0 ? Kept[0] : "local" + Guid.NewGuid().ToString("N");
 			}
 			File.WriteAllText(AccountFile, raveId);
 		}
@@ -66,9 +74,12 @@ public static class bfgRave
 
 	public static void logoutCurrentUser()
 	{
-		Debug.Log("bfgRave.logoutCurrentUser: " + raveId + " signed out");
+		Debug.Log("bfgRave.logoutCurrentUser: " + RaveId + " signed out");
+		if (raveId != null)
+		{
+			File.WriteAllLines(AccountFile, new string[] { raveId, "signed out" });
+		}
 		raveId = null;
-		File.Delete(AccountFile);
 	}
 
 	/// <summary>

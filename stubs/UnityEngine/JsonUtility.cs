@@ -211,6 +211,8 @@ namespace UnityEngine
 			}
 			if(typeof(Object).IsAssignableFrom(type))
 			{
+				JsonElement id;
+				if(kind == JsonValueKind.Object && json.TryGetProperty("instanceID", out id)) { return Object.FindById(id.GetInt32()); }
 				if(kind != JsonValueKind.String || refs == null) { return kind == JsonValueKind.Null ? null : Skip; }
 				return refs(json.GetString(), type);
 			}

@@ -7,6 +7,7 @@ namespace UnityEngine
 	public class Object
 	{
 		private static int nextId;
+		private static readonly Dictionary<int, WeakReference<Object>> live = new Dictionary<int, WeakReference<Object>>();
 
 		private string objectName = "";
 		private readonly int instanceId = ++nextId;
@@ -14,7 +15,17 @@ namespace UnityEngine
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 
+		public Object() { live[instanceId] = new WeakReference<Object>(this); }
+
 		public int GetInstanceID() { return instanceId; }
+
+		// The live object with this id (as a JsonUtility text names it), or null.
+		internal static Object FindById(int id)
+		{
+			WeakReference<Object> found;
+			Object o;
+			return live.TryGetValue(id, out found) && found.TryGetTarget(out o) ? o : null;
+		}
 
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
