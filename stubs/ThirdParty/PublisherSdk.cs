@@ -32,9 +32,10 @@ public static class bfgRave
 	{
 		get
 		{
-			if (raveId == null && Kept.Length == 1)
+			string[] kept = raveId == null ? Kept : null;
+			if (kept != null && kept.Length == 1)
 			{
-				raveId = Kept[0];
+				raveId = kept[0];
 			}
 			return raveId;
 		}
@@ -60,7 +61,8 @@ public static class bfgRave
 			raveId = Environment.GetEnvironmentVariable("SIGN_IN_ACCOUNT");
 			if (string.IsNullOrEmpty(raveId))
 			{
-				raveId = Kept.Length > 0 ? Kept[0] : "local" + Guid.NewGuid().ToString("N");
+				string[] kept = Kept;
+				raveId = kept.Length > 0 ? kept[0] : "local" + Guid.NewGuid().ToString("N");
 			}
 			File.WriteAllText(AccountFile, raveId);
 		}
@@ -74,10 +76,11 @@ public static class bfgRave
 
 	public static void logoutCurrentUser()
 	{
-		Debug.Log("bfgRave.logoutCurrentUser: " + RaveId + " signed out");
-		if (raveId != null)
+		string signedOut = RaveId;
+		Debug.Log("bfgRave.logoutCurrentUser: " + signedOut + " signed out");
+		if (signedOut != null)
 		{
-			File.WriteAllLines(AccountFile, new string[] { raveId, "signed out" });
+			File.WriteAllLines(AccountFile, new string[] { signedOut, "signed out" });
 		}
 		raveId = null;
 	}
