@@ -194,7 +194,7 @@ public class CloudSystem : MonoBehaviour
             else
             {
 
-                Dictionary<string, object> respDict = Json.Deserialize(resp.Text) as Dictionary<string, object>;
+                Dictionary<string, object> respDict = Json.Deserialize(resp.Text) as Dictionary<string, object> ?? new Dictionary<string, object>();
 
                 var savekey = "save_data";
                 var detailKey = "detail";
@@ -211,7 +211,7 @@ public class CloudSystem : MonoBehaviour
                     }
                 }
 
-                if (respDict.ContainsKey(savekey))
+                if (respDict.ContainsKey(savekey) && respDict[savekey] is string)
                 {
                     var val = respDict[savekey];
                     if (val is string)
@@ -241,6 +241,7 @@ public class CloudSystem : MonoBehaviour
                                 Debug.Log(string.Format("Conflict triggered by force. Now resolving."));
                             }
 
+                            Coroutine closeConflictCR = null;
                             UIDataConflict.Open(
                                 fakePlayerData,
                                 () =>
@@ -255,6 +256,7 @@ public class CloudSystem : MonoBehaviour
                                     // Unlock before saving, because SaveToCloud fails at once
                                     // while isLocked is true. The save is forced so the server
                                     // takes it even though the session does not match.
+                                    StopCoroutine(closeConflictCR);
                                     isLocked = false;
                                     SaveToCloud((bool status) =>
                                     {
@@ -265,14 +267,15 @@ public class CloudSystem : MonoBehaviour
                                 () =>
                                 {
                                     Debug.Log("Using Local Save.");
+                                    StopCoroutine(closeConflictCR);
                                     isLocked = false;
                                     SaveToCloud(callback, true);
                                 });
 
-                            // Clears the lock once the conflict dialog has opened and then closed,
-                            // whichever choice was made. If the dialog never opens, this keeps
-                            // waiting.
-                            StartCoroutine(OnCloseDataConflictCR());
+                            // Clears the lock once the conflict dialog has opened and then closed
+                            // with no choice made; a choice stops it, as its forced save holds the
+                            // lock until answered. If the dialog never opens, this keeps waiting.
+                            closeConflictCR = StartCoroutine(OnCloseDataConflictCR());
                         }
                         else
                         {
@@ -384,7 +387,7 @@ public class CloudSystem : MonoBehaviour
             else
             {
 
-                Dictionary<string, object> respDict = Json.Deserialize(resp.Text) as Dictionary<string, object>;
+                Dictionary<string, object> respDict = Json.Deserialize(resp.Text) as Dictionary<string, object> ?? new Dictionary<string, object>();
 
                 var detailKey = "detail";
                 var syncKey = "last_sync";
@@ -436,6 +439,8 @@ public class CloudSystem : MonoBehaviour
                 else
                 {
                     Debug.Log(string.Format("Save: Other response."));
+                    isLocked = false;
+                    callback(false);    // failed
                 }
             }
         });
@@ -530,7 +535,7 @@ public class CloudSystem : MonoBehaviour
             else
             {
 
-                Dictionary<string, object> respDict = Json.Deserialize(resp.Text) as Dictionary<string, object>;
+                Dictionary<string, object> respDict = Json.Deserialize(resp.Text) as Dictionary<string, object> ?? new Dictionary<string, object>();
 
                 var syncKey = "last_sync";
                 if (respDict.ContainsKey(syncKey))
