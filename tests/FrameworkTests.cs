@@ -345,6 +345,7 @@ public class FrameworkTests : IDisposable
         Assert.Equal(1234, SecurePrefs.Get<int>("game", "gold"));
         Assert.True(SecurePrefs.Get<bool>("game", "verified"));
         Assert.Equal("none", SecurePrefs.Get("game", "missing", "none"));
+        Assert.Equal(5, SecurePrefs.Get("game", "missing", 5));
     }
 
     [Fact]
@@ -357,6 +358,7 @@ public class FrameworkTests : IDisposable
 
         PlatformData.sessionID = "abc";
         Assert.True(PlatformData.Save());
+        Assert.False(PlatformData.IsDirty());
         TestWorld.Restart();
         Assert.Equal("abc", PlatformData.sessionID);
     }
@@ -445,5 +447,13 @@ public class FrameworkTests : IDisposable
 
         Assert.NotNull(manager.GetAccessToken((r, ok) => results.Add(r), true));
         Assert.True(TestWorld.RunUntil(() => results.Count == 2, 20));
+
+        // A device without a network: the grant fails at once and the next one is sent.
+        Application.internetReachability = NetworkReachability.NotReachable;
+        manager.GetAccessToken((r, ok) => results.Add(r), true);
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Assert.Equal(ApiResponse.GatewayTimeout, results[2]);
+        Assert.NotNull(manager.GetAccessToken((r, ok) => results.Add(r), true));
+        Assert.True(TestWorld.RunUntil(() => results.Count == 4, 20));
     }
 }

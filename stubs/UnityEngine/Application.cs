@@ -19,6 +19,7 @@ namespace UnityEngine
 			}
 		}
 
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		// The device's network: reachable, unless a test sets it to play a device without one.
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 	}
 }

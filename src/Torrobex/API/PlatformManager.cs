@@ -190,6 +190,7 @@ namespace Torrobex.API
 			{
 				request.isDone = true;
 				ApiResponse apiResponse = HandleApiResponse(request, false, false);
+				hasPendingAccessTokenRequest = false;
 				if (callback != null)
 				{
 					callback(apiResponse, false);

@@ -157,9 +157,8 @@ namespace Torrobex.API {
 
 		public static T Get<T>(string profileName, string key, T defaultValue) {
 			T result = Get<T>(profileName, key);
-			// Only null is replaced, so for value types a missing key still yields default(T), not
-			// defaultValue.
-			return result == null ? defaultValue : result;
+			// A missing key or a stored null gives defaultValue.
+			return result == null || !GetProfile(profileName).Contains(key) ? defaultValue : result;
 		}
 
 		/// <summary>
@@ -199,6 +198,7 @@ namespace Torrobex.API {
 
 			if (isDebug) Log.Debug("Written to file: " + fileMainPath);
 
+			dirtyProfiles.Remove(profileName);
 			return true;
 		}
 
