@@ -23,7 +23,8 @@ public class LiveSystem : MonoBehaviour
   }
   /// <summary>
   /// The first instance wins, and a later copy leaves Instance unchanged. Start still subscribes
-  /// every copy, but only the registered one persists across scenes.
+  /// every copy, but only the registered one persists across scenes; each unsubscribes when
+  /// destroyed.
   /// </summary>
   public void Awake()
   {
@@ -38,6 +39,13 @@ public class LiveSystem : MonoBehaviour
     if( instance == this )
     {
       instance = null;
+    }
+
+    EventBus bus = EventBus.Instance;
+    if (bus != null)
+    {
+      bus.OnPlayerDataLoaded -= OnPlayerDataLoaded;
+      bus.OnProgressionChanged -= OnProgressionChanged;
     }
   }
 
@@ -248,13 +256,13 @@ public class LiveSystem : MonoBehaviour
       }
       else
       {
-        // Only a "settings" object is passed on. A missing key or a non-object value reaches the
-        // callback as null, the same as a failed request.
+        // Only a "settings" object is passed on. A body that is not an object, a missing key or a
+        // non-object value reaches the callback as null, the same as a failed request.
         var result = Json.Deserialize(response.Text) as Dictionary<string, object>;
 
         string settingsKey = "settings";
         Dictionary<string, object> settings = null;
-        if (result.ContainsKey(settingsKey) == true)
+        if (result != null && result.ContainsKey(settingsKey) == true)
         {
           Debug.Log("Liveops Success!");
           if (result[settingsKey] is Dictionary<string, object>)

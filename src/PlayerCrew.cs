@@ -325,7 +325,8 @@ public class PlayerCrew : ISerializationCallbackReceiver
 		}
 		
 		var shipConfig = skillInfo.shipSkillConfig;
-		if (shipConfig != null)
+		// Like the drone skill, the ship skill needs a ship to act on; without one its slot holds null.
+		if (shipConfig != null && Level.current != null && Level.current.TheShip != null)
 		{
 			var ship = shipConfig.GenerateIngame(Level.current.TheShip.Actor, false);
 			if (shipSkill != null && !resetCooldowns)

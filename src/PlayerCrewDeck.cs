@@ -84,11 +84,16 @@ public class PlayerCrewDeck : ISerializationCallbackReceiver
 
 		PlayerCrew lastDismissed = null;
 		
-		// When the deck is full the last crew is dismissed to make room.
+		// When the deck is full the last crew is dismissed to make room; a last id that no crew
+		// has any more is dropped.
 		if (currentDeck.Count >= CrewConfig.GetInstance().crewDeckSize)
 		{
 			lastDismissed = GetCurrentDeck().Last();
 			DismissCrew(lastDismissed);
+			if (lastDismissed == null)
+			{
+				currentDeck.RemoveAt(currentDeck.Count - 1);
+			}
 		}
 		
 		currentDeck.Add(playerCrew.Info.id);

@@ -131,10 +131,13 @@ public class ServicesTests : IDisposable
             server.UseInPlatformConfig();
             Add<EventBus>();
             Add<LiveSystem>();
+            // A second copy, which the next scene load destroys, hears nothing after that.
+            Add<LiveSystem>();
             EngineLoop.Frame();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Next");
             Assert.Null(PlayerData.Instance.mods.modified);
 
-            LoadPlayer();
+            Assert.DoesNotContain("couldn't be started", Captured(() => LoadPlayer()));
             Assert.True(TestWorld.RunUntil(() => PlayerData.Instance.mods.modified != null, 20));
         }
     }
@@ -179,6 +182,9 @@ public class ServicesTests : IDisposable
             Assert.Equal(gems.ToString(), dialog.transform.Find("Cloud/Gems").GetComponent<Text>().text);
 
             dialog.GetComponent<UIDataConflict>().OnUseCloudBtn();
+            // The dialog is closed, and its forced save holds the cloud until answered.
+            EngineLoop.Frame();
+            Assert.True(loaded != null || !CloudSystem.Instance.IsCloudEnabled);
             Assert.True(TestWorld.RunUntil(() => loaded != null, 20));
             Assert.True(loaded.Value);
             Assert.Equal(gems, player.currency.GetAmount(CcyType.Gems));
@@ -467,6 +473,10 @@ public class ServicesTests : IDisposable
         TestWorld.Click("UICheat/panels2/savesRoot/savePrefab(Clone)/loadBtn");
         Assert.True(TestWorld.FramesUntil(() => GameObject.Find("UILoading") != null, 60));
         Assert.Null(GameObject.Find("UISplash"));
+        // A crew's contract given on the loading screen, with no level and no ship: the crew joins the deck.
+        Assert.Null(Level.current);
+        PlayerData.Instance.crewDeck.AddContract("gunner");
+        Assert.False(PlayerData.Instance.crewDeck.IsEmpty);
         GameObject.Find("UILoading").SendMessage("DoLoading");
         Assert.True(TestWorld.FramesUntil(() => Level.current != null, 600));
         Assert.Equal(coins, PlayerData.Instance.currency.GetAmount(CcyType.Coins));
@@ -562,6 +572,15 @@ public class ServicesTests : IDisposable
 
             UILoginPrompt.Open().GetComponent<UILoginPrompt>().Login();
             Assert.True(TestWorld.RunUntil(() => player.currency.hasReceivedLoginGems, 20));
+            Assert.True(CloudSystem.Instance.IsCloudEnabled);
+
+            // A record that holds no save: Load answers false and leaves the cloud free.
+            string url = "http://127.0.0.1:" + server.port + "/player/" + bfgRave.currentRaveId() + "/";
+            new System.Net.Http.HttpClient().PutAsync(url, new System.Net.Http.StringContent("{\"save_data\":null,\"force\":\"true\"}")).Wait();
+            bool? loaded = null;
+            CloudSystem.Instance.Load(ok => loaded = ok);
+            Assert.True(TestWorld.RunUntil(() => loaded != null, 20));
+            Assert.False(loaded.Value);
             Assert.True(CloudSystem.Instance.IsCloudEnabled);
         }
     }
