@@ -52,9 +52,8 @@ public class AllLevelsConfig : ScriptableObject
         int sign = forward ? 1 : -1;
         int step = from + sign;
 
-        // Backward searches that reach negative numbers make the modulo negative and the index
-        // throws.
-        while (!configs[step % configs.Count].hasBoss && iter < configs.Count)
+        // Backward searches that reach negative numbers wrap round to the end of the list.
+        while (!configs[(step % configs.Count + configs.Count) % configs.Count].hasBoss && iter < configs.Count)
         {
             step += sign;
             ++iter;

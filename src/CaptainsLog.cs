@@ -58,11 +58,12 @@ public class CaptainsLogSystem : MonoBehaviour {
     }
 
     /// <summary>
-    /// Needs strictly more than minSeconds of stored time.
+    /// Needs the player data, the config and strictly more than minSeconds of stored time.
     /// </summary>
     bool IsReportAvailable()
     {
-        return PlayerData.Instance.captainsLogSeconds > CaptainsLogConfig.GetInstance().minSeconds;
+        return PlayerData.Instance != null && CaptainsLogConfig.GetInstance() != null &&
+            PlayerData.Instance.captainsLogSeconds > CaptainsLogConfig.GetInstance().minSeconds;
     }
 
     /// <summary>

@@ -133,11 +133,11 @@ public class PlayerConsumable : ISerializationCallbackReceiver
 	}
 
 	/// <summary>
-	/// Written with the invariant culture but parsed with the current one.
+	/// Written and parsed with the invariant culture.
 	/// </summary>
 	public void OnAfterDeserialize()
 	{
-		activateRealTime = System.Convert.ToDateTime(activateRealTimeStr);
+		activateRealTime = System.Convert.ToDateTime(activateRealTimeStr, System.Globalization.CultureInfo.InvariantCulture);
 	}
 	private ConsumableInfo cachedInfo;
 }
@@ -228,11 +228,10 @@ public class PlayerConsumables : ISerializationCallbackReceiver
 		for (int i = 0; i < active.Count; i++)
 		{
 			PlayerConsumable c = active[i];
-			// This returns rather than skips, so entries after a null or unknown consumable
-			// contribute no perks.
+			// A null or unknown consumable is skipped; the entries after it still contribute.
 			if (c == null || c.Info == null)
 			{
-				return;
+				continue;
 			}
 
 			for (int j = 0; j < c.Info.perks.Count; j++)

@@ -122,7 +122,7 @@ public static class Progression
     {
         ProgressionConfig progressionConfig = ProgressionConfig.GetInstance();
         
-        return baseEffect * (currentLevel + 1f);
+        return (float)(baseEffect * Math.Pow(progressionConfig.prestigeItemEffectExponent, currentLevel));
     }
 
     public static double StoreCoinsLoot(int baseCost, double level)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Torrobex.API;
 using Torrobex.Game;
@@ -81,11 +82,17 @@ public class PlayerDataTests : IDisposable
         PlayerMods.Profile profile = new PlayerMods.Profile();
         profile.levelConfigs["level_1"] = "{}";
         data.mods.Modify(profile);
+        DateTime used = new DateTime(2020, 5, 25, 7, 8, 9);
+        data.consumables.active.Add(new PlayerConsumable() { consumableId = "gold_x2", activateRealTime = used });
         data.Save();
         string saved = data.ToJson();
 
+        // Read back on a device whose dates are written day first.
         TestWorld.Restart();
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         PlayerData.Instance.Load();
+        CultureInfo.CurrentCulture = culture;
         PlayerData back = PlayerData.Instance;
 
         Assert.NotSame(data, back);
@@ -100,6 +107,7 @@ public class PlayerDataTests : IDisposable
         Assert.True(back.chests.slots[2].locked);
         Assert.Equal("{}", back.mods.modified.levelConfigs["level_1"]);
         Assert.Equal(data.lastSaveTime.ToString(), back.lastSaveTime.ToString());
+        Assert.Equal(used, back.consumables.active[0].activateRealTime);
     }
 
     [Fact]
