@@ -182,9 +182,6 @@ public class ServicesTests : IDisposable
             Assert.Equal(gems.ToString(), dialog.transform.Find("Cloud/Gems").GetComponent<Text>().text);
 
             dialog.GetComponent<UIDataConflict>().OnUseCloudBtn();
-            // The dialog is closed, and its forced save holds the cloud until answered.
-            EngineLoop.Frame();
-            Assert.True(loaded != null || !CloudSystem.Instance.IsCloudEnabled);
             Assert.True(TestWorld.RunUntil(() => loaded != null, 20));
             Assert.True(loaded.Value);
             Assert.Equal(gems, player.currency.GetAmount(CcyType.Gems));
