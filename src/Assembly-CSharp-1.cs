@@ -188,9 +188,8 @@ public class IngameSkill
 		ownerActor = actor;
 		config = skillConfig;
 		isAuto = autoSkill;
-		// Reads config.duration before the null check below, so a null skillConfig fails here
-		// rather than producing a skill with no charges.
-		cachedDuration = config.duration;
+		// A null skillConfig produces a skill with no charges and no duration.
+		cachedDuration = ((skillConfig != null) ? config.duration : 0f);
 		if (skillConfig != null)
 		{
 			for (int i = 0; i < config.chargesCount; i++)
@@ -553,14 +552,13 @@ public class IngameSkill
 
 	private float CalcDuration()
 	{
-		return CalcTimeValue(config.duration);
+		return CalcTimeValue((config != null) ? config.duration : 0f);
 	}
 
 	private float CalcTimeValue(float baseValue)
 	{
-		// The owner is dereferenced here before the null check on the next line, so a null owner
-		// throws in this line.
-		float num = baseValue * ownerActor.SkillSlowdown;
+		// A null owner leaves the base value unscaled.
+		float num = ((ownerActor != null) ? (baseValue * ownerActor.SkillSlowdown) : baseValue);
 		if (ownerActor == null || ownerActor.PerksSystem == null)
 		{
 			return num;

@@ -53,6 +53,8 @@ public class Cannon : MonoBehaviour
         currentVolley = volley;
 
         shotDistance = distance;
+        // Without a target the shot is taken as landing at the muzzle's height.
+        heightDelta = 0f;
         aimVector = CalcAim(target);
         
         if (target != null)
@@ -200,13 +202,13 @@ public class Cannon : MonoBehaviour
         else if (!straightShot && !currentSkill.Config.overrideStraightShot && shotDistance > 0f)
         {
             // Ballistic speed to land shotDistance away from heightDelta above: v = d * sqrt(g /
-            // (2 cos a (h + d tan a)))-style solution; a negative root leaves the default speed.
+            // (2 cos a (h cos a + d sin a))); a negative root leaves the default speed.
             float x = Mathf.Cos(angle);
             float y = Mathf.Sin(angle);
 
             if (x > 0)
             {
-                float quadA = -Physics.gravity.y / (2f * x * (heightDelta + shotDistance * y));
+                float quadA = -Physics.gravity.y / (2f * x * (heightDelta * x + shotDistance * y));
                 if (quadA >= 0f)
                 {
                     projSpeed = shotDistance * Mathf.Sqrt(quadA);

@@ -78,13 +78,13 @@ public class Missile : MonoBehaviour
         BaseEnemy affordableTarget = null;
         BaseEnemy fallbackTarget = null;
 
-        // Walks from farthest to nearest, so affordableTarget ends on the nearest enemy without a
-        // lock; if all are locked, the fallback is the farthest.
-        for (int i = enemyList.Count - 1; i >= 0; --i)
+        // Walks from nearest to farthest, so affordableTarget is the nearest enemy without a lock;
+        // if all are locked, the fallback is the farthest.
+        for (int i = 0; i < enemyList.Count; ++i)
         {
             var enemy = enemyList[i];
 
-            if (fallbackTarget == null)
+            if (i == enemyList.Count - 1)
             {
                 fallbackTarget = enemy;
             }

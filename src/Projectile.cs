@@ -57,10 +57,9 @@ public class Projectile : MonoBehaviour
 		if (attacker == null)
 			return;
 
-		// The delta must be taken before prevPosition is overwritten; the cast then starts at the
-		// current body position.
+		// The delta must be taken before prevPosition is overwritten; the cast starts at the
+		// previous position and sweeps the segment moved in this step.
 		Vector3 delta = body.position - prevPosition;
-		prevPosition = body.position;
 		int hitsCount = 0;
 		if (sphereCollide && collider != null)
 		{
@@ -73,9 +72,10 @@ public class Projectile : MonoBehaviour
 		{			
 			hitsCount = Physics.RaycastNonAlloc(prevPosition, delta.normalized, hits, delta.magnitude, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore);
 		}
-		// At most 10 hits are reported per step, and a hit that explodes the shot can still be
-		// followed by further hits from the same buffer.
-		for (int i = 0; i < hitsCount; i++)
+		prevPosition = body.position;
+		// At most 10 hits are reported per step; once a hit has exploded the shot (and returned
+		// it to the pool), the rest of the buffer is left.
+		for (int i = 0; i < hitsCount && gameObject.activeSelf; i++)
 		{
 			ProcessHit(hits[i]);
 		}

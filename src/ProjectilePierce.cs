@@ -1,5 +1,6 @@
 using UnityEngine;
 using Torrobex.Game;
+using System.Collections.Generic;
 
 /// <summary>
 /// Passes through enemies, damaging each one it touches, and explodes after selfDistructTime of
@@ -9,12 +10,12 @@ public class ProjectilePierce : Projectile
 {
 	[SerializeField] private float selfDistructTime = 5f;
 	
-	private Actor lastTarget;
+	private readonly List<Actor> hitTargets = new List<Actor>();
 	private float timeLeft;
 
 	protected override void OnLaunch()
 	{
-		lastTarget = null;
+		hitTargets.Clear();
 		timeLeft = selfDistructTime;
 	}
 
@@ -31,13 +32,13 @@ public class ProjectilePierce : Projectile
 
 	protected override void OnTargetHit(Actor target, Vector3 pos)
 	{
-		// Only the target it just hit is skipped, so the shot cannot damage it again on the
-		// following steps while still overlapping it.
-		if (lastTarget != null && target == lastTarget)
+		// Every target it has hit is skipped, so the shot cannot damage one again on the
+		// following steps while still overlapping it, nor when it overlaps two at once.
+		if (hitTargets.Contains(target))
 		{
 			return;
 		}
-		lastTarget = target;
+		hitTargets.Add(target);
 
 		if (attacker.DealDamage(skill, target, 1))
 		{

@@ -572,10 +572,13 @@ namespace Torrobex.Game
 				Behaviour.ChooseNewTarget();
 			}
 
+			// PerformAttack executes nothing while dead or without a charge, and then no use is sent.
+			bool used = IsAlive && currentSkill != null && currentSkill.IsChargeAvailable;
 			PerformAttack(Behaviour.CurrentEnemy, false, true);
 
 			//send skill used event
-			EventBus.Instance.PlayerSkillUsed(currentSkill);
+			if (used)
+				EventBus.Instance.PlayerSkillUsed(currentSkill);
 		}
 		public void ResetAllSkillCooldown()
 		{
@@ -955,8 +958,8 @@ namespace Torrobex.Game
 				if (Physics.Raycast(transform.position, dir, out hit, jumpInDistance, layerMask))
 				{
 					// Subtracting half the height keeps the capsule short of a wall hit by the
-					// centre ray.
-					raycastDistance = hit.distance - (height * 0.5f);
+					// centre ray; a wall nearer than that leaves no jump, never a backward one.
+					raycastDistance = Mathf.Max(0f, hit.distance - (height * 0.5f));
 				}
 
 				//limit jump distance if obstacle is less than capsule height (don't go underneath walls)
