@@ -210,8 +210,6 @@ public class Perk
 				somethingHappened = true;
 				break;
 			}
-			// somethingHappened stays false here, so the caller also stores this perk as a timed
-			// effect.
 			case Type.CrateExplode:
 			{
 				if (crateObj != null)
@@ -219,6 +217,7 @@ public class Perk
 					crateObj.DoExplosion();
 				}
 
+				somethingHappened = true;
 				break;
 			}
 		}

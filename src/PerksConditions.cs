@@ -22,7 +22,7 @@ public class PerksConditions : MonoBehaviour
 		/// </summary>
 		public bool Tick(float timeDelta)
 		{
-			if (isForever) return true;
+			if (isForever) return false;
 
 			duration -= timeDelta;
 			return duration < 0f;

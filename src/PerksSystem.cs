@@ -196,7 +196,7 @@ public class PerksSystem : MonoBehaviour
 	public float ModifyValue(Perk.Type type, float value, Actor target)
 	{
 		tmpPerksBuffer.Clear();
-		CollectActivePerks(tmpPerksBuffer, type);
+		CollectActivePerks(tmpPerksBuffer, type, target);
 
 		var totalAmount = value;
 		for (var i = 0; i < tmpPerksBuffer.Count; i++)
