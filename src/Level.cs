@@ -574,11 +574,12 @@ public class Level : MonoBehaviour
 		if (tapOutsideToShowBase)
 			UIMgr.CloseAll(new string[] { "UIDialogue", "UINoRepairTransition" });
 
+		// Cleared on every touch and set when the ray hits an object with a Tappable. This decides
+		// who gets the matching up and move calls.
+		touchedDown = null;
 		RaycastHit hit;
 		if (Physics.Raycast(mouseRay, out hit))
 		{
-			// Set on every ray hit and cleared to null when the hit object has no Tappable. This
-			// decides who gets the matching up and move calls.
 			touchedDown = hit.collider.GetComponent<Tappable>();
 			if (touchedDown != null)
 				touchedDown.HandleTouchDown(InputMgr.mousePosition);

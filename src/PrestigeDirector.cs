@@ -94,6 +94,7 @@ public class PrestigeDirector : MonoBehaviour
 	public void AnimationDone()
 	{
 		cinematicInProgress = false;
+		shipRoot = null;
 
 		if (shipCamera != null)
 		{

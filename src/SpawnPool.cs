@@ -102,10 +102,11 @@ public class SpawnPool : MonoBehaviour
             yield break;
 
         // Deactivated one frame later so the new instance's Awake and Start run before it is
-        // hidden.
+        // hidden, unless Get has handed it out in the meantime.
         yield return null;
 
-        go.SetActive(false);
+        if (!items.Exists(x => x.active && x.go == go))
+            go.SetActive(false);
     }
 
     public GameObject Get(GameObject prefab)

@@ -131,7 +131,7 @@ public class SupportMover : BaseMover
 
         while (Mathf.Abs(angle) < 180)
         {
-            dirToMe = Quaternion.AngleAxis(angle, Vector3.up) * dirToMe;
+            dirToMe = Quaternion.AngleAxis(angle, Vector3.up) * (transform.position - attackTarget.position);
 
             if (!Physics.Raycast(attackTarget.position, dirToMe, dirToMe.magnitude, mask))
             {
@@ -139,9 +139,9 @@ public class SupportMover : BaseMover
             }
 
             step++;
-            // Each step rotates further than the last and flips direction: +45, then -90, then
-            // +135, so the vector swings 45, -45, 90 degrees from the start before the loop ends
-            // at |angle| 180.
+            // Each step moves the angle further than the last and flips direction: +45, then -90,
+            // then +135, so the directions tried are 0, 45, -45, 90, -90, 135 and -135 degrees
+            // from the side this unit is on before the loop ends at |angle| 180.
             angle += angleStep * step * (step % 2 <= 0 ? -1 : 1);
         }
 

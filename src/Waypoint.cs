@@ -98,12 +98,13 @@ public class Waypoint
 
         if (prevWp == null)
         {
+            cachedPathDistance = 0f;
             return;
         }
 
-        // Cumulative length from the first waypoint, measured in local space; the first waypoint
-        // keeps 0.
-        cachedPathDistance = prevWp.cachedPathDistance + Vector3.Distance(prevWp.localPosition, localPosition);
+        // Cumulative length from the first waypoint, measured in local space, on the previous
+        // waypoint's distance rebuilt if dirty; the first waypoint has 0.
+        cachedPathDistance = prevWp.PathDistance + Vector3.Distance(prevWp.localPosition, localPosition);
     }
 
     private void CalcMaxRadius()

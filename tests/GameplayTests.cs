@@ -169,7 +169,7 @@ public class GameplayTests : IDisposable
 
     // Issues 19 and 23: a gunner in the crew deck brings its drone into the next stage, armed with
     // its skill; the drone keeps up with the sailing ship and shoots from its muzzle at an enemy in
-    // its sight.
+    // its sight, at the speed that brings the ball down at the enemy's range.
     [Fact]
     public void AGunnerInTheCrewDeckBringsItsDroneWhichFollowsTheShipAndShoots()
     {
@@ -182,10 +182,22 @@ public class GameplayTests : IDisposable
         Vector3 spawn = drone.transform.position;
         Transform muzzle = drone.transform.Find("CannonSlot/DroneCannon/Muzzle");
         bool shot = false;
+        float miss = float.NaN;
         EventBus.Instance.OnSkillExecutionMoment += (source, target, skill) =>
-            shot |= source == drone && target != null && UnityEngine.Object.FindObjectsOfType<Projectile>().Any(p => p.transform.position == muzzle.position);
+        {
+            Projectile ball = UnityEngine.Object.FindObjectsOfType<Projectile>().FirstOrDefault(p => p.transform.position == muzzle.position);
+            if (shot || source != drone || target == null || ball == null)
+                return;
+            shot = true;
+            // Sent at the cannon's least elevation (5 degrees) with the speed given, the ball
+            // comes down to the target's height at the target's range.
+            Vector3 to = target.transform.position - muzzle.position;
+            float v = ball.GetComponent<Rigidbody>().velocity.magnitude, d = new Vector2(to.x, to.z).magnitude, a = 5f * Mathf.Deg2Rad;
+            miss = d * Mathf.Tan(a) - to.y - 9.81f * d * d / (2f * v * v * Mathf.Cos(a) * Mathf.Cos(a));
+        };
 
         Assert.True(TestWorld.FramesUntil(() => shot, 3000));
+        Assert.InRange(miss, -0.0005f, 0.0005f);
         Vector3 ship = Level.current.TheShip.transform.position;
         Assert.True(Vector3.Distance(ship, spawn) > 40);
         Assert.True(Vector3.Distance(ship, drone.transform.position) < 20);
@@ -512,6 +524,17 @@ public class GameplayTests : IDisposable
         Assert.True(TestWorld.FramesUntil(() => level.CurrentState == Level.State.Completed, 90));
     }
 
+    // An enemy spawned in the frame the cell's pool makes its instances stays out after it.
+    [Fact]
+    public void AnEnemySpawnedInThePoolsFirstFrameStaysOut()
+    {
+        TestWorld.CloseSplash();
+        Assert.True(TestWorld.FramesUntil(() => GameObject.Find("Crab(Clone)") != null, 600));
+        EventBus.Instance.SpawnEnemy(Point("Enemy3"));
+        EngineLoop.Frame();
+        Assert.True(Spawned<BaseEnemy>("Enemy3").gameObject.activeSelf);
+    }
+
     [Fact]
     public void LeavingAPointTakesBackWhatItSpawnedUnlessItIsInUse()
     {
@@ -569,6 +592,10 @@ public class GameplayTests : IDisposable
         Assert.Equal(100f, path.ForwardDistance(last, path.waypoints[0]), 2);
         Assert.Equal(220f, path.ForwardDistance(last, path.waypoints[1]), 2);
         Assert.Equal(100f, path.ShortestDistance(path.waypoints[0], last), 2);
+
+        // A point inserted halfway between the last two leaves the last one's distance as it was.
+        path.InsertPoint(path.waypoints.Count - 2);
+        Assert.Equal(740f, last.PathDistance, 2);
     }
 
     // Under the wheel's x5 a tapped chest gives five times its coins.
