@@ -136,7 +136,7 @@ public class IslandConstructor : MonoBehaviour
 					go.transform.SetParent(transform,false);
 					go.transform.localPosition = CellToPos(i,j);
 					go.transform.Rotate(Vector3.up, -90f * rotation + 180f);
-				Torrobex.Game.Util.SetStaticRecursively(go,true);
+					Torrobex.Game.Util.SetStaticRecursively(go,true);
 				}
 
 			}
