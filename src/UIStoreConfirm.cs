@@ -131,8 +131,8 @@ public class UIStoreConfirm : MonoBehaviour
 	public void OnPurchase()
 	{
 		if(info == null){ return; }
-		// Guards against repeat taps while a payment or ad is in progress. The flag resets only in
-		// Start.
+		// Guards against repeat taps while a payment or ad is in progress. The flag resets in Start,
+		// and when the payment fails or the ad ends unfinished, so the player may tap again.
 		if(isPurchaseLocked)
 		{
 			return;
@@ -158,6 +158,7 @@ public class UIStoreConfirm : MonoBehaviour
 		else
 		{
 			// The purchase begins and the dialog closes only after TryPay succeeds.
+			isPurchaseLocked = PlayerData.Instance.CanAfford(price);
 			PlayerData.Instance.TryPay(price, () => {	
 				EventBus.Instance.StoreItemBeginPurchase(info);
 				UIMgr.Close(uiName);
@@ -165,8 +166,16 @@ public class UIStoreConfirm : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A skipped or failed ad grants nothing and leaves the dialog open.
+	/// </summary>
 	public void AdCompleted(bool wasCompleted)
 	{
+		if(!wasCompleted)
+		{
+			isPurchaseLocked = false;
+			return;
+		}
 		EventBus.Instance.StoreItemBeginPurchase(info);
 		EventBus.Instance.StoreWatchAd(info);
 		UIMgr.Close(uiName);

@@ -49,6 +49,7 @@ public class RewardDataTests : IDisposable
 
     public void Dispose()
     {
+        VungleMgr.adSkipped = false;
         world.Dispose();
     }
 
@@ -104,6 +105,17 @@ public class RewardDataTests : IDisposable
         GameObject.Find(UIStoreConfirm.uiName).SendMessage("OnPurchase");
         Assert.Equal(coins - 50, data.currency.GetAmount(CcyType.Coins));
         Assert.Equal(1, Count(data, "boss_ticket"));
+
+        // A skipped ad gives nothing and leaves the dialog to try again; a watched one gives the boost.
+        boosts.GetChild(0).GetComponent<Button>().onClick.Invoke();
+        EngineLoop.Frames(2);
+        VungleMgr.adSkipped = true;
+        GameObject.Find(UIStoreConfirm.uiName).SendMessage("OnPurchase");
+        Assert.Equal(0, Count(data, "attack_boost"));
+        Assert.True(UIMgr.IsOpen(UIStoreConfirm.uiName));
+        VungleMgr.adSkipped = false;
+        GameObject.Find(UIStoreConfirm.uiName).SendMessage("OnPurchase");
+        Assert.Equal(1, Count(data, "attack_boost"));
     }
 
     [Fact]

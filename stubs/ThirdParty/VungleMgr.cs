@@ -2,8 +2,13 @@
 using System;
 using UnityEngine;
 
+/// <summary>
+/// Every ad plays to its end; only a test may set adSkipped, which ends the next ads unfinished.
+/// </summary>
 public static class VungleMgr
 {
+	public static bool adSkipped = false;
+
 	public static void Initialize()
 	{
 		Debug.Log("VungleMgr.Initialize");
@@ -15,11 +20,11 @@ public static class VungleMgr
 	}
 
 	/// <summary>
-	/// The ad plays to its end at once: the callback hears that it was completed.
+	/// The ad ends at once: the callback hears whether it was completed.
 	/// </summary>
 	public static void PlayAd(Action<bool> onAdEnd)
 	{
-		Debug.Log("VungleMgr.PlayAd: ad played to its end");
-		onAdEnd(true);
+		Debug.Log("VungleMgr.PlayAd: " + (adSkipped ? "ad skipped" : "ad played to its end"));
+		onAdEnd(!adSkipped);
 	}
 }
