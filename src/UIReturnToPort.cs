@@ -53,7 +53,7 @@ public class UIReturnToPort : MonoBehaviour
 
             if (levelsTxt != null)
             {
-                levelsTxt.text = playerData.stats.GetStat(StatType.LevelReached, StatScope.Global).ToString();
+                levelsTxt.text = playerData.stats.GetStat(StatType.LevelReached, StatScope.Adventure).ToString();
             }
 
             if (chestsTxt != null)

@@ -342,8 +342,12 @@ public class ScreensTests : IDisposable
         Data.GiveCurrency(crowns);
         Assert.Equal("3", Txt("UIPortPrestige/Crowns"));
 
+        // The run's summary counts this run's levels, not the furthest ever reached.
+        Data.stats.SetStat(StatType.LevelReached, StatScope.Global, 11);
+        Data.stats.SetStat(StatType.LevelReached, StatScope.Adventure, 1);
         Press("UIPortPrestige", "OnReturnToPortBtn");
         Assert.True(UIMgr.IsOpen(UIReturnToPort.uiName));
+        Assert.Equal("1", Txt("UIPort/levelsTxt"));
     }
 
     [Fact]
