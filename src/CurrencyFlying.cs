@@ -334,7 +334,11 @@ public class CurrencyFlying : MonoBehaviour
 		{
 			ccyFlying.StartFly(to, texture, flyTime, fullDelay);
 		}
-		// Ends when the flying object finishes; with no CurrencyFlyingObject it never ends.
-		yield return new WaitUntil(() => ccyFlying != null && !ccyFlying.IsFlying);
+		// Ends when the flying object finishes; with no CurrencyFlyingObject it never ends. Checked
+		// each step, as RunParallelCR steps through a nested wait without waiting on it.
+		while (ccyFlying == null || ccyFlying.IsFlying)
+		{
+			yield return null;
+		}
 	}
 }
