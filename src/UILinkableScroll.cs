@@ -63,8 +63,10 @@ public class UILinkableScroll : MonoBehaviour,
         if (isTargeting)
         {
             // Moves 10% of the remaining distance each frame, so speed depends on frame rate.
-            // Example: 100 units away leaves 90 after one frame and about 35 after ten.
-            if (!Mathf.Approximately(0f, (scrollRect.content.anchoredPosition - targetPosition).magnitude))
+            // Example: 100 units away leaves 90 after one frame and about 35 after ten. Each axis is
+            // compared against the target's size, as the step stops a few float steps short of it.
+            var position = scrollRect.content.anchoredPosition;
+            if (!Mathf.Approximately(position.x, targetPosition.x) || !Mathf.Approximately(position.y, targetPosition.y))
             {
                 scrollRect.content.anchoredPosition = Vector2.Lerp(scrollRect.content.anchoredPosition, targetPosition, 0.1f);
             } else {
