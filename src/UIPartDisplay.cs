@@ -208,8 +208,8 @@ public class UIPartDisplay : MonoBehaviour
             perkDisplays.Clear();
             Torrobex.Game.Util.DestroyAllChildrenClones(perksRoot.gameObject);
             // Sorting by -1 and 1 puts perks with specialUIDisplay first while keeping the rest in
-            // their rolled order.
-            var rolledPerks = partInst.rolledPerks.OrderBy(it => it.specialUIDisplay ? -1 : 1);
+            // their rolled order. An info-only display has no instance, so no rolled perks.
+            var rolledPerks = (partInst != null ? partInst.rolledPerks : new List<Perk>()).OrderBy(it => it.specialUIDisplay ? -1 : 1);
             foreach (var perk in rolledPerks)
             {
                 if (perk == null)
@@ -281,8 +281,11 @@ public class UIPartDisplay : MonoBehaviour
         // Equip and unequip need a living player; the other buttons ignore this.
         bool playerAlive = Level.current.TheShip.Actor.IsAlive;
 
-		// Without an instance the level shows as 1.
+		// Without an instance the level shows as 1, and the part counts as identified with the
+		// power of that level.
 		int level = partInst == null ? 1 : partInst.level;
+		bool identified = partInst == null || partInst.identified;
+		float power = partInst == null ? (float)Progression.PartPower(level, partInfo.type) : partInst.Power();
 
         if (partLevelTxt != null)
             partLevelTxt.text = partInst == null || partInst.identified ? I2LocUtil.GetParam(PartsConfig.GetInstance().levelLoc, level) : I2LocUtil.Get(PartsConfig.GetInstance().unknownLoc);
@@ -302,7 +305,7 @@ public class UIPartDisplay : MonoBehaviour
 
         if (equipBtn != null)
         {
-            equipBtn.gameObject.SetActive(!isEquipped && partInst.identified && PlayerFeatureExtension.IsVisible(PlayerFeature.UpgradeIdentifyAndEquip));
+            equipBtn.gameObject.SetActive(!isEquipped && identified && PlayerFeatureExtension.IsVisible(PlayerFeature.UpgradeIdentifyAndEquip));
             equipBtn.interactable = playerAlive && PlayerFeatureExtension.IsUnlocked(PlayerFeature.UpgradeIdentifyAndEquip);
         }
         if (unequipBtn != null)
@@ -317,17 +320,17 @@ public class UIPartDisplay : MonoBehaviour
         }
         if (identifyBtn != null)
         {
-            identifyBtn.gameObject.SetActive(!partInst.identified && PlayerFeatureExtension.IsVisible(PlayerFeature.UpgradeIdentifyAndEquip));
+            identifyBtn.gameObject.SetActive(!identified && PlayerFeatureExtension.IsVisible(PlayerFeature.UpgradeIdentifyAndEquip));
             identifyBtn.interactable = PlayerFeatureExtension.IsUnlocked(PlayerFeature.UpgradeIdentifyAndEquip);
         }
         if (infoBtn != null)
         {
-            infoBtn.gameObject.SetActive(partInst.identified && PlayerFeatureExtension.IsVisible(PlayerFeature.UpgradeInfo));
+            infoBtn.gameObject.SetActive(identified && PlayerFeatureExtension.IsVisible(PlayerFeature.UpgradeInfo));
             infoBtn.interactable = PlayerFeatureExtension.IsUnlocked(PlayerFeature.UpgradeInfo);
         }
         if(sellBtn != null)
         {
-            sellBtn.gameObject.SetActive(!isEquipped && PlayerFeatureExtension.IsVisible(PlayerFeature.UpgradeOthers));
+            sellBtn.gameObject.SetActive(!isEquipped && partInst != null && PlayerFeatureExtension.IsVisible(PlayerFeature.UpgradeOthers));
             sellBtn.interactable = PlayerFeatureExtension.IsUnlocked(PlayerFeature.UpgradeOthers);
         }
 
@@ -336,7 +339,7 @@ public class UIPartDisplay : MonoBehaviour
             levelupPriceDisplay.Fill(partInst.LevelUpPrice(), true);
         }
 
-        if (sellPriceDisplay != null)
+        if (sellPriceDisplay != null && partInst != null)
         {
             sellPriceDisplay.Fill(partInst.SellPrice());
         }
@@ -345,11 +348,11 @@ public class UIPartDisplay : MonoBehaviour
         // holds this part.
         var otherInst = slotInst == null || slotInst.IsEmpty() || slotInst.part == partInst ? null : slotInst.part;
         var powerColor = powerEqualColor;
-        if (otherInst != null && partInst.identified)
+        if (otherInst != null && identified)
         {
             // Powers are floored before comparing, so 10.2 against 10.9 counts as equal and keeps
             // the equal colour.
-            var thisPower = Mathf.FloorToInt(partInst.Power());
+            var thisPower = Mathf.FloorToInt(power);
             var otherPower = Mathf.FloorToInt(otherInst.Power());
             if (thisPower > otherPower)
                 powerColor = powerHigherColor;
@@ -364,7 +367,7 @@ public class UIPartDisplay : MonoBehaviour
 
         if (powerValueTxt != null)
         {
-            powerValueTxt.text = partInst.identified ? Mathf.FloorToInt(partInst.Power()).ToString() : I2LocUtil.Get(PartsConfig.GetInstance().unknownLoc);
+            powerValueTxt.text = identified ? Mathf.FloorToInt(power).ToString() : I2LocUtil.Get(PartsConfig.GetInstance().unknownLoc);
             powerValueTxt.color = powerColor;
         }
 
@@ -398,7 +401,7 @@ public class UIPartDisplay : MonoBehaviour
             return;
         if (slotInst == null)
         {
-            Torrobex.Log.Warning("Missing slot for part " + partInst.Info.id);
+            Torrobex.Log.Warning("Missing slot for part " + partInfo.id);
             return;
         }
         
