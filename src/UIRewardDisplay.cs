@@ -48,7 +48,7 @@ public class UIRewardDisplay : MonoBehaviour
 
         if (priceDisplay != null)
         {
-            priceDisplay.gameObject.SetActive(!reward.currency.IsEmpty());
+            priceDisplay.gameObject.SetActive(!reward.NoCcy);
             priceDisplay.Fill(reward.currency , false);
         }
 
@@ -59,7 +59,7 @@ public class UIRewardDisplay : MonoBehaviour
             {
                 // Duplicate crew ids fold into one entry with a count, for example three of the
                 // same contract show once as x3.
-                var groups = reward.contracts.GroupBy(x => x).ToList();
+                var groups = (reward.contracts ?? Enumerable.Empty<string>()).GroupBy(x => x).ToList();
 
                 foreach (var group in groups)
                 {
@@ -76,7 +76,7 @@ public class UIRewardDisplay : MonoBehaviour
                     display.transform.SetParent(contractsRoot.transform, false);
                 }
 
-                contractsRoot.gameObject.SetActive(reward.contracts.Count > 0);
+                contractsRoot.gameObject.SetActive(!reward.NoContracts);
             }                          
         }
 
@@ -87,7 +87,7 @@ public class UIRewardDisplay : MonoBehaviour
             {
                 // Consumables are grouped by id in the same way, one entry per kind with its
                 // count.
-                var groups = reward.consumables.GroupBy(x => x).ToList();
+                var groups = (reward.consumables ?? Enumerable.Empty<string>()).GroupBy(x => x).ToList();
 
                 foreach (var group in groups)
                 {
@@ -102,7 +102,7 @@ public class UIRewardDisplay : MonoBehaviour
                     display.transform.SetParent(consumablesRoot.transform, false);
                 }
 
-                consumablesRoot.gameObject.SetActive(reward.consumables.Count > 0);
+                consumablesRoot.gameObject.SetActive(!reward.NoConsumables);
             }
         }
     }
