@@ -130,9 +130,9 @@ public class UIBase : MonoBehaviour
         if (prevLevelTxt != null)
         {
             prevLevelTxt.text = string.Format("{0}", currLevelNum - 1);
-            // Hides the previous number only when the shown level is 0 or below, which a stored
-            // level of -1 would give.
-            prevLevelTxt.gameObject.SetActive(currLevelNum > 0);
+            // Hides the previous number when the shown level is the first, which has no level
+            // before it.
+            prevLevelTxt.gameObject.SetActive(currLevelNum > 1);
         }
         if (currLevelTxt != null)
         {

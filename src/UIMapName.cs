@@ -31,9 +31,10 @@ public class UIMapName : MonoBehaviour
     void Start()
     {
         var level = Level.current;
-        // Without a current level nothing is filled in, and CloseCR is not started.
+        // Without a current level nothing is filled in, but the card still closes.
         if (level == null)
         {
+            StartCoroutine(CloseCR());
             return;
         }
         

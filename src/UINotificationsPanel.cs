@@ -134,7 +134,7 @@ public class UINotificationsPanel : MonoBehaviour
         newNotif.transform.localScale = Vector3.one;
         newNotif.transform.localRotation = Quaternion.identity;
         // Keeps the x and y but zeroes local z so the button sits flat on the canvas.
-        newNotif.transform.localPosition = new Vector3(newNotif.transform.position.x, newNotif.transform.position.y, 0);
+        newNotif.transform.localPosition = new Vector3(newNotif.transform.localPosition.x, newNotif.transform.localPosition.y, 0);
         newNotif.Count = count;
         newNotif.Type = type;
         activeNotifs.Add(newNotif);
