@@ -289,7 +289,11 @@ public class CurrencyFlying : MonoBehaviour
 		{
 			yield break;
 		}
-		yield return new WaitForSeconds(fullDelay);
+		// Waited step by step, as RunParallelCR steps through a nested wait without waiting on it.
+		for (float waited = 0f; waited < fullDelay; waited += Time.deltaTime)
+		{
+			yield return null;
+		}
 		var canvas = to.GetComponentInParent<Canvas>();
 		if (canvas == null)
 		{
