@@ -289,7 +289,11 @@ public class CurrencyFlying : MonoBehaviour
 		{
 			yield break;
 		}
-		yield return new WaitForSeconds(fullDelay);
+		// Waited step by step, as RunParallelCR steps through a nested wait without waiting on it.
+		for (float waited = 0f; waited < fullDelay; waited += Time.deltaTime)
+		{
+			yield return null;
+		}
 		var canvas = to.GetComponentInParent<Canvas>();
 		if (canvas == null)
 		{
@@ -334,7 +338,11 @@ public class CurrencyFlying : MonoBehaviour
 		{
 			ccyFlying.StartFly(to, texture, flyTime, fullDelay);
 		}
-		// Ends when the flying object finishes; with no CurrencyFlyingObject it never ends.
-		yield return new WaitUntil(() => ccyFlying != null && !ccyFlying.IsFlying);
+		// Ends when the flying object finishes; with no CurrencyFlyingObject it never ends. Checked
+		// each step, as RunParallelCR steps through a nested wait without waiting on it.
+		while (ccyFlying == null || ccyFlying.IsFlying)
+		{
+			yield return null;
+		}
 	}
 }
