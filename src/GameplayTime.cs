@@ -28,9 +28,8 @@ public static class GameplayTime
 		}
 		else
 		{
-			// Tweens over 0.5 s; the tween itself is subject to DOTween's timing settings, which
-			// may follow the time scale it changes.
-			DOTween.To((x) => { Time.timeScale = x;}, Time.timeScale, scale, 0.5f);
+			// Tweens over 0.5 s of real time, so the time scale it changes does not slow it.
+			DOTween.To((x) => { Time.timeScale = x;}, Time.timeScale, scale, 0.5f).SetUpdate(true);
 		}
 	}
 }

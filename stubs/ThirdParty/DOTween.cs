@@ -7,13 +7,14 @@ namespace DG.Tweening.Core
 	public delegate void DOSetter<in T>(T pNewValue);
 
 	/// <summary>
-	/// The hidden object's script: its Update advances every tween by the frame's scaled time.
+	/// The hidden object's script: its Update advances every tween by the frame's scaled time, or
+	/// its unscaled time for a tween set to update independently.
 	/// </summary>
 	public class DOTweenComponent : MonoBehaviour
 	{
 		void Update()
 		{
-			DOTween.Update(Time.deltaTime);
+			DOTween.Update(Time.deltaTime, Time.unscaledDeltaTime);
 		}
 	}
 }
@@ -28,11 +29,18 @@ namespace DG.Tweening
 		internal bool isActive = true;
 		internal bool isPlaying = true;
 		internal bool inSequence;
+		internal bool isIndependentUpdate;
 		private TweenCallback onComplete;
 
 		public Tween OnComplete(TweenCallback action)
 		{
 			onComplete = action;
+			return this;
+		}
+
+		public Tween SetUpdate(bool isIndependentUpdate)
+		{
+			this.isIndependentUpdate = isIndependentUpdate;
 			return this;
 		}
 
@@ -234,14 +242,14 @@ namespace DG.Tweening
 			return tween;
 		}
 
-		internal static void Update(float dt)
+		internal static void Update(float dt, float unscaledDt)
 		{
 			// A sequence advances the tweens joined to it.
 			foreach (Tween t in tweens.ToArray())
 			{
 				if (!t.inSequence)
 				{
-					t.Update(dt);
+					t.Update(t.isIndependentUpdate ? unscaledDt : dt);
 				}
 			}
 			tweens.RemoveAll(t => !t.isActive);

@@ -15,6 +15,8 @@ namespace UnityEngine
 
 		public static float unscaledTime { get { return unscaledNow; } }
 
+		public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
+
 		public static float fixedTime { get { return fixedNow; } }
 
 		public static float fixedDeltaTime { get { return 0.02f; } }
