@@ -53,7 +53,7 @@ public class AllLevelsConfig : ScriptableObject
         int step = from + sign;
 
         // Backward searches that reach negative numbers wrap round to the end of the list.
-        while (!configs[(step % configs.Count + configs.Count) % configs.Count].hasBoss && iter < configs.Count)
+        while (!configs[(int)Mathf.Repeat(step, configs.Count)].hasBoss && iter < configs.Count)
         {
             step += sign;
             ++iter;
