@@ -43,7 +43,7 @@ namespace Torrobex.Game
 		int charLevel = 0;
 
 		List<IngameSkill> skills = null;
-		IngameSkill autoSkillOveride = null;
+		IngameSkill autoSkillOverride = null;
 		IngameSkill autoSkill = null;
 		IngameSkill currentSkill = null;
 		float skillSlowdown = 0f;
@@ -301,9 +301,9 @@ namespace Torrobex.Game
 			{
 				skills[i].Update();
 			}
-			if (autoSkillOveride != null)
+			if (autoSkillOverride != null)
 			{
-				autoSkillOveride.Update();
+				autoSkillOverride.Update();
 			}
 
 			// The stun ends on the first frame after stunEndTime, not exactly at that time.
@@ -593,14 +593,14 @@ namespace Torrobex.Game
 		}
 		public void SetAutoSkillOverride(IngameSkill overrideSkill)
 		{
-			autoSkillOveride = overrideSkill;
+			autoSkillOverride = overrideSkill;
 		}
 		IngameSkill ExtractAutoSkill()
 		{
 			IngameSkill skill = autoSkill;
-			if (autoSkillOveride != null)
+			if (autoSkillOverride != null)
 			{
-				skill = autoSkillOveride;
+				skill = autoSkillOverride;
 			}
 
 			return skill;
