@@ -737,7 +737,7 @@ namespace Torrobex.Game
 			// Miss chance is nonzero only against Player targets, before the target's dodge perks
 			// are applied. For example, a dodgeChance of 0.1 makes roughly one in ten hits call
 			// Miss.
-			float missDamage = forceBaseDamage ? IngameSkill.CalcPlayerSkillDamage() * damagePortion : skill.GetDamage() * damagePortion;
+			float damage = forceBaseDamage ? IngameSkill.CalcPlayerSkillDamage() * damagePortion : skill.GetDamage() * damagePortion;
 			float missChance = 0f;
 			if (target.type == ActorType.Player)
 			{
@@ -750,14 +750,14 @@ namespace Torrobex.Game
 				//apply perks with this perk system, or player perks system
 				if (perksSystem != null)
 				{
-					missDamage = perksSystem.ModifyDamageOut(missDamage, skill.IsAuto, target);
+					damage = perksSystem.ModifyDamageOut(damage, skill.IsAuto, target);
 				}
 				else
 				{
 					// A player-side actor without its own perks uses the player's perks, with
 					// isAuto forced to false.
 					PerksSystem plPerks = HSUtil.GetPlayerPerksSystem();
-					missDamage = plPerks.ModifyDamageOut(missDamage, false, target);
+					damage = plPerks.ModifyDamageOut(damage, false, target);
 				}
 			}
 			//miss tweak
@@ -773,7 +773,7 @@ namespace Torrobex.Game
 			}
 			else
 			{
-				target.Hit(this, missDamage, skill, volley);
+				target.Hit(this, damage, skill, volley);
 			}
 			return hitLanded;
 		}
