@@ -18,7 +18,7 @@ namespace Torrobex.Game
 	/// </summary>
 	public class Actor : MonoBehaviour
 	{
-		[SerializeField] ActorType type = 0;
+		[SerializeField] ActorType type = ActorType.Player;
 		[SerializeField] ChestSpawnPreset lootPreset = null;
 		[SerializeField] UIProgressBar hpProgress = null;
 		[SerializeField] GameObject ripple = null;
