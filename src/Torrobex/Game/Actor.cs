@@ -409,9 +409,9 @@ namespace Torrobex.Game
 
 			// A busy player-side actor that is running a non-default skill, or no skill at all,
 			// keeps its current action instead of pulling a new skill.
-			bool forceDefaultSkill = (type == ActorType.Player || type == ActorType.Support) && currentSkill != skills[0];
+			bool playerSideOffAutoSkill = (type == ActorType.Player || type == ActorType.Support) && currentSkill != skills[0];
 
-			if (!idle && forceDefaultSkill)
+			if (!idle && playerSideOffAutoSkill)
 			{
 				return;
 			}
