@@ -55,7 +55,7 @@ namespace Torrobex.API
 					return;
 				}
 
-				HashSet<int> temp = new HashSet<int>();
+				HashSet<int> fetchedIds = new HashSet<int>();
 				// A missing server_time gives null, which Convert.ToDateTime turns into
 				// DateTime.MinValue. The same holds for expires_on below.
 				string serverTimestamp = GetDictVal<string>(responseDict, "server_time");
@@ -80,7 +80,7 @@ namespace Torrobex.API
 						Convert.ToInt32 (notifDict ["attachment_quantity"]);
 					Notification notification = new Notification(notifId, notifType, notifTitle, notifMessage, 
 						notifTimestamp, Convert.ToDateTime(expiresOnString), serverTime, attachmentCode, attachmentQuantity, retrievalTime);
-					temp.Add(notifId);
+					fetchedIds.Add(notifId);
 
 					notifications.Add(notification);
 					Log.Debug("Notification: id=" + notification.id 
@@ -90,7 +90,7 @@ namespace Torrobex.API
 
 				// Drops read ids the server no longer returns, so the cache never outgrows the
 				// current inbox.
-				readCache.RemoveWhere(cachedId => !temp.Contains(cachedId));
+				readCache.RemoveWhere(cachedId => !fetchedIds.Contains(cachedId));
 				Log.Debug("readCache size: " + readCache.Count);
 			};
 
