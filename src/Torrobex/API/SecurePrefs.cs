@@ -44,9 +44,7 @@ namespace Torrobex.API {
 				string s = Crypto.Decrypt(result);
 				if (string.IsNullOrEmpty(s)) throw new Exception("Decryption failed");
 				if (isDebug) Log.Debug(s);
-				System.Collections.IDictionary dict = (System.Collections.IDictionary) Json.Deserialize(s);
-
-				return dict;
+				return (IDictionary) Json.Deserialize(s);
 			} 
 			catch (Exception ex) {
 				if (isDebug) Log.Warning("Exception caught: " + ex.Message);
@@ -121,8 +119,7 @@ namespace Torrobex.API {
 			// Later casts require profile to be a Dictionary<string, object>.
 			localCache[profileName] = profile;
 			Log.Debug("SetProfile: " + profileName);
-			bool b = Save(profileName);
-			return b;
+			return Save(profileName);
 		}
 
 		/// <summary>
