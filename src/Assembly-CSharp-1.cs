@@ -292,7 +292,7 @@ public class IngameSkill
 		}
 		else
 		{
-			if (config.spawnWhen == SpawnMoment.Immidiate)
+			if (config.spawnWhen == SpawnMoment.Immediate)
 			{
 				ownerActor.StartCoroutine(DoSpawnsCR(target));
 			}

@@ -58,7 +58,7 @@ public enum PlacementType
 public enum SpawnMoment
 {
     None = 0,
-    Immidiate = 1,
+    Immediate = 1,
     OnMeleeHit = 2,
     OnVolleyHit = 3
 }
