@@ -23,7 +23,7 @@ public class CurrencyFlying : MonoBehaviour
     private readonly List<string> contractsToFly = new List<string>();
     private readonly List<Price> pricesInFly = new List<Price>();
 	
-	public bool IsPriceFLying(Price price)
+	public bool IsPriceFlying(Price price)
 	{
 		return pricesInFly.Contains(price);
 	}

@@ -168,7 +168,7 @@ public class UIBase : MonoBehaviour
 
         // Repeats the Merman button check after a real-time delay, so a feature that becomes
         // visible or unlocked during that time is picked up without reopening the screen.
-        StartCoroutine(ActivateBessingCR());
+        StartCoroutine(ActivateBlessingCR());
     }
 
     /// <summary>
@@ -340,7 +340,7 @@ public class UIBase : MonoBehaviour
         UpdateNotifications();
     }
 
-    private IEnumerator ActivateBessingCR()
+    private IEnumerator ActivateBlessingCR()
     {
         yield return new WaitForSecondsRealtime(tmpBlessingDelay);
         if (mermandoBtn != null)

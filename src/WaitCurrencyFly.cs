@@ -18,7 +18,7 @@ public class WaitCurrencyFly : CustomYieldInstruction
         get
         {
             // Throws if no CurrencyFlying instance is active.
-            return CurrencyFlying.current.IsPriceFLying(price);
+            return CurrencyFlying.current.IsPriceFlying(price);
         }
     }
 }
