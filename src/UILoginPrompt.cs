@@ -39,9 +39,9 @@ public class UILoginPrompt : MonoBehaviour {
     {
         // The prompt closes before the message box opens.
         UIMgr.Close(uiName);
-        var MsgText = I2LocUtil.Get(connectLaterPopupMessage);
-        var TitleText = I2LocUtil.Get(connectLaterPopupTitle);
-        UIMsgBoxOK.Open(MsgText, TitleText, UIMsgBoxOK.Type.POSITIVE, () => { });
+        var msgText = I2LocUtil.Get(connectLaterPopupMessage);
+        var titleText = I2LocUtil.Get(connectLaterPopupTitle);
+        UIMsgBoxOK.Open(msgText, titleText, UIMsgBoxOK.Type.POSITIVE, () => { });
     }
 
     void Start()

@@ -195,10 +195,10 @@ public class UINotificationsPanel : MonoBehaviour
 
         // Show feature unlock (if skillLine is successfully retrieved)
         SkillLinesConfig skillLinesConfig = SkillLinesConfig.GetInstance();
-        SkillLineInfo skLine = skillLinesConfig.GetInfo(pendingLevelup.skillLineId);
-        if (skLine == null)
+        SkillLineInfo skillLine = skillLinesConfig.GetInfo(pendingLevelup.skillLineId);
+        if (skillLine == null)
             return;
-        SkillConfig skill = skLine.GetConfig(pendingLevelup.skillNum);
+        SkillConfig skill = skillLine.GetConfig(pendingLevelup.skillNum);
         if (skill == null)
             return;
         // Queue the unlock UI

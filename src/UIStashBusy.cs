@@ -81,8 +81,8 @@ public class UIStashBusy : MonoBehaviour
                 if (tierInfo.GoldMultiplier > 0f)
                 {
                     var currLevel = PlayerData.Instance.GetCurrentGameLevel();
-                    var cteerLoot = Progression.CritterCoinsLoot(currLevel + 1);
-                    var rate = Mathf.FloorToInt((float)(tierInfo.GoldMultiplier * cteerLoot));
+                    var critterLoot = Progression.CritterCoinsLoot(currLevel + 1);
+                    var rate = Mathf.FloorToInt((float)(tierInfo.GoldMultiplier * critterLoot));
                     gold = new MinMax(rate, rate);
                 }
 
