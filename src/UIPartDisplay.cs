@@ -224,12 +224,12 @@ public class UIPartDisplay : MonoBehaviour
 
         // True when a different part sits in this part's slot, which is the only case where
         // comparing makes sense.
-        var isEquipped = slotInst != null && !slotInst.IsEmpty() && slotInst.part != partInst;
+        var otherPartEquipped = slotInst != null && !slotInst.IsEmpty() && slotInst.part != partInst;
         if (compareButton != null)
         {
-            compareButton.gameObject.SetActive(isEquipped);
+            compareButton.gameObject.SetActive(otherPartEquipped);
         }
-        if (isEquipped && comparePerksRoot != null && comparePerkDisplayPrefab != null && comparePerkSpecialDisplayPrefab != null)
+        if (otherPartEquipped && comparePerksRoot != null && comparePerkDisplayPrefab != null && comparePerkSpecialDisplayPrefab != null)
         {
             Torrobex.Game.Util.DestroyAllChildrenClones(comparePerksRoot.gameObject);
             comparePerkDisplayPrefab.gameObject.SetActive(false);

@@ -49,9 +49,9 @@ public class UIPrestigeUpgradeCollection : MonoBehaviour
             itemDisplay.gameObject.SetActive(false);
         }
 
-        var info = PrestigeConfig.GetInstance();
+        var config = PrestigeConfig.GetInstance();
 
-        List<PrestigeItemInfo> itemsList = info.GetPrestigeItems(trackedPerk);
+        List<PrestigeItemInfo> itemsList = config.GetPrestigeItems(trackedPerk);
         collectionTitle.text = PerksConfig.GetInstance().GetTypeText(trackedPerk);
 
         foreach (PrestigeItemInfo item in itemsList)

@@ -38,10 +38,10 @@ public class UIStoreCategoryDisplay : MonoBehaviour
 		int count = items.Count;
 		for(int i=0; i<count; i++)
 		{
-			StoreItemInfo currentDisplay = items[i];
+			StoreItemInfo itemInfo = items[i];
 
 			// Ignore the AD item if we don't have ads
-			if(currentDisplay.cost == StoreItemInfo.Cost.Ad && !VungleMgr.IsAdAvailable()) { continue; }
+			if(itemInfo.cost == StoreItemInfo.Cost.Ad && !VungleMgr.IsAdAvailable()) { continue; }
 			
 			UIStoreItemDisplay itemDisplay = Instantiate(itemsPrefab);
 			// Appends the list index, so two entries from the same prefab get distinct names, for
@@ -49,7 +49,7 @@ public class UIStoreCategoryDisplay : MonoBehaviour
 			itemDisplay.name = string.Format("{0} ({1})", itemDisplay.name, i);
 
 			itemDisplay.gameObject.SetActive(true);
-			itemDisplay.Fill(currentDisplay, isOffer);
+			itemDisplay.Fill(itemInfo, isOffer);
 			
 			// worldPositionStays false keeps the prefab's local layout under the new parent.
 			itemDisplay.transform.SetParent(itemsRoot.transform, false);
