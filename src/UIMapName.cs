@@ -46,7 +46,7 @@ public class UIMapName : MonoBehaviour
         if(levelNumberTxt != null && stageTitleLoc != null)
         {
             // Shows one more than GetCurrentGameLevel; for example, 0 is shown as 1.
-            levelNumberTxt.text = I2LocUtil.GetParam(stageTitleLoc, new object[] { PlayerData.Instance.GetCurrentGameLevel() + 1 });
+            levelNumberTxt.text = I2LocUtil.GetParam(stageTitleLoc, PlayerData.Instance.GetCurrentGameLevel() + 1);
         }
 
         StartCoroutine(CloseCR());

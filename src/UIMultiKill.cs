@@ -44,7 +44,7 @@ public class UIMultiKill : MonoBehaviour
     {
         if (countTxt != null)
         {
-            countTxt.text = I2LocUtil.GetParam(killCountLoc, new object[] { count });
+            countTxt.text = I2LocUtil.GetParam(killCountLoc, count);
         }
 
         if (descTxt != null)

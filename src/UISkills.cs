@@ -130,9 +130,8 @@ public class UISkills : MonoBehaviour
             entry.Fill(config.configs[i]);
             entry.transform.SetParent(skillLinesRoot, false);
             entry.gameObject.SetActive(true);
-            var obj = entry.gameObject;
             // Suffix is 1-based, e.g. the third clone becomes "Name(Clone)(3)".
-            obj.name = obj.name + "(" + (i + 1) + ")";
+            entry.gameObject.name = entry.gameObject.name + "(" + (i + 1) + ")";
             lineDisplays.Add(entry);
         }
     }

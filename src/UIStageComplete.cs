@@ -20,9 +20,7 @@ public class UIStageComplete : MonoBehaviour
     {
         onClose = closeAct;
 
-        var ret = UIMgr.Open(uiName);
-
-        return ret;
+        return UIMgr.Open(uiName);
     }
 
     //_____________________________________________________________________________________________
