@@ -112,9 +112,8 @@ public class UIMermando : MonoBehaviour
 		UpdateUI();
 
         int position = PlayerData.Instance.mermando.lastMermandoWheelPosition;
-        // The 0..7 bound matches the eight trigger slots; a saved position outside it only skips
-        // restoring the wheel pose.
-        if (IsBoosted && 0 <= position && position < 8 && wheelAnimator != null)
+        // A saved position outside the trigger slots only skips restoring the wheel pose.
+        if (IsBoosted && 0 <= position && position < positionTriggers.Length && wheelAnimator != null)
         {
             //Move to latest position
             wheelAnimator.SetTrigger(positionTriggers[position]);
