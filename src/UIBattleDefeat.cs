@@ -23,7 +23,7 @@ public class UIBattleDefeat : MonoBehaviour
 
     public static Canvas Open()
     {
-        // The second argument is passed through to UIMgr.Open unexplained.
+        // Opened without hiding the screens below it.
         return UIMgr.Open(uiName, false);
     }
 
