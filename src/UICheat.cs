@@ -485,46 +485,46 @@ public class UICheat : MonoBehaviour
 
     public void BfgRegisterReceivers()
     {
-        NotificationCenter.Instance.AddObserver(NotifGet1, "NOTIFICATION_PURCHASE_STARTED");
-        NotificationCenter.Instance.AddObserver(NotifGet2, "NOTIFICATION_PURCHASE_ASKUSER");
-        NotificationCenter.Instance.AddObserver(NotifGet3, "NOTIFICATION_BILLING_INITIALIZE_SUCCEEDED");
-        NotificationCenter.Instance.AddObserver(NotifGet4, "NOTIFICATION_BILLING_INITIALIZE_FAILED");
-        NotificationCenter.Instance.AddObserver(NotifGet5, "NOTIFICATION_PURCHASE_NOTALLOWED");
-        NotificationCenter.Instance.AddObserver(NotifGet6, "NOTIFICATION_PURCHASE_SUCCEEDED");
-        NotificationCenter.Instance.AddObserver(NotifGet7, "NOTIFICATION_PURCHASE_FAILED");
+        NotificationCenter.Instance.AddObserver(OnPurchaseStartedNotif, "NOTIFICATION_PURCHASE_STARTED");
+        NotificationCenter.Instance.AddObserver(OnPurchaseAskUserNotif, "NOTIFICATION_PURCHASE_ASKUSER");
+        NotificationCenter.Instance.AddObserver(OnBillingInitSucceededNotif, "NOTIFICATION_BILLING_INITIALIZE_SUCCEEDED");
+        NotificationCenter.Instance.AddObserver(OnBillingInitFailedNotif, "NOTIFICATION_BILLING_INITIALIZE_FAILED");
+        NotificationCenter.Instance.AddObserver(OnPurchaseNotAllowedNotif, "NOTIFICATION_PURCHASE_NOTALLOWED");
+        NotificationCenter.Instance.AddObserver(OnPurchaseSucceededNotif, "NOTIFICATION_PURCHASE_SUCCEEDED");
+        NotificationCenter.Instance.AddObserver(OnPurchaseFailedNotif, "NOTIFICATION_PURCHASE_FAILED");
     }
 
-    public void NotifGet1(string arg)
+    public void OnPurchaseStartedNotif(string arg)
     {
         logtext.text = logtext.text + "\n" + "NOTIFICATION_PURCHASE_STARTED";
     }
 
-    public void NotifGet2(string arg)
+    public void OnPurchaseAskUserNotif(string arg)
     {
         logtext.text = logtext.text + "\n" + "NOTIFICATION_PURCHASE_ASKUSER";
     }
 
-    public void NotifGet3(string arg)
+    public void OnBillingInitSucceededNotif(string arg)
     {
         logtext.text = logtext.text + "\n" + "NOTIFICATION_BILLING_INITIALIZE_SUCCEEDED";
     }
 
-    public void NotifGet4(string arg)
+    public void OnBillingInitFailedNotif(string arg)
     {
         logtext.text = logtext.text + "\n" + "NOTIFICATION_BILLING_INITIALIZE_FAILED";
     }
 
-    public void NotifGet5(string arg)
+    public void OnPurchaseNotAllowedNotif(string arg)
     {
         logtext.text = logtext.text + "\n" + "NOTIFICATION_PURCHASE_NOTALLOWED";
     }
 
-    public void NotifGet6(string arg)
+    public void OnPurchaseSucceededNotif(string arg)
     {
         logtext.text = logtext.text + "\n" + "NOTIFICATION_PURCHASE_SUCCEEDED";
     }
 
-    public void NotifGet7(string arg)
+    public void OnPurchaseFailedNotif(string arg)
     {
         logtext.text = logtext.text + "\n" + "NOTIFICATION_PURCHASE_FAILED";
     }
