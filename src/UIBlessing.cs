@@ -69,10 +69,9 @@ public class UIBlessing : MonoBehaviour
         if (mermanObj.RolledBoost == null) return;
 
         PlayerData.Instance.mermando.lastMermandoBlessing = TimeMgr.Now;
-        PlayerConsumable consumable;
         // A new consumable holding only the boost id is built and used directly, so the boost
         // applies without going into the inventory.
-        consumable = new PlayerConsumable() {consumableId = mermanObj.RolledBoost.id};
+        PlayerConsumable consumable = new PlayerConsumable() {consumableId = mermanObj.RolledBoost.id};
         PlayerData.Instance.consumables.UseConsumable(consumable);
 
         UIBlessed.Open(mermanObj.RolledBoost);
