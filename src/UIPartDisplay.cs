@@ -567,7 +567,7 @@ public class UIPartDisplay : MonoBehaviour
     /// Player death changes the interactable state of equip and unequip, so the buttons are
     /// refreshed.
     /// </summary>
-    private void OnActorDied(Actor actor, Actor kill, IngameSkill skill, bool forced)
+    private void OnActorDied(Actor actor, Actor killer, IngameSkill skill, bool forced)
     {
         if (actor.Type != ActorType.Player)
             return;

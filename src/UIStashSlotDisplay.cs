@@ -125,9 +125,9 @@ public class UIStashSlotDisplay : MonoBehaviour
     public void OnRemoveBtn()
     {
         // Chest reference is kept because RemoveChest clears it before the event is raised.
-        PlayerChest tmpChest = slot.chest;
+        PlayerChest removedChest = slot.chest;
         slot.RemoveChest();
-        EventBus.Instance.StashChestRemoved(slot, tmpChest);
+        EventBus.Instance.StashChestRemoved(slot, removedChest);
     }
 
     //_____________________________________________________________________________________________
