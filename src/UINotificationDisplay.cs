@@ -59,7 +59,7 @@ public class UINotificationDisplay : MonoBehaviour
 #endregion
 
     /// <summary>
-    /// showNotifSet hides the count badge, used for notices that carry no count.
+    /// showNotifSet false hides the count badge, used for notices that carry no count.
     /// </summary>
     public void Fill(Sprite iconSprite, System.Action<UINotificationDisplay> onClick, bool showNotifSet = true)
     {
