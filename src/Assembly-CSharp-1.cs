@@ -292,7 +292,7 @@ public class IngameSkill
 		}
 		else
 		{
-			if (config.spawnWhen == SpawnMoment.Immediate)
+			if (config.spawnWhen == SpawnMoment.Immidiate)
 			{
 				ownerActor.StartCoroutine(DoSpawnsCR(target));
 			}

@@ -58,7 +58,7 @@ public enum PlacementType
 public enum SpawnMoment
 {
     None = 0,
-    Immediate = 1,
+    Immidiate = 1,
     OnMeleeHit = 2,
     OnVolleyHit = 3
 }
