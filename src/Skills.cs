@@ -64,16 +64,16 @@ public class IngameSkill
 		get
 		{
 			float currDuration = cachedDuration;
-			int num = 0;
+			int count = 0;
 			for (int i = 0; i < charges.Count; i++)
 			{
 				SkillCharge skillCharge = charges[i];
 				if (skillCharge.IsAvailable(currDuration))
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 	}
 
@@ -161,7 +161,7 @@ public class IngameSkill
 			// Starts at float.MaxValue so the first unavailable charge always replaces it; at
 			// least one charge is unavailable here because the all-available case already
 			// returned.
-			float num = 3.40282347E+38f;
+			float minTimeLeft = float.MaxValue;
 			float unpausedTime = Level.current.UnpausedTime;
 			for (int i = 0; i < charges.Count; i++)
 			{
@@ -173,13 +173,13 @@ public class IngameSkill
 				// Time left on this charge is its cooldown minus the time since use, e.g. duration
 				// 10, used at 40 and now 46 leaves 4; the loop keeps the smallest, so this reports
 				// the charge that will come back first.
-				float num2 = currDuration - (unpausedTime - skillCharge.usedTime);
-				if (num2 < num)
+				float timeLeft = currDuration - (unpausedTime - skillCharge.usedTime);
+				if (timeLeft < minTimeLeft)
 				{
-					num = num2;
+					minTimeLeft = timeLeft;
 				}
 			}
-			return num;
+			return minTimeLeft;
 		}
 	}
 
@@ -300,7 +300,7 @@ public class IngameSkill
 			{
 				// Spreads the repeats around the centre, e.g. multipleCount 3 and maxSpread 2 give
 				// offsets -2, 0 and 2; a single repeat always gets 0.
-				float distanceAdjust = config.maxSpread * ((float)v - ((float)config.multipleCount - 1f) / 2f);
+				float distanceAdjust = config.maxSpread * (v - (config.multipleCount - 1f) / 2f);
 				switch (config.skillType)
 				{
 				case SkillType.Melee:
@@ -349,16 +349,16 @@ public class IngameSkill
 		{
 			yield break;
 		}
-		int charIdx = 0;
+		int facingSide = 0;
 		if (target != null)
 		{
-			charIdx = HSUtil.GetFacingSide(actor.transform, target.transform.position);
+			facingSide = HSUtil.GetFacingSide(actor.transform, target.transform.position);
 		}
 		List<string> slots = config.cannonSlots;
 		List<Cannon> cannons = new List<Cannon>();
 		foreach (CannonsHelper cannonsHelper in helpers)
 		{
-			cannonsHelper.CollectCannons(slots, (Cannon.Side)charIdx, cannons);
+			cannonsHelper.CollectCannons(slots, (Cannon.Side)facingSide, cannons);
 		}
 		Volley volleyRef = new Volley();
 		volleyRef.forceCrit = ForceCrit;
@@ -433,19 +433,19 @@ public class IngameSkill
 		{
 			yield break;
 		}
-		int charIdx = 0;
+		int facingSide = 0;
 		if (target != null)
 		{
-			charIdx = HSUtil.GetFacingSide(ownerActor.transform, target.transform.position);
+			facingSide = HSUtil.GetFacingSide(ownerActor.transform, target.transform.position);
 		}
-		Vector3 sideVec = ((charIdx == 0) ? ownerActor.transform.right : (-ownerActor.transform.right));
+		Vector3 sideVec = ((facingSide == 0) ? ownerActor.transform.right : (-ownerActor.transform.right));
 		float angleStep = -30f;
 		float angle = 180f;
 		float randAngleSector = 0f;
 		// Splits the circle into count equal sectors, e.g. count 4 gives 90 degrees each, and each
 		// random spawn lands inside its own sector. A count of 0 divides by zero but the loop
 		// below then never runs.
-		float randAngleStep = 360f / (float)config.count;
+		float randAngleStep = 360f / config.count;
 		for (int i = 0; i < config.count; i++)
 		{
 			Vector3 position = ownerActor.transform.position;
@@ -454,8 +454,8 @@ public class IngameSkill
 			case PlacementType.RandomRadius:
 			{
 				float f = UnityEngine.Random.Range(randAngleSector, randAngleSector + randAngleStep) * (Mathf.PI / 180f);
-				float num = UnityEngine.Random.Range(config.minDistance, config.distance);
-				position = ownerActor.transform.position + new Vector3(num * Mathf.Sin(f), 0f, num * Mathf.Cos(f));
+				float radius = UnityEngine.Random.Range(config.minDistance, config.distance);
+				position = ownerActor.transform.position + new Vector3(radius * Mathf.Sin(f), 0f, radius * Mathf.Cos(f));
 				randAngleSector += randAngleStep;
 				break;
 			}
@@ -465,12 +465,12 @@ public class IngameSkill
 			case PlacementType.Enemy:
 				if (target != null)
 				{
-					Vector3 vector = target.transform.position - ownerActor.transform.position;
+					Vector3 toTarget = target.transform.position - ownerActor.transform.position;
 					// Pushes the spawn beyond the target only when the target is closer than
 					// minDistance, e.g. minDistance 10 at distance 6 places it 4 further along the
 					// same line; otherwise it lands on the target.
-					float t = Mathf.Clamp(config.minDistance - vector.magnitude, 0f, float.MaxValue);
-					position = target.transform.position + vector.normalized * t;
+					float t = Mathf.Clamp(config.minDistance - toTarget.magnitude, 0f, float.MaxValue);
+					position = target.transform.position + toTarget.normalized * t;
 				}
 				else
 				{
@@ -485,10 +485,10 @@ public class IngameSkill
 			}
 			if (config.spawnPrefab != null)
 			{
-				GameObject gameObject = HSUtil.SpawnObject(config.spawnPrefab, position, this);
-				if (gameObject != null && config.placementType == PlacementType.AttachedToSpawner)
+				GameObject spawned = HSUtil.SpawnObject(config.spawnPrefab, position, this);
+				if (spawned != null && config.placementType == PlacementType.AttachedToSpawner)
 				{
-					gameObject.transform.SetParent(ownerActor.transform, false);
+					spawned.transform.SetParent(ownerActor.transform, false);
 				}
 			}
 			if (config.spawnChest != null)
@@ -498,25 +498,25 @@ public class IngameSkill
 			// Turns the side vector after each spawn so that later Side placements land in
 			// different directions; the angle update below changes the size of each turn.
 			sideVec = Quaternion.AngleAxis(angle, Vector3.up) * sideVec;
-			angle += angleStep * (float)i * (float)((i % 2 <= 0) ? (-1) : 1);
+			angle += angleStep * i * ((i % 2 <= 0) ? (-1) : 1);
 			yield return new WaitGameplayTime(config.spawnDelay);
 		}
 	}
 
 	public int GetDamage()
 	{
-		int num = 0;
+		int baseDamage = 0;
 		if (ownerActor == null)
 		{
-			return num;
+			return baseDamage;
 		}
 		// Auto skills and non-player actors use the base damage for their actor type, while the
 		// player's manual skills use ship skill power.
-		num = ((isAuto || !ownerActor.IsPlayerTeam) ? CalcBaseDamage() : CalcPlayerSkillDamage());
+		baseDamage = ((isAuto || !ownerActor.IsPlayerTeam) ? CalcBaseDamage() : CalcPlayerSkillDamage());
 		// damagePercent scales the base value, e.g. 1.5 times 200 rounds to 300; a missing config
 		// leaves the base unchanged.
-		float num2 = ((!(config != null)) ? 1f : config.damagePercent);
-		return Mathf.RoundToInt(num2 * (float)num);
+		float damagePercent = ((config != null) ? config.damagePercent : 1f);
+		return Mathf.RoundToInt(damagePercent * baseDamage);
 	}
 
 	public void ResetCooldown()
@@ -558,12 +558,12 @@ public class IngameSkill
 	private float CalcTimeValue(float baseValue)
 	{
 		// A null owner leaves the base value unscaled.
-		float num = ((ownerActor != null) ? (baseValue * ownerActor.SkillSlowdown) : baseValue);
+		float value = ((ownerActor != null) ? (baseValue * ownerActor.SkillSlowdown) : baseValue);
 		if (ownerActor == null || ownerActor.PerksSystem == null)
 		{
-			return num;
+			return value;
 		}
-		return ownerActor.PerksSystem.ModifyDuration(num, IsAuto);
+		return ownerActor.PerksSystem.ModifyDuration(value, IsAuto);
 	}
 
 	private int CalcCritterBaseDamage()
@@ -615,7 +615,7 @@ public class PlayerSkill : ISerializationCallbackReceiver
 		{
 			// selectedSkill is not range-checked here, unlike Info, so an out-of-range value
 			// throws.
-			return (!(LineInfo != null)) ? null : LineInfo.entries[selectedSkill];
+			return (LineInfo != null) ? LineInfo.entries[selectedSkill] : null;
 		}
 	}
 
@@ -623,7 +623,7 @@ public class PlayerSkill : ISerializationCallbackReceiver
 	{
 		get
 		{
-			return (!(LineInfo == null)) ? LineInfo.GetConfig(selectedSkill) : null;
+			return (LineInfo != null) ? LineInfo.GetConfig(selectedSkill) : null;
 		}
 	}
 
@@ -639,7 +639,7 @@ public class PlayerSkill : ISerializationCallbackReceiver
 	{
 		get
 		{
-			return (!(LineInfo != null)) ? 0 : LineInfo.UnlockLevel;
+			return (LineInfo != null) ? LineInfo.UnlockLevel : 0;
 		}
 	}
 
@@ -750,19 +750,18 @@ public class PlayerSkills
 		for (int i = 0; i < instance.slotsCount; i++)
 		{
 			SkillLineInfo info = instance.GetInfo(i);
-			if (!(info == null))
+			if (info != null)
 			{
 				PlayerSkill playerSkill = new PlayerSkill();
 				playerSkill.lineId = info.id;
 				playerSkill.selectedSkill = 0;
 				playerSkill.isEnabled = info.enabledByDefault;
-				PlayerSkill item = playerSkill;
-				skills.Add(item);
+				skills.Add(playerSkill);
 			}
 		}
 	}
 
-	public void EquipSkill(int slotNum, string id, int num)
+	public void EquipSkill(int slotNum, string id, int skillIdx)
 	{
 		if (slotNum < 0 || slotNum >= skills.Count)
 		{
@@ -775,20 +774,20 @@ public class PlayerSkills
 		}
 		// If the line is already in another slot, that slot receives this slot's old line,
 		// selection and enabled state, so the two slots swap rather than hold the same line twice.
-		PlayerSkill playerSkill2 = FindEquipped(id);
-		if (playerSkill2 != null)
+		PlayerSkill otherSlot = FindEquipped(id);
+		if (otherSlot != null)
 		{
-			playerSkill2.InvalidateCached();
-			playerSkill2.lineId = playerSkill.lineId;
-			playerSkill2.selectedSkill = playerSkill.selectedSkill;
-			bool isEnabled = playerSkill2.isEnabled;
-			playerSkill2.isEnabled = playerSkill.isEnabled;
+			otherSlot.InvalidateCached();
+			otherSlot.lineId = playerSkill.lineId;
+			otherSlot.selectedSkill = playerSkill.selectedSkill;
+			bool isEnabled = otherSlot.isEnabled;
+			otherSlot.isEnabled = playerSkill.isEnabled;
 			playerSkill.isEnabled = isEnabled;
 		}
 		playerSkill.InvalidateCached();
 		playerSkill.lineId = id;
-		playerSkill.selectedSkill = num;
-		EventBus.Instance.SkillRuneEquipped(slotNum, id, num);
+		playerSkill.selectedSkill = skillIdx;
+		EventBus.Instance.SkillRuneEquipped(slotNum, id, skillIdx);
 		// Rebuilds the ship's skills so the change applies in the current level.
 		Level.current.TheShip.InitSkills();
 	}
@@ -995,13 +994,13 @@ public class SkillLineInfo : ScriptableObject
 		return false;
 	}
 
-	public SkillConfig GetConfig(int num)
+	public SkillConfig GetConfig(int idx)
 	{
-		if (num < 0 || num >= entries.Count)
+		if (idx < 0 || idx >= entries.Count)
 		{
 			return null;
 		}
-		return entries[num].config;
+		return entries[idx].config;
 	}
 }
 [Serializable]
@@ -1026,13 +1025,13 @@ public class SkillLinesConfig : ScriptableObject
 		return configs.Find((SkillLineInfo x) => x.id == id);
 	}
 
-	public SkillLineInfo GetInfo(int num)
+	public SkillLineInfo GetInfo(int idx)
 	{
-		if (num < 0 || num >= configs.Count)
+		if (idx < 0 || idx >= configs.Count)
 		{
 			return null;
 		}
-		return configs[num];
+		return configs[idx];
 	}
 
 	public SkillLineInfo GetLineInfoForSkill(SkillConfig skillConfig)
@@ -1041,7 +1040,7 @@ public class SkillLinesConfig : ScriptableObject
 		for (int i = 0; i < configs.Count; i++)
 		{
 			SkillLineInfo skillLineInfo = configs[i];
-			if (!(skillLineInfo == null) && skillLineInfo.HasSkill(skillConfig))
+			if (skillLineInfo != null && skillLineInfo.HasSkill(skillConfig))
 			{
 				result = skillLineInfo;
 				break;
