@@ -23,8 +23,8 @@ public class BaseAI : MonoBehaviour
             return;
         }
 
-        List<int> seqeunce = ChoseSequence();
-        if(seqeunce == null || seqeunce.Count == 0)
+        List<int> sequence = ChooseSequence();
+        if(sequence == null || sequence.Count == 0)
         {
             return;
         }
@@ -35,16 +35,16 @@ public class BaseAI : MonoBehaviour
             return;
         }
 
-        if (nextSkill < 0 || nextSkill >= seqeunce.Count)
+        if (nextSkill < 0 || nextSkill >= sequence.Count)
         {
             nextSkill = 0;
         }
 
-        selfActor.PerformSkill(seqeunce[nextSkill]);
+        selfActor.PerformSkill(sequence[nextSkill]);
         nextSkill++;
     }
 
-    private List<int> ChoseSequence()
+    private List<int> ChooseSequence()
     {
         if(selfActor == null)
         {

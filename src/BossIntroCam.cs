@@ -80,7 +80,7 @@ public class BossIntroCam : CameraMode
 	/// Called by the base Update once the camera has reached the target after moving; Stay and Done
 	/// ignore it.
 	/// </summary>
-	public override void OnSanppingFinish()
+	public override void OnSnappingFinish()
 	{
 		if (currState == State.ToBoss)
 		{

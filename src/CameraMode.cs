@@ -59,7 +59,7 @@ public class CameraMode
 		else if (snapping)
 		{
 			snapping = false;
-			OnSanppingFinish();
+			OnSnappingFinish();
 		}
 
 		transform.position = posApplied;
@@ -94,7 +94,7 @@ public class CameraMode
 		return Quaternion.identity;
 	}
 
-	public virtual void OnSanppingFinish() {}
+	public virtual void OnSnappingFinish() {}
 
 	public virtual void OnTouchDown(Vector2 screenPos) {}
 	public virtual void OnTouchUp(Vector2 screenPos) {}

@@ -265,7 +265,7 @@ public class Cannon : MonoBehaviour
         ray.y = 0;
 
         const float rayRange = 50f;
-        const float coneen = 15f;
+        const float angleStep = 15f;
 
         float outAngle = 0f;
         int count = 0;
@@ -289,7 +289,7 @@ public class Cannon : MonoBehaviour
 
             j++;
 
-            angle += coneen * j * (j % 2 <= 0 ? -1 : 1);
+            angle += angleStep * j * (j % 2 <= 0 ? -1 : 1);
         }
 
         // Turns only when some ray hits two or more enemies; otherwise the muzzle direction is

@@ -4,7 +4,7 @@ using System.Linq;
 
 public class DamageArea : MonoBehaviour
 {
-	public enum EnemySelecetion
+	public enum EnemySelection
 	{
 		All,
 		Random,
@@ -18,7 +18,7 @@ public class DamageArea : MonoBehaviour
 	/// </summary>
 	[Tooltip("Max enemies count to affect on every hit, 0 means no limit.")]
 	public int	maxEnemyCount;
-	public EnemySelecetion enemySelection;
+	public EnemySelection enemySelection;
 
 	IngameSkill parentSkill;
 	float lastDamageDealt;
@@ -60,14 +60,14 @@ public class DamageArea : MonoBehaviour
 				int resultCount = Mathf.Min(enemiesBuffer.Count, maxEnemyCount);
 				switch (enemySelection)
 				{
-					case EnemySelecetion.Random:
+					case EnemySelection.Random:
 						enemiesBuffer.Shuffle();
 						enemiesBuffer = enemiesBuffer.GetRange(0, resultCount);
 						break;
-					case EnemySelecetion.Closest:
+					case EnemySelection.Closest:
 						enemiesBuffer = enemiesBuffer.OrderBy(x => Vector3.Distance(transform.position, x.transform.position)).ToList().GetRange(0, resultCount);
 						break;
-					case EnemySelecetion.All:
+					case EnemySelection.All:
 					default:
 						break;
 				}

@@ -4,7 +4,7 @@ using UnityEngine.AI;
 
 public class Homing : MonoBehaviour
 {
-	private const float distanceTreshold = 1f;
+	private const float distanceThreshold = 1f;
 
 	private NavMeshAgent navMeshAgent;
 
@@ -25,7 +25,7 @@ public class Homing : MonoBehaviour
 			navMeshAgent.Warp(transform.position);
 		}
 		// Picks a target on the first frame so homing does not wait for FixedUpdate.
-		ChoseCurrentEnemy();
+		ChooseCurrentEnemy();
 	}
 
 	private void FixedUpdate()
@@ -37,15 +37,15 @@ public class Homing : MonoBehaviour
 	{
 		if (currentEnemy != null && 
 			currentEnemy.Actor.IsAlive && 
-			Vector3.Distance(transform.position, currentEnemy.transform.position) <= distanceTreshold)
+			Vector3.Distance(transform.position, currentEnemy.transform.position) <= distanceThreshold)
 		{
 			return;
 		}
-		ChoseCurrentEnemy();
+		ChooseCurrentEnemy();
 		return;
 	}
 
-	private void ChoseCurrentEnemy()
+	private void ChooseCurrentEnemy()
 	{
 		// Without an agent there is nothing to steer, so no target is ever chosen.
 		if (navMeshAgent == null)

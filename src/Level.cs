@@ -38,7 +38,7 @@ public class Level : MonoBehaviour
 
 	//Touch ops
 	private Vignette vignette = null;
-	private float vignetteIntencity = 0f;
+	private float vignetteIntensity = 0f;
 
 	public Action<Vector2> onTouchDown = null;
 	public Action<Vector2> onTouchUp = null;
@@ -158,7 +158,7 @@ public class Level : MonoBehaviour
 		vignette = Camera.main.GetComponent<Vignette>();
 		if (vignette != null)
 		{
-			vignetteIntencity = vignette.intensity;
+			vignetteIntensity = vignette.intensity;
 			// Starts fully vignetted. The saved intensity is the target that the fade-in in Start
 			// restores.
 			vignette.intensity = 1.0f;
@@ -197,7 +197,7 @@ public class Level : MonoBehaviour
 
 		// FadeInDone runs when the fade ends, and that is where the queued pop-ups for this stage
 		// are pushed.
-		CameraFadeInOut.DoFadeIn(vignetteIntencity, true, FadeInDone);
+		CameraFadeInOut.DoFadeIn(vignetteIntensity, true, FadeInDone);
 
 		//Level assets
 		if (currLevelConfig != null)
@@ -699,7 +699,7 @@ public class Level : MonoBehaviour
 
 	//Only checks if the UI card to summon the boss has been presented
 	//Use IsBossAvailable to check if you spawn is possible. Use this for UI update purposes instead
-	public bool IsBossSummonned()
+	public bool IsBossSummoned()
 	{
 		return (currentState == State.BossSummoned);
 	}

@@ -44,9 +44,9 @@ public class ProjectileChained : Projectile
 		{
 			StopCoroutine(selfDestructCR);
 		}
-		selfDestructCR = StartCoroutine(SelfDistructCR());
+		selfDestructCR = StartCoroutine(SelfDestructCR());
 
-		ChoseNextTarget();
+		ChooseNextTarget();
 	}
 
 	protected override void OnTargetHit(Actor target, Vector3 pos)
@@ -75,7 +75,7 @@ public class ProjectileChained : Projectile
 		}
 	}
 
-	private void ChoseNextTarget()
+	private void ChooseNextTarget()
 	{
 		Level level = Level.current;
 		if (level == null)
@@ -103,7 +103,7 @@ public class ProjectileChained : Projectile
 		transform.LookAt(transform.position + body.velocity);		// поворачиваем во время движения к цели
 	}
 
-	IEnumerator SelfDistructCR()
+	IEnumerator SelfDestructCR()
 	{
 		yield return new WaitGameplayTime(selfDistructTime);
 		Explode(transform.position, null);
@@ -124,7 +124,7 @@ public class ProjectileChained : Projectile
 			visual.SetActive(true);
 		paused = false;
 
-		ChoseNextTarget();
+		ChooseNextTarget();
 		if (currentTarget == null)
 		{
 			ReleaseSelf();

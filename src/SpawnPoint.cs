@@ -139,7 +139,7 @@ public class SpawnPoint : MonoBehaviour {
         // The trigger event is raised even when the spawn below is refused.
         bus.SpawnPointTriggered(this);
 
-        var spawnedIsBoss = currLevel.IsBossSummonned();
+        var spawnedIsBoss = currLevel.IsBossSummoned();
         var validBossSpawn = spawnType == SpawnType.Boss && spawnedIsBoss;
         // Normal spawns need the level to allow them, or a boss-mode-only point while a boss is
         // summoned; boss points spawn only while a boss is summoned.
