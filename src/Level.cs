@@ -626,7 +626,7 @@ public class Level : MonoBehaviour
 			return;
 
 		WorldCell cell = currLevelConfig.GetCell();
-		worldCell = Instantiate(cell) as WorldCell;
+		worldCell = Instantiate(cell);
 		// The cell is placed at the origin before the ship starts in it.
 		worldCell.transform.position = Vector3.zero;
 		

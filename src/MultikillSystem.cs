@@ -68,7 +68,7 @@ public class MultikillSystem : MonoBehaviour
   {
     PlayerData playerData = PlayerData.Instance;
     // Example: 3 kills with CritterCoinsLoot of 12.8 gives floor 12 × 3 = 36 coins.
-    int ccyAmount = (int)(killsCount * Mathf.FloorToInt((float)Progression.CritterCoinsLoot(playerData.GetCurrentGameLevel())));
+    int ccyAmount = killsCount * Mathf.FloorToInt((float)Progression.CritterCoinsLoot(playerData.GetCurrentGameLevel()));
     // Kept in a field so that GiveReward can pay it when the UI callback fires. A newer multikill
     // before then replaces it.
     ccyReward = new Price();
