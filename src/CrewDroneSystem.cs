@@ -13,28 +13,28 @@ public class CrewDroneSystem : MonoBehaviour
 
 	void OnEnable()
 	{
-		EventBus l = EventBus.Instance;
-		if (l == null)	return;
-		l.OnGameplayStarted += OnGameplayStarted;
-		l.OnBeforeNextLevelLoad += OnBeforeNextLevelLoad;
-		l.OnCrewTakenToDeck += OnCrewTakenToDeck;
-		l.OnCrewRemovedFromDeck += OnCrewRemovedFromDeck;
-		l.OnResume += OnResume;
-		l.OnActorDied += OnActorDied;
-		l.OnRespawnPlayer += OnRespawnPlayer;
+		EventBus bus = EventBus.Instance;
+		if (bus == null)	return;
+		bus.OnGameplayStarted += OnGameplayStarted;
+		bus.OnBeforeNextLevelLoad += OnBeforeNextLevelLoad;
+		bus.OnCrewTakenToDeck += OnCrewTakenToDeck;
+		bus.OnCrewRemovedFromDeck += OnCrewRemovedFromDeck;
+		bus.OnResume += OnResume;
+		bus.OnActorDied += OnActorDied;
+		bus.OnRespawnPlayer += OnRespawnPlayer;
 	}
 
 	void OnDisable()
 	{
-		EventBus l = EventBus.Instance;
-		if (l == null)	return;
-		l.OnGameplayStarted -= OnGameplayStarted;
-		l.OnBeforeNextLevelLoad -= OnBeforeNextLevelLoad;
-		l.OnCrewTakenToDeck -= OnCrewTakenToDeck;
-		l.OnCrewRemovedFromDeck -= OnCrewRemovedFromDeck;
-		l.OnResume -= OnResume;
-		l.OnActorDied -= OnActorDied;
-		l.OnRespawnPlayer -= OnRespawnPlayer;
+		EventBus bus = EventBus.Instance;
+		if (bus == null)	return;
+		bus.OnGameplayStarted -= OnGameplayStarted;
+		bus.OnBeforeNextLevelLoad -= OnBeforeNextLevelLoad;
+		bus.OnCrewTakenToDeck -= OnCrewTakenToDeck;
+		bus.OnCrewRemovedFromDeck -= OnCrewRemovedFromDeck;
+		bus.OnResume -= OnResume;
+		bus.OnActorDied -= OnActorDied;
+		bus.OnRespawnPlayer -= OnRespawnPlayer;
 	}
 
 	void OnGameplayStarted()

@@ -75,10 +75,10 @@ public class Missile : MonoBehaviour
             x => Vector3.Distance(transform.position, x.transform.position)
         ).ToList();
 
-        BaseEnemy affordableTarget = null;
+        BaseEnemy freeTarget = null;
         BaseEnemy fallbackTarget = null;
 
-        // Walks from nearest to farthest, so affordableTarget is the nearest enemy without a lock;
+        // Walks from nearest to farthest, so freeTarget is the nearest enemy without a lock;
         // if all are locked, the fallback is the farthest.
         for (int i = 0; i < enemyList.Count; ++i)
         {
@@ -91,20 +91,20 @@ public class Missile : MonoBehaviour
 
             if (!enemy.hasMissileLock)
             {
-                affordableTarget = enemy;
+                freeTarget = enemy;
                 break;
             }
         }
 
 
-        if (affordableTarget == null)
+        if (freeTarget == null)
         {
-            affordableTarget = fallbackTarget;
+            freeTarget = fallbackTarget;
         }
 
-        if (affordableTarget != null)
+        if (freeTarget != null)
         {
-            currentTarget = affordableTarget;
+            currentTarget = freeTarget;
             // Marks the enemy so other missiles prefer different targets; only SelfDestruct clears
             // it.
             currentTarget.hasMissileLock = true;

@@ -194,17 +194,17 @@ public class Perk
 
 				for (var cIndex = 0; cIndex < cratesBuffer.Count; cIndex++)
 				{
-					var CrBuff = cratesBuffer[cIndex];
+					var crate = cratesBuffer[cIndex];
 					// The crate that triggered the perk is skipped because it is already being
 					// opened.
-					if (CrBuff == crateObj)
+					if (crate == crateObj)
 					{
 						continue;
 					}
 
-					CrBuff.autoCollect = true;
+					crate.autoCollect = true;
 
-					EventBus.Instance.ChestPickup(CrBuff);
+					EventBus.Instance.ChestPickup(crate);
 				}
 
 				somethingHappened = true;

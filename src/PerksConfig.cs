@@ -70,12 +70,12 @@ public class PerksConfig : ScriptableObject
         {
             // "{0:0;0}" rounds to a whole number and drops the minus sign on negatives. For
             // example, 0.25 becomes "0" and -3.6 becomes "4".
-            string valuePercent = String.Format("{0:0;0}", perk.value);
+            string valueText = String.Format("{0:0;0}", perk.value);
             // The same format applied to the value times 100, so 0.25 becomes "25".
-            string valueInt = String.Format("{0:0;0}", Mathf.RoundToInt(perk.value * 100));
+            string valuePercent = String.Format("{0:0;0}", Mathf.RoundToInt(perk.value * 100));
 
-            text = text.Replace("{value}", valuePercent);
-            text = text.Replace("{valuePercent}", valueInt);
+            text = text.Replace("{value}", valueText);
+            text = text.Replace("{valuePercent}", valuePercent);
         }
         else if (perk.buffConfig != null)
         {
@@ -109,10 +109,10 @@ public class PerksConfig : ScriptableObject
             // Chance is a 0..1 fraction, so the plain form rounds to 0 or 1. Templates are
             // expected to use {chancePercent}, which gives 0.35 as "35".
             string chance = String.Format("{0:0;0}", perk.activationChance);
-            string chanceInt = String.Format("{0:0;0}", Mathf.RoundToInt(perk.activationChance * 100));
+            string chancePercent = String.Format("{0:0;0}", Mathf.RoundToInt(perk.activationChance * 100));
 
             text = text.Replace("{chance}", chance);
-            text = text.Replace("{chancePercent}", chanceInt);
+            text = text.Replace("{chancePercent}", chancePercent);
         }
 
         text = HSUtil.FilterString(text, "buffTypeOpt", perk.type == Perk.Type.OutBuffValue || perk.type == Perk.Type.InBuffValue

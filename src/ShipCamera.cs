@@ -200,13 +200,13 @@ public class ShipCamera : MonoBehaviour
 
 	public void SetCameraMode(CameraModes mode, Transform lookTarget, Transform followTarget)
 	{
-		CameraMode modeEnum = TranslateMode(mode);
+		CameraMode newMode = TranslateMode(mode);
 
 		// Stop comes before Start so the boss intro's event handler is removed before any
 		// re-subscribe.
 		currentMode.Stop();
 
-		currentMode = modeEnum;
+		currentMode = newMode;
 		currentMode.Start(lookTarget, followTarget);
 	}
     

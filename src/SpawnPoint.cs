@@ -139,11 +139,11 @@ public class SpawnPoint : MonoBehaviour {
         // The trigger event is raised even when the spawn below is refused.
         bus.SpawnPointTriggered(this);
 
-        var spawnedIsBoss = currLevel.IsBossSummoned();
-        var validBossSpawn = spawnType == SpawnType.Boss && spawnedIsBoss;
+        var bossSummoned = currLevel.IsBossSummoned();
+        var validBossSpawn = spawnType == SpawnType.Boss && bossSummoned;
         // Normal spawns need the level to allow them, or a boss-mode-only point while a boss is
         // summoned; boss points spawn only while a boss is summoned.
-        var validNormalSpawn = spawnType != SpawnType.Boss && (currLevel.IsNormalSpawnAllowed() || (bossModeOnly && spawnedIsBoss));
+        var validNormalSpawn = spawnType != SpawnType.Boss && (currLevel.IsNormalSpawnAllowed() || (bossModeOnly && bossSummoned));
         
         if (!validBossSpawn && !validNormalSpawn)
             return;

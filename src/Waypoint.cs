@@ -119,16 +119,16 @@ public class Waypoint
             return;
         }
 
-        var now = parentPath.waypoints.IndexOf(this);
+        var index = parentPath.waypoints.IndexOf(this);
 
-        var prevWp = parentPath.GetWaypoint(now - 1);
+        var prevWp = parentPath.GetWaypoint(index - 1);
 
         if (prevWp == null)
         {
             return;
         }
 
-        var nextWp = parentPath.GetWaypoint(now + 1);
+        var nextWp = parentPath.GetWaypoint(index + 1);
 
         if (nextWp == null)
         {
@@ -189,16 +189,16 @@ public class Waypoint
             return result;
         }
 
-        var now = parentPath.waypoints.IndexOf(this);
+        var index = parentPath.waypoints.IndexOf(this);
 
-        var prevWp = parentPath.GetWaypoint(now - 1);
+        var prevWp = parentPath.GetWaypoint(index - 1);
 
         if (prevWp == null)
         {
             return result;
         }
 
-        var nextWp = parentPath.GetWaypoint(now + 1);
+        var nextWp = parentPath.GetWaypoint(index + 1);
 
         if (nextWp == null)
         {
@@ -226,9 +226,9 @@ public class Waypoint
             return result;
         }
 
-        var now = parentPath.waypoints.IndexOf(this);
+        var index = parentPath.waypoints.IndexOf(this);
 
-        var prevWp = parentPath.GetWaypoint(now - 1);
+        var prevWp = parentPath.GetWaypoint(index - 1);
 
         if (prevWp == null)
         {
