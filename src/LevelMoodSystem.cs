@@ -143,7 +143,7 @@ public class LevelMoodSystem : MonoBehaviour {
             }, 0f, 1f, switchTime);
     }
 
-    void SwitchShipLight(Color toColor, float toIntencity, float toDistance) {
+    void SwitchShipLight(Color toColor, float toIntensity, float toDistance) {
 
         var level = Level.current;
         if (level == null)
@@ -160,10 +160,10 @@ public class LevelMoodSystem : MonoBehaviour {
         DG.Tweening.DOTween.To(
             x => { ship.lightColor = Color.Lerp(lightFromColor, toColor, x); }, 0f, 1f, switchTime);
         
-        var fromIntencity = ship.lightIntencity;
+        var fromIntensity = ship.lightIntencity;
 
         DG.Tweening.DOTween.To(
-            x => { ship.lightIntencity = Mathf.Lerp(fromIntencity, toIntencity, x); }, 0f, 1f, switchTime);
+            x => { ship.lightIntencity = Mathf.Lerp(fromIntensity, toIntensity, x); }, 0f, 1f, switchTime);
         
         var fromDistance = ship.lightDistance;
 

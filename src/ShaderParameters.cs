@@ -7,6 +7,6 @@ public class ShaderParameters : MonoBehaviour
 {
 	public Vector3 ShipLightPos { get; set; }
 	public Color ShipLightColor { get; set; }
-	public float ShipLightIntencity { get; set; }
+	public float ShipLightIntensity { get; set; }
 	public float ShipLightDistance { get; set; }
 }

@@ -197,7 +197,7 @@ public class Ship : MonoBehaviour
 		{
 			shaderParams.ShipLightPos = lightPos.position;
 			shaderParams.ShipLightColor = lightColor;
-			shaderParams.ShipLightIntencity = lightIntencity;
+			shaderParams.ShipLightIntensity = lightIntencity;
 			shaderParams.ShipLightDistance = lightDistance;
 		}
 	}
