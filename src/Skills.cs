@@ -453,9 +453,9 @@ public class IngameSkill
 			{
 			case PlacementType.RandomRadius:
 			{
-				float f = UnityEngine.Random.Range(randAngleSector, randAngleSector + randAngleStep) * (Mathf.PI / 180f);
+				float randAngle = UnityEngine.Random.Range(randAngleSector, randAngleSector + randAngleStep) * Mathf.Deg2Rad;
 				float radius = UnityEngine.Random.Range(config.minDistance, config.distance);
-				position = ownerActor.transform.position + new Vector3(radius * Mathf.Sin(f), 0f, radius * Mathf.Cos(f));
+				position = ownerActor.transform.position + new Vector3(radius * Mathf.Sin(randAngle), 0f, radius * Mathf.Cos(randAngle));
 				randAngleSector += randAngleStep;
 				break;
 			}
