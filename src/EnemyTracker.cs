@@ -119,8 +119,8 @@ public class EnemyTracker : MonoBehaviour
             randomIndex += j * (j % 2 <= 0 ? -1 : 1);
         }
 
-        float randomAngle = surroundStep * outIdx;
-        Vector3 angleDir = Quaternion.AngleAxis(randomAngle, Vector3.up) * Vector3.forward;
+        float spotAngle = surroundStep * outIdx;
+        Vector3 angleDir = Quaternion.AngleAxis(spotAngle, Vector3.up) * Vector3.forward;
 
         return transform.position + distance * angleDir;
     }
