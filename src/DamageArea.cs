@@ -4,7 +4,7 @@ using System.Linq;
 
 public class DamageArea : MonoBehaviour
 {
-	public enum EnemySelection
+	public enum EnemySelecetion
 	{
 		All,
 		Random,
@@ -18,7 +18,7 @@ public class DamageArea : MonoBehaviour
 	/// </summary>
 	[Tooltip("Max enemies count to affect on every hit, 0 means no limit.")]
 	public int	maxEnemyCount;
-	public EnemySelection enemySelection;
+	public EnemySelecetion enemySelection;
 
 	IngameSkill parentSkill;
 	float lastDamageDealt;
@@ -60,14 +60,14 @@ public class DamageArea : MonoBehaviour
 				int resultCount = Mathf.Min(enemiesBuffer.Count, maxEnemyCount);
 				switch (enemySelection)
 				{
-					case EnemySelection.Random:
+					case EnemySelecetion.Random:
 						enemiesBuffer.Shuffle();
 						enemiesBuffer = enemiesBuffer.GetRange(0, resultCount);
 						break;
-					case EnemySelection.Closest:
+					case EnemySelecetion.Closest:
 						enemiesBuffer = enemiesBuffer.OrderBy(x => Vector3.Distance(transform.position, x.transform.position)).ToList().GetRange(0, resultCount);
 						break;
-					case EnemySelection.All:
+					case EnemySelecetion.All:
 					default:
 						break;
 				}
