@@ -245,35 +245,35 @@ namespace Torrobex.Game
 		/// </summary>
 		void OnEnable()
 		{
-			EventBus instance = EventBus.Instance;
-			if (instance == null)
+			EventBus eventBus = EventBus.Instance;
+			if (eventBus == null)
 			{
 				return;
 			}
-			instance.OnAnimEvtStartJump += OnAnimEvtStartJump;
-			instance.OnAnimEvtMeleeDamage += OnAnimEvtMeleeDamage;
-			instance.OnAnimEvtShootCannons += OnAnimEvtShootCannons;
-			instance.OnAnimEvtActorDieEnd += OnAnimEvtActorDieEnd;
-			instance.OnAnimEvtActorAppearStart += OnAnimEvtActorAppearStart;
-			instance.OnAnimEvtActorAppearEnd += OnAnimEvtActorAppearEnd;
-			instance.OnStartBossIntro += OnStartBossIntro;
-			instance.OnBossIntroUIDone += OnBossIntroUIDone;
+			eventBus.OnAnimEvtStartJump += OnAnimEvtStartJump;
+			eventBus.OnAnimEvtMeleeDamage += OnAnimEvtMeleeDamage;
+			eventBus.OnAnimEvtShootCannons += OnAnimEvtShootCannons;
+			eventBus.OnAnimEvtActorDieEnd += OnAnimEvtActorDieEnd;
+			eventBus.OnAnimEvtActorAppearStart += OnAnimEvtActorAppearStart;
+			eventBus.OnAnimEvtActorAppearEnd += OnAnimEvtActorAppearEnd;
+			eventBus.OnStartBossIntro += OnStartBossIntro;
+			eventBus.OnBossIntroUIDone += OnBossIntroUIDone;
 		}
 		void OnDisable()
 		{
-			EventBus instance = EventBus.Instance;
-			if (instance == null)
+			EventBus eventBus = EventBus.Instance;
+			if (eventBus == null)
 			{
 				return;
 			}
-			instance.OnAnimEvtStartJump -= OnAnimEvtStartJump;
-			instance.OnAnimEvtMeleeDamage -= OnAnimEvtMeleeDamage;
-			instance.OnAnimEvtShootCannons -= OnAnimEvtShootCannons;
-			instance.OnAnimEvtActorDieEnd -= OnAnimEvtActorDieEnd;
-			instance.OnAnimEvtActorAppearStart -= OnAnimEvtActorAppearStart;
-			instance.OnAnimEvtActorAppearEnd -= OnAnimEvtActorAppearEnd;
-			instance.OnStartBossIntro -= OnStartBossIntro;
-			instance.OnBossIntroUIDone -= OnBossIntroUIDone;
+			eventBus.OnAnimEvtStartJump -= OnAnimEvtStartJump;
+			eventBus.OnAnimEvtMeleeDamage -= OnAnimEvtMeleeDamage;
+			eventBus.OnAnimEvtShootCannons -= OnAnimEvtShootCannons;
+			eventBus.OnAnimEvtActorDieEnd -= OnAnimEvtActorDieEnd;
+			eventBus.OnAnimEvtActorAppearStart -= OnAnimEvtActorAppearStart;
+			eventBus.OnAnimEvtActorAppearEnd -= OnAnimEvtActorAppearEnd;
+			eventBus.OnStartBossIntro -= OnStartBossIntro;
+			eventBus.OnBossIntroUIDone -= OnBossIntroUIDone;
 		}
 
 		/// <summary>
