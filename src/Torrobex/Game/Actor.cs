@@ -321,9 +321,8 @@ namespace Torrobex.Game
 			{
 				return;
 			}
-			float hpPercentage = HPPercent;
 
-			hpProgress.SetProgress(hpPercentage, tween);
+			hpProgress.SetProgress(HPPercent, tween);
 			// The bar is hidden while the actor is dead or a boss intro runs, but its progress is
 			// still updated.
 			hpProgress.gameObject.SetActive(IsAlive && !bossIntroActive);
