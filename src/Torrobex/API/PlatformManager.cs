@@ -14,7 +14,7 @@ namespace Torrobex.API
 		/// </summary>
 		private int accessTokenExpiryBuffer = 30; // seconds
 		/// <summary>
-		/// Blocks overlapping grant requests. It is reset only in the response callback.
+		/// Blocks overlapping grant requests. It is reset when the grant ends, answered or not.
 		/// </summary>
 		private bool hasPendingAccessTokenRequest = false;
 
