@@ -64,10 +64,10 @@ public class PlayerDefeatSystem : MonoBehaviour
       PerksSystem perks = level.TheShip.Actor.PerksSystem;
       if (perks != null)
       {
-        bool bossRevivePerkUsed = perks.HasActiveOfType(Perk.Type.BossRevive);
+        bool hasBossRevivePerk = perks.HasActiveOfType(Perk.Type.BossRevive);
         // The BossRevive perk revives only once. reviveByPerkUsed resets only on PlayerNotRevived,
         // so a later defeat before that goes to the defeat UI.
-        if (bossRevivePerkUsed == true && !reviveByPerkUsed)
+        if (hasBossRevivePerk == true && !reviveByPerkUsed)
         {
           modifierReviveUsed = true;
           reviveByPerkUsed = true;
