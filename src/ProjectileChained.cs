@@ -83,7 +83,7 @@ public class ProjectileChained : Projectile
 
 		currentTarget = null;
 		// Candidates are alive, not yet chained, and within distance; the closest is taken.
-		List<BaseEnemy> list = level.activeEnemies.
+		List<BaseEnemy> candidates = level.activeEnemies.
 			FindAll(x =>
 				x.gameObject.activeInHierarchy 				// Не мертв
 				&& x.Actor.IsAlive
@@ -94,10 +94,10 @@ public class ProjectileChained : Projectile
 			ToList();
 
 		// If no enemy qualifies, currentTarget stays null and the shot keeps its launch velocity.
-		if (list.Count == 0)
+		if (candidates.Count == 0)
 			return;
 		
-		currentTarget = list.First();		// выбираем ближнего
+		currentTarget = candidates.First();		// выбираем ближнего
 		chain.Add(currentTarget);			// добавляем в цепочку
 		body.velocity = speed * (currentTarget.transform.position - transform.position).normalized;
 		transform.LookAt(transform.position + body.velocity);		// поворачиваем во время движения к цели
