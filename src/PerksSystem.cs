@@ -94,9 +94,7 @@ public class PerksSystem : MonoBehaviour
 		var totalDefMul = 1f - tmpPerksBuffer.Sum(perk => perk.CalcEffect(1f));
 		totalDefMul = Mathf.Max(0f, totalDefMul);
 
-		var res = totalDefMul * baseDamage;
-
-		return res;
+		return totalDefMul * baseDamage;
 	}
 
 	public float ModifyDuration(float baseDuration, bool isAutoSkill = false)
