@@ -29,7 +29,7 @@ public class PerksConditions : MonoBehaviour
 		}
 	}
 
-	List<PerksConditions.Effect> activeEffects;
+	List<Effect> activeEffects;
 	Actor actor;
 	PerksSystem perksSystem;
 
