@@ -234,7 +234,7 @@ public class Ship : MonoBehaviour
 	{
 		// Sampling starts after 0.5 s and repeats every 0.5 s, so the trail lags the ship
 		// slightly.
-		yield return new WaitForSeconds(0.5f);;
+		yield return new WaitForSeconds(0.5f);
 		while (true)
 		{
 			if (positionHistory == null)
