@@ -138,7 +138,7 @@ public class LiveSystem : MonoBehaviour
         Dictionary<string, object> prestigeItemInfo = (result["PrestigeItemInfos"] as Dictionary<string, object>);
         foreach (string k in prestigeItemInfo.Keys)
         {
-          profile.prestigemItemInfos[k] = Json.Serialize(prestigeItemInfo[k]);
+          profile.prestigeItemInfos[k] = Json.Serialize(prestigeItemInfo[k]);
         }
       }
       if (result.ContainsKey("ChestTierInfos"))

@@ -33,7 +33,7 @@ public class PlayerMods : ISerializationCallbackReceiver
 		public string questsConfigStr;
 		public string crewConfigStr;
 
-		public Dictionary<string, string> prestigemItemInfos = new Dictionary<string, string>();
+		public Dictionary<string, string> prestigeItemInfos = new Dictionary<string, string>();
 		public Dictionary<string, string> chestTierInfos = new Dictionary<string, string>();
 		public Dictionary<string, string> levelConfigs = new Dictionary<string, string>();
 		public Dictionary<string, string> storeItemInfos = new Dictionary<string, string>();
@@ -49,7 +49,7 @@ public class PlayerMods : ISerializationCallbackReceiver
 		{
 			switch (table)
 			{
-				case "prestigeItems": return prestigemItemInfos;
+				case "prestigeItems": return prestigeItemInfos;
 				case "chestTiers": return chestTierInfos;
 				case "levels": return levelConfigs;
 				case "storeItems": return storeItemInfos;
@@ -78,13 +78,13 @@ public class PlayerMods : ISerializationCallbackReceiver
 
 		public void OnAfterDeserialize()
 		{
-			if (prestigemItemInfos == null) prestigemItemInfos = new Dictionary<string, string>();
+			if (prestigeItemInfos == null) prestigeItemInfos = new Dictionary<string, string>();
 			if (chestTierInfos == null) chestTierInfos = new Dictionary<string, string>();
 			if (levelConfigs == null) levelConfigs = new Dictionary<string, string>();
 			if (storeItemInfos == null) storeItemInfos = new Dictionary<string, string>();
 			if (questInfos == null) questInfos = new Dictionary<string, string>();
 
-			prestigemItemInfos.Clear();
+			prestigeItemInfos.Clear();
 			chestTierInfos.Clear();
 			levelConfigs.Clear();
 			storeItemInfos.Clear();
@@ -148,7 +148,7 @@ public class PlayerMods : ISerializationCallbackReceiver
 		Apply(prestigeConfig, profile.prestigeConfigStr);
 		if (prestigeConfig != null)
 		{
-			foreach (KeyValuePair<string, string> pair in profile.prestigemItemInfos)
+			foreach (KeyValuePair<string, string> pair in profile.prestigeItemInfos)
 			{
 				Apply(prestigeConfig.GetInfo(pair.Key), pair.Value);
 			}

@@ -540,7 +540,7 @@ public class UICheat : MonoBehaviour
             globalConfigStr = "{}",
             progressionConfigStr = "{}"
         };
-        profile.prestigemItemInfos["CritDmg"] = "{\"baseCost\": 15}";
+        profile.prestigeItemInfos["CritDmg"] = "{\"baseCost\": 15}";
         PlayerData.Instance.mods.Modify(profile);
     }
 
