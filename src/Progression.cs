@@ -42,10 +42,10 @@ public static class Progression
         return progressionConfig.critterDamageCoeff * BaseExponent(critterLevel) * Math.Pow(progressionConfig.defaultDifficulty, critterLevel);
     }
 
-    public static double BossBaseDamage(double critterLevel)
+    public static double BossBaseDamage(double bossLevel)
     {
         ProgressionConfig progressionConfig = ProgressionConfig.GetInstance();
-        return progressionConfig.bossDamageCoeff * BaseExponent(critterLevel) * Math.Pow(progressionConfig.defaultDifficulty, critterLevel);
+        return progressionConfig.bossDamageCoeff * BaseExponent(bossLevel) * Math.Pow(progressionConfig.defaultDifficulty, bossLevel);
     }
 
     public static double BaseLevelupPrice(double partLevel)
@@ -78,10 +78,10 @@ public static class Progression
         return progressionConfig.critterCoinsCoeff * BaseExponent(critterLevel);
     }
 
-    public static double BossCoinsLoot(double critterLevel)
+    public static double BossCoinsLoot(double bossLevel)
     {
         ProgressionConfig progressionConfig = ProgressionConfig.GetInstance();
-        return progressionConfig.bossCoinsCoeff * BaseExponent(critterLevel);
+        return progressionConfig.bossCoinsCoeff * BaseExponent(bossLevel);
     }
 
     public static int CritterKillXp()
@@ -90,7 +90,7 @@ public static class Progression
         return progressionConfig.critterKillXp;
     }
 
-    public static int BosssKillXp(int gameLevel, bool newLevel)
+    public static int BossKillXp(int gameLevel, bool newLevel)
     {
         ProgressionConfig progressionConfig = ProgressionConfig.GetInstance();
         int killXp = progressionConfig.bossKillXp;
@@ -114,8 +114,8 @@ public static class Progression
     public static int PrestigeItemPrice(int baseCost, int currentLevel)
     {
         ProgressionConfig progressionConfig = ProgressionConfig.GetInstance();
-        double costOfNextULevel = baseCost * Math.Pow(progressionConfig.prestigeItemCostExponent, currentLevel);
-        return (int)Math.Floor(costOfNextULevel);
+        double costOfNextLevel = baseCost * Math.Pow(progressionConfig.prestigeItemCostExponent, currentLevel);
+        return (int)Math.Floor(costOfNextLevel);
     }
 
     public static float PrestigeItemEffect(float baseEffect, int currentLevel)

@@ -47,7 +47,7 @@ public class XpGainSystem : MonoBehaviour
         switch (actor.Type)
         {
             case ActorType.Critter: xpGain = Progression.CritterKillXp(); break;
-            case ActorType.Boss: xpGain = Progression.BosssKillXp(playerData.GetCurrentGameLevel(), playerData.IsCurrentLevelFirstTime()); break;
+            case ActorType.Boss: xpGain = Progression.BossKillXp(playerData.GetCurrentGameLevel(), playerData.IsCurrentLevelFirstTime()); break;
         }
         
         if (xpGain != 0)

@@ -34,8 +34,8 @@ public class ProgressionTests
     [Fact]
     public void BossXpGrowsWithTheLevelAndIsMultipliedOnANewLevel()
     {
-        Assert.Equal(4800 + 3 * 200, Progression.BosssKillXp(3, false));
-        Assert.Equal((4800 + 3 * 200) * 5, Progression.BosssKillXp(3, true));
+        Assert.Equal(4800 + 3 * 200, Progression.BossKillXp(3, false));
+        Assert.Equal((4800 + 3 * 200) * 5, Progression.BossKillXp(3, true));
         Assert.Equal(50600, Progression.XpForLevelUp(1));
         Assert.Equal(30, Progression.PrestigeItemPrice(20, 1));
         Assert.Equal(0.1f * 1.5f * 1.5f, Progression.PrestigeItemEffect(0.1f, 2), 5);
