@@ -19,7 +19,7 @@ public class CloudSystem : MonoBehaviour
     private static EventList.PlayerLevelUp sOnPlayerLevelUp;
     private static EventList.StoreItemPurchased sOnStoreItemPurchased;
     private static EventList.CrewUnlocked sOnCrewUnlocked;
-    private static EventList.PlayerLevelUp sRemoveOnhPlayerLevelUp;
+    private static EventList.PlayerLevelUp sRemoveOnPlayerLevelUp;
     private static EventList.StoreItemPurchased sRemoveOnStoreItemPurchased;
     private static EventList.CrewUnlocked sRemoveOnCrewUnlocked;
 
@@ -97,8 +97,8 @@ public class CloudSystem : MonoBehaviour
 
         // Removal uses separately cached delegates. C# removes a subscription whose delegate has
         // the same method and target, so these match the ones added in Start.
-        eb.OnPlayerLevelUp -= sRemoveOnhPlayerLevelUp ??
-            (sRemoveOnhPlayerLevelUp = new EventList.PlayerLevelUp(OnPlayerLevelUp));
+        eb.OnPlayerLevelUp -= sRemoveOnPlayerLevelUp ??
+            (sRemoveOnPlayerLevelUp = new EventList.PlayerLevelUp(OnPlayerLevelUp));
         eb.OnStoreItemPurchased -= sRemoveOnStoreItemPurchased ??
             (sRemoveOnStoreItemPurchased = new EventList.StoreItemPurchased(OnStoreItemPurchased));
         eb.OnCrewUnlocked -= sRemoveOnCrewUnlocked ??
