@@ -133,8 +133,6 @@ public class CloudSystem : MonoBehaviour
         // with callback(false).
         isLocked = true;
 
-        Dictionary<string, object> d = new Dictionary<string, object>();
-
         string uriParams = string.Empty;
         // last_sync is sent only after a first sync, escaped for the query, for example
         // "?last_sync=" followed by the escaped value.
