@@ -198,8 +198,7 @@ public class LiveSystem : MonoBehaviour
     // The coroutine resumes only after the callback or OnProgressionChanged sets the flag.
     yield return new WaitUntil(() =>
     {
-      bool result = true;
-      return requestFlag == result;
+      return requestFlag;
     });
 	}
 
