@@ -103,7 +103,7 @@ public class LiveSystem : MonoBehaviour
     // wait lasts until a callback path sets it.
     requestFlag = false;
 
-    RequestCR((Dictionary<string, object> result) =>
+    RequestSettings((Dictionary<string, object> result) =>
     {
       // On a failed request, any previously stored profile is re-applied. With none stored, the
       // flag stays false and the coroutine waits until OnProgressionChanged sets it.
@@ -216,7 +216,7 @@ public class LiveSystem : MonoBehaviour
     Debug.Log("Unmodifying.");
   }
 
-  public void RequestCR(System.Action<Dictionary<string, object>> callback)
+  public void RequestSettings(System.Action<Dictionary<string, object>> callback)
 	{
     PlatformConfig cfg = PlatformConfig.Instance;
 
