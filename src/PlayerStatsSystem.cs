@@ -60,7 +60,7 @@ public class PlayerStatsSystem : MonoBehaviour
     }
     // Critter kills always count in the Global and Adventure scopes. They count in the Level scope
     // only once GoalProgress is unlocked.
-    bool progressinOn = PlayerData.Instance.IsFeatureUnlocked( PlayerFeature.GoalProgress );
+    bool progressionOn = PlayerData.Instance.IsFeatureUnlocked( PlayerFeature.GoalProgress );
     PlayerStats stats = PlayerData.Instance.stats;
     if (stats == null)
     {
@@ -71,7 +71,7 @@ public class PlayerStatsSystem : MonoBehaviour
       case ActorType.Critter:
         stats.AlterStat(StatType.CrittersKilled, StatScope.Global, 1);
         stats.AlterStat(StatType.CrittersKilled, StatScope.Adventure, 1);
-        if (progressinOn == true)
+        if (progressionOn == true)
         {
           stats.AlterStat(StatType.CrittersKilled, StatScope.Level, 1);
         }
