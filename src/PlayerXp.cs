@@ -109,11 +109,11 @@ public class PlayerXp
 				{
 					continue;
 				}
-				int num = line.entries.FindIndex(x => x.unlockLevel == levelNum);
-				if (num >= 0)
+				int skillNum = line.entries.FindIndex(x => x.unlockLevel == levelNum);
+				if (skillNum >= 0)
 				{
 					pending.skillLineId = line.id;
-					pending.skillNum = num;
+					pending.skillNum = skillNum;
 					break;
 				}
 			}
