@@ -355,7 +355,7 @@ public class PlayerCrew : ISerializationCallbackReceiver
 			return;
 		}
 		// Uses the earliest of the replaced crew's latest use times.
-		float latestDroneUse = other.ingameSkills.Where(x => x != null).Min(x => x.GetLatestUseTime());
+		float replacedLatestUse = other.ingameSkills.Where(x => x != null).Min(x => x.GetLatestUseTime());
 		foreach (var skill in ingameSkills)
 		{
 			if (skill == null)
@@ -363,9 +363,9 @@ public class PlayerCrew : ISerializationCallbackReceiver
 				continue;
 			}
 			// Only moves use times forward, never back, so this crew's cooldown never shortens.
-			if (skill.GetLatestUseTime() < latestDroneUse)
+			if (skill.GetLatestUseTime() < replacedLatestUse)
 			{
-				skill.ForceUsedTime(latestDroneUse);
+				skill.ForceUsedTime(replacedLatestUse);
 				continue;
 			}
 		}
