@@ -103,7 +103,7 @@ public class CaptainsLogSystem : MonoBehaviour {
         for (;secondsRemaining > 0;) {
             LevelConfig levelData = AllLevelsConfig.GetInstance().GetConfig(level);
 
-            int critterKillGoal = levelData.goalValue;;
+            int critterKillGoal = levelData.goalValue;
 
             int crittersRemainingCount = critterKillGoal - crittersKilled;
             int crittersPerLevel = 0;
@@ -176,7 +176,7 @@ public class CaptainsLogSystem : MonoBehaviour {
         {
             LevelConfig levelData = AllLevelsConfig.GetInstance().GetConfig(l);
 
-            int critterKillGoal = levelData.goalValue;;
+            int critterKillGoal = levelData.goalValue;
 
             int crittersRemainingCount = critterKillGoal - crittersKilled;
             secondsRemaining += crittersRemainingCount * config.secondsPerCritter;
