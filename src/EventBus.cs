@@ -218,15 +218,15 @@ public class EventBus : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The four arguments pass through in order. Nothing here derives forced or checks that kill or
+	/// The four arguments pass through in order. Nothing here derives forced or checks that killer or
 	/// skill are present.
 	/// </summary>
-	public void ActorDied( Actor actor, Actor kill, IngameSkill skill, bool forced )
+	public void ActorDied( Actor actor, Actor killer, IngameSkill skill, bool forced )
 	{
 		if (this.onActorDied != null)
 		{
 			
-			this.onActorDied( actor , kill, skill, forced);
+			this.onActorDied( actor , killer, skill, forced);
 		}
 	}
 		private EventList.AnimEvtActorAppearStart onAnimEvtActorAppearStart;
@@ -596,11 +596,11 @@ public class EventBus : MonoBehaviour
 		remove { this.onChestDestroy -= value; }
 	}
 
-	public void ChestDestroy( IngameChestObject crewObject )
+	public void ChestDestroy( IngameChestObject chestObj )
 	{
 		if (this.onChestDestroy != null)
 		{
-			this.onChestDestroy( crewObject );
+			this.onChestDestroy( chestObj );
 		}
 	}
 	private EventList.StashChestRemoved onStashChestRemoved;
@@ -1785,11 +1785,11 @@ public class EventBus : MonoBehaviour
 		remove { this.onLockedChestPickup -= value; }
 	}
 
-	public void LockedChestPickup( IngameChestObject obj )
+	public void LockedChestPickup( IngameChestObject chestObj )
 	{
 		if (this.onLockedChestPickup != null)
 		{
-			this.onLockedChestPickup( obj );
+			this.onLockedChestPickup( chestObj );
 		}
 	}
 	private EventList.CaptainsLogWatchAd onCaptainsLogWatchAd;

@@ -97,7 +97,7 @@ public class EventList
   public delegate void CastawayRescued(CrewRescueObject crewObject);
   public delegate void CrewDestroy(CrewRescueObject crewObject);
   public delegate void ChestAddToStash(IngameChestObject chestObj);
-  public delegate void ChestDestroy(IngameChestObject crewObject);
+  public delegate void ChestDestroy(IngameChestObject chestObj);
   public delegate void ChestOpen(IngameChestObject chestObj);
 
   public delegate void SkillUnlocked(string lineId, int skillNum);
