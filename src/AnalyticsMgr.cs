@@ -277,8 +277,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddCloseness(this.details);
     // Reads Level.current without checking it, so this handler expects a level to be loaded. Boss
     // levels log "boss_death" and other levels log "stage_death".
-    bool flag = Level.current.HasBoss();
-    this.LogEvent(!flag ? "stage_death" : "boss_death", 1L, "progression", "stage", (string) null, this.details);
+    this.LogEvent(!Level.current.HasBoss() ? "stage_death" : "boss_death", 1L, "progression", "stage", (string) null, this.details);
   }
 
   private void OnGameplayStarted()
@@ -777,8 +776,7 @@ public class AnalyticsMgr : MonoBehaviour
       {
         // Counts inventory entries whose Info is this exact config object, so each count is the
         // number of owned items of that kind.
-        int num = instance.consumables.inventory.Count<PlayerConsumable>((Func<PlayerConsumable, bool>) (x => (UnityEngine.Object) x.Info == (UnityEngine.Object) info));
-        dictionary[(object) info.analyticsId] = (object) num;
+        dictionary[(object) info.analyticsId] = (object) instance.consumables.inventory.Count<PlayerConsumable>((Func<PlayerConsumable, bool>) (x => (UnityEngine.Object) x.Info == (UnityEngine.Object) info));
       }
     }
     this.inventory[(object) "boost"] = (object) dictionary;
@@ -955,14 +953,12 @@ public class AnalyticsMgr : MonoBehaviour
     if ((UnityEngine.Object) Level.current == (UnityEngine.Object) null)
       return;
     // Goal progress is capped at 1. A progress of 1.3 is reported as 1.
-    float num1 = Mathf.Min(Level.current.GetGoalProgress(), 1f);
-    details[(object) "kills"] = (object) num1;
+    details[(object) "kills"] = (object) Mathf.Min(Level.current.GetGoalProgress(), 1f);
     // "boss" is added only on boss levels where a boss has spawned.
     if (!Level.current.HasBoss() || (UnityEngine.Object) Level.current.LastSpawnedBoss == (UnityEngine.Object) null)
       return;
     // Reports the fraction of the boss's health that was removed. With 0.25 health left, this
     // gives 0.75.
-    float num2 = 1f - Level.current.LastSpawnedBoss.Actor.Health.HPPercent();
-    details[(object) "boss"] = (object) num2;
+    details[(object) "boss"] = (object) (1f - Level.current.LastSpawnedBoss.Actor.Health.HPPercent());
   }
 }
