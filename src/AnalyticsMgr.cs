@@ -767,7 +767,7 @@ public class AnalyticsMgr : MonoBehaviour
         (object) instance.currency.GetAmount(CcyType.Crowns)
       }
     };
-    Dictionary<object, object> dictionary = new Dictionary<object, object>();
+    Dictionary<object, object> boosts = new Dictionary<object, object>();
     // Only consumables that have an analyticsId are counted. A consumable with none in inventory
     // is still reported with 0.
     foreach (ConsumableInfo info in ConsumablesConfig.GetInstance().infos)
@@ -776,22 +776,22 @@ public class AnalyticsMgr : MonoBehaviour
       {
         // Counts inventory entries whose Info is this exact config object, so each count is the
         // number of owned items of that kind.
-        dictionary[(object) info.analyticsId] = (object) instance.consumables.inventory.Count<PlayerConsumable>((Func<PlayerConsumable, bool>) (x => (UnityEngine.Object) x.Info == (UnityEngine.Object) info));
+        boosts[(object) info.analyticsId] = (object) instance.consumables.inventory.Count<PlayerConsumable>((Func<PlayerConsumable, bool>) (x => (UnityEngine.Object) x.Info == (UnityEngine.Object) info));
       }
     }
-    this.inventory[(object) "boost"] = (object) dictionary;
+    this.inventory[(object) "boost"] = (object) boosts;
     return this.inventory;
   }
 
   private Dictionary<object, object> GetCollectOrSpend(ConsumableInfo info)
   {
     this.inventory = new Dictionary<object, object>();
-    Dictionary<object, object> dictionary = new Dictionary<object, object>();
+    Dictionary<object, object> boosts = new Dictionary<object, object>();
     // Records a quantity of 1 for this consumable. A missing analyticsId leaves "boost" as an
     // empty dictionary.
     if (!string.IsNullOrEmpty(info.analyticsId))
-      dictionary[(object) info.analyticsId] = (object) 1;
-    this.inventory[(object) "boost"] = (object) dictionary;
+      boosts[(object) info.analyticsId] = (object) 1;
+    this.inventory[(object) "boost"] = (object) boosts;
     return this.inventory;
   }
 
@@ -927,7 +927,7 @@ public class AnalyticsMgr : MonoBehaviour
     if (skills == null)
       return;
     // Keys for up to four skill slots.
-    string[] strArray = new string[4]
+    string[] slotKeys = new string[4]
     {
       "first_skill",
       "second_skill",
@@ -937,13 +937,13 @@ public class AnalyticsMgr : MonoBehaviour
     int slotsCount = SkillLinesConfig.GetInstance().slotsCount;
     for (int index = 0; index < slotsCount; ++index)
     {
-      string strKey = strArray[index];
+      string key = slotKeys[index];
       // A slot with no skill, or a skill without Info, is left out instead of being sent as null.
       if (index < skills.skills.Count)
       {
         PlayerSkill skill = skills.skills[index];
         if (skill != null && !((UnityEngine.Object) skill.Info == (UnityEngine.Object) null))
-          details[(object) strKey] = (object) skill.Info.id;
+          details[(object) key] = (object) skill.Info.id;
       }
     }
   }
