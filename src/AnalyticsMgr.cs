@@ -156,7 +156,7 @@ public class AnalyticsMgr : MonoBehaviour
   /// </summary>
   private void LogEvent(string name, long value, string details1, string details2, string details3, Dictionary<object, object> additionalDetails)
   {
-    bfgGameReporting.logCustomEventSerialized(name, value, 0L, details1, details2, details3, Torrobex.Game.Json.Serialize((object) additionalDetails));
+    bfgGameReporting.logCustomEventSerialized(name, value, 0L, details1, details2, details3, Torrobex.Game.Json.Serialize(additionalDetails));
   }
 
   /// <summary>
@@ -558,7 +558,7 @@ public class AnalyticsMgr : MonoBehaviour
       return;
     this.details.Clear();
     this.AddStandard(this.details);
-    this.LogEvent("start", 1L, "ftue", string.Empty, string.Format("boss_{0}_win", (object) currentGameLevel), this.details);
+    this.LogEvent("start", 1L, "ftue", string.Empty, string.Format("boss_{0}_win", currentGameLevel), this.details);
   }
 
   private void OnLevelCompleted()
@@ -583,7 +583,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddStandard(this.details);
     // Adds "seconds" since the last FTUE report and moves that timestamp forward.
     this.AddFTUE(this.details);
-    this.LogEvent("start", 1L, "ftue", string.Empty, string.Format("stage_{0}_win", (object) currentGameLevel), this.details);
+    this.LogEvent("start", 1L, "ftue", string.Empty, string.Format("stage_{0}_win", currentGameLevel), this.details);
   }
 
   private void OnConsumableUsed(PlayerConsumable consumable)
@@ -736,7 +736,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.relics.Clear();
     // Maps each relic's analyticsId to its level. If two relics share an id, the later one wins.
     foreach (PrestigeItem prestigeItem in PlayerData.Instance.prestiges.items)
-      this.relics[(object) prestigeItem.Info.analyticsId] = (object) prestigeItem.level;
+      this.relics[prestigeItem.Info.analyticsId] = prestigeItem.level;
     return this.relics;
   }
 
@@ -746,25 +746,25 @@ public class AnalyticsMgr : MonoBehaviour
     PlayerData instance = PlayerData.Instance;
     // Each balance is nested under a category key. For example, 120 coins produce soft: {gold:
     // 120}.
-    this.inventory[(object) "soft"] = (object) new Dictionary<object, object>()
+    this.inventory["soft"] = new Dictionary<object, object>()
     {
       {
-        (object) "gold",
-        (object) instance.currency.GetAmount(CcyType.Coins)
+        "gold",
+        instance.currency.GetAmount(CcyType.Coins)
       }
     };
-    this.inventory[(object) "premium"] = (object) new Dictionary<object, object>()
+    this.inventory["premium"] = new Dictionary<object, object>()
     {
       {
-        (object) "gems",
-        (object) instance.currency.GetAmount(CcyType.Gems)
+        "gems",
+        instance.currency.GetAmount(CcyType.Gems)
       }
     };
-    this.inventory[(object) "medal"] = (object) new Dictionary<object, object>()
+    this.inventory["medal"] = new Dictionary<object, object>()
     {
       {
-        (object) "medallions",
-        (object) instance.currency.GetAmount(CcyType.Crowns)
+        "medallions",
+        instance.currency.GetAmount(CcyType.Crowns)
       }
     };
     Dictionary<object, object> boosts = new Dictionary<object, object>();
@@ -776,10 +776,10 @@ public class AnalyticsMgr : MonoBehaviour
       {
         // Counts inventory entries whose Info is this exact config object, so each count is the
         // number of owned items of that kind.
-        boosts[(object) info.analyticsId] = (object) instance.consumables.inventory.Count<PlayerConsumable>((Func<PlayerConsumable, bool>) (x => (UnityEngine.Object) x.Info == (UnityEngine.Object) info));
+        boosts[info.analyticsId] = instance.consumables.inventory.Count<PlayerConsumable>((Func<PlayerConsumable, bool>) (x => (UnityEngine.Object) x.Info == (UnityEngine.Object) info));
       }
     }
-    this.inventory[(object) "boost"] = (object) boosts;
+    this.inventory["boost"] = boosts;
     return this.inventory;
   }
 
@@ -790,8 +790,8 @@ public class AnalyticsMgr : MonoBehaviour
     // Records a quantity of 1 for this consumable. A missing analyticsId leaves "boost" as an
     // empty dictionary.
     if (!string.IsNullOrEmpty(info.analyticsId))
-      boosts[(object) info.analyticsId] = (object) 1;
-    this.inventory[(object) "boost"] = (object) boosts;
+      boosts[info.analyticsId] = 1;
+    this.inventory["boost"] = boosts;
     return this.inventory;
   }
 
@@ -808,29 +808,29 @@ public class AnalyticsMgr : MonoBehaviour
       switch (ccyAmount.type)
       {
         case CcyType.Coins:
-          this.inventory[(object) "soft"] = (object) new Dictionary<object, object>()
+          this.inventory["soft"] = new Dictionary<object, object>()
           {
             {
-              (object) "gold",
-              (object) ccyAmount.amount
+              "gold",
+              ccyAmount.amount
             }
           };
           continue;
         case CcyType.Gems:
-          this.inventory[(object) "premium"] = (object) new Dictionary<object, object>()
+          this.inventory["premium"] = new Dictionary<object, object>()
           {
             {
-              (object) "gems",
-              (object) ccyAmount.amount
+              "gems",
+              ccyAmount.amount
             }
           };
           continue;
         case CcyType.Crowns:
-          this.inventory[(object) "medal"] = (object) new Dictionary<object, object>()
+          this.inventory["medal"] = new Dictionary<object, object>()
           {
             {
-              (object) "medallions",
-              (object) ccyAmount.amount
+              "medallions",
+              ccyAmount.amount
             }
           };
           continue;
@@ -844,7 +844,7 @@ public class AnalyticsMgr : MonoBehaviour
   private void AddStandard(Dictionary<object, object> details)
   {
     // The "server" key holds the app bundle version.
-    details[(object) "server"] = (object) VersionConfig.Instance.bundleVersion;
+    details["server"] = VersionConfig.Instance.bundleVersion;
   }
 
   private void AddFTUE(Dictionary<object, object> details)
@@ -854,10 +854,10 @@ public class AnalyticsMgr : MonoBehaviour
     // report measures from now.
     DateTime now = Torrobex.Game.TimeMgr.Now;
     double totalSeconds = (now - PlayerData.Instance.lastAnalyticsReport).TotalSeconds;
-    this.details[(object) "seconds"] = (object) totalSeconds;
+    this.details["seconds"] = totalSeconds;
     PlayerData.Instance.lastAnalyticsReport = now;
     // "source" is always written as an empty string.
-    this.details[(object) "source"] = (object) string.Empty;
+    this.details["source"] = string.Empty;
   }
 
   private void AddLocation(Dictionary<object, object> details)
@@ -867,12 +867,12 @@ public class AnalyticsMgr : MonoBehaviour
       return;
     // "stage" is the furthest level in the current adventure. "lifetime_stage" is the furthest
     // level across all play.
-    details[(object) "stage"] = (object) instance.stats.GetStat(StatType.LevelReached, StatScope.Adventure);
-    details[(object) "lifetime_stage"] = (object) instance.stats.GetStat(StatType.LevelReached, StatScope.Global);
+    details["stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Adventure);
+    details["lifetime_stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Global);
     // Without a loaded level, "class" is left out.
     if ((UnityEngine.Object) Level.current == (UnityEngine.Object) null)
       return;
-    details[(object) "class"] = (object) (!Level.current.HasBoss() ? "main" : "boss");
+    details["class"] = !Level.current.HasBoss() ? "main" : "boss";
   }
 
   private void AddUserStats(Dictionary<object, object> details)
@@ -881,44 +881,44 @@ public class AnalyticsMgr : MonoBehaviour
     // If PlayerData is missing, no user stats are added.
     if (instance == null)
       return;
-    details[(object) "player_level"] = (object) instance.xp.level;
-    details[(object) "prestige"] = (object) instance.stats.GetStat(StatType.PrestigeCount, StatScope.Global);
-    details[(object) "max_stage"] = (object) instance.stats.GetStat(StatType.LevelReached, StatScope.Global);
+    details["player_level"] = instance.xp.level;
+    details["prestige"] = instance.stats.GetStat(StatType.PrestigeCount, StatScope.Global);
+    details["max_stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Global);
     // The relics dictionary is the shared field. It is serialized before any later call can
     // overwrite it.
-    details[(object) "relics"] = (object) this.GetRelics();
+    details["relics"] = this.GetRelics();
   }
 
   private void AddInventory(Dictionary<object, object> details, ConsumableInfo collectConsumable = null, ConsumableInfo spentConsumable = null, Price collectPrice = null, Price spendPrice = null)
   {
     // Balances are always included. The optional arguments each add a "collect" or "spend" entry.
-    details[(object) "balances"] = (object) this.GetBalances();
+    details["balances"] = this.GetBalances();
     if ((UnityEngine.Object) collectConsumable != (UnityEngine.Object) null)
-      details[(object) "collect"] = (object) this.GetCollectOrSpend(collectConsumable);
+      details["collect"] = this.GetCollectOrSpend(collectConsumable);
     if ((UnityEngine.Object) spentConsumable != (UnityEngine.Object) null)
-      details[(object) "spend"] = (object) this.GetCollectOrSpend(spentConsumable);
+      details["spend"] = this.GetCollectOrSpend(spentConsumable);
     // When a collect price is given, it replaces any "collect" entry made from a consumable. The
     // same applies to "spend" below.
     if (collectPrice != null)
-      details[(object) "collect"] = (object) this.GetCollectOrSpend(collectPrice);
+      details["collect"] = this.GetCollectOrSpend(collectPrice);
     if (spendPrice == null)
       return;
-    details[(object) "spend"] = (object) this.GetCollectOrSpend(spendPrice);
+    details["spend"] = this.GetCollectOrSpend(spendPrice);
   }
 
   private void AddFlags(Dictionary<object, object> details)
   {
     // Each flag is 1 while the matching gold buff consumable is active and 0 otherwise.
-    details[(object) "log_ad_buff"] = !PlayerData.Instance.consumables.HasActiveOfInfo(AnalyticsConfig.Instance.OfflineGoldConsumable) ? (object) 0 : (object) 1;
-    details[(object) "merman_ad_buff"] = !PlayerData.Instance.consumables.HasActiveOfInfo(AnalyticsConfig.Instance.MermanGoldConsumable) ? (object) 0 : (object) 1;
+    details["log_ad_buff"] = !PlayerData.Instance.consumables.HasActiveOfInfo(AnalyticsConfig.Instance.OfflineGoldConsumable) ? 0 : 1;
+    details["merman_ad_buff"] = !PlayerData.Instance.consumables.HasActiveOfInfo(AnalyticsConfig.Instance.MermanGoldConsumable) ? 0 : 1;
   }
 
   private void AddTransaction(Dictionary<object, object> details, string item, bool isIAP)
   {
     // "item" is added only for a non-empty id. "is_iap" is always written as 0 or 1.
     if (!string.IsNullOrEmpty(item))
-      details[(object) "item"] = (object) item;
-    details[(object) "is_iap"] = !isIAP ? (object) 0 : (object) 1;
+      details["item"] = item;
+    details["is_iap"] = !isIAP ? 0 : 1;
   }
 
   private void AddSkills(Dictionary<object, object> details)
@@ -943,7 +943,7 @@ public class AnalyticsMgr : MonoBehaviour
       {
         PlayerSkill skill = skills.skills[index];
         if (skill != null && !((UnityEngine.Object) skill.Info == (UnityEngine.Object) null))
-          details[(object) key] = (object) skill.Info.id;
+          details[key] = skill.Info.id;
       }
     }
   }
@@ -953,12 +953,12 @@ public class AnalyticsMgr : MonoBehaviour
     if ((UnityEngine.Object) Level.current == (UnityEngine.Object) null)
       return;
     // Goal progress is capped at 1. A progress of 1.3 is reported as 1.
-    details[(object) "kills"] = (object) Mathf.Min(Level.current.GetGoalProgress(), 1f);
+    details["kills"] = Mathf.Min(Level.current.GetGoalProgress(), 1f);
     // "boss" is added only on boss levels where a boss has spawned.
     if (!Level.current.HasBoss() || (UnityEngine.Object) Level.current.LastSpawnedBoss == (UnityEngine.Object) null)
       return;
     // Reports the fraction of the boss's health that was removed. With 0.25 health left, this
     // gives 0.75.
-    details[(object) "boss"] = (object) (1f - Level.current.LastSpawnedBoss.Actor.Health.HPPercent());
+    details["boss"] = 1f - Level.current.LastSpawnedBoss.Actor.Health.HPPercent();
   }
 }
