@@ -9,7 +9,7 @@ public class AnalyticsMgr : MonoBehaviour
   /// <summary>
   /// Single instance. It is set only by Initialize and stays null until then.
   /// </summary>
-  private static AnalyticsMgr instance = (AnalyticsMgr) null;
+  private static AnalyticsMgr instance = null;
   /// <summary>
   /// Shared scratch buffer for every event. Each handler clears and refills it, then serializes it
   /// in LogEvent. A handler must finish building and logging before another handler reuses it.
@@ -42,7 +42,7 @@ public class AnalyticsMgr : MonoBehaviour
   public static void Initialize()
   {
     GameObject gameObject = new GameObject("[AnalyticsMgr]");
-    UnityEngine.Object.DontDestroyOnLoad((UnityEngine.Object) gameObject);
+    UnityEngine.Object.DontDestroyOnLoad(gameObject);
     AnalyticsMgr.instance = gameObject.AddComponent<AnalyticsMgr>();
   }
 
@@ -53,7 +53,7 @@ public class AnalyticsMgr : MonoBehaviour
   public void StartListening()
   {
     EventBus instance = EventBus.Instance;
-    if ((UnityEngine.Object) instance == (UnityEngine.Object) null)
+    if (instance == null)
       return;
     instance.OnBossDestroyed += new EventList.BossDestroyed(this.OnBossDestroyed);
     instance.OnLevelCompleted += new EventList.LevelCompleted(this.OnLevelCompleted);
@@ -95,7 +95,7 @@ public class AnalyticsMgr : MonoBehaviour
   public void StopListening()
   {
     EventBus instance = EventBus.Instance;
-    if ((UnityEngine.Object) instance == (UnityEngine.Object) null)
+    if (instance == null)
       return;
     instance.OnBossDestroyed -= new EventList.BossDestroyed(this.OnBossDestroyed);
     instance.OnLevelCompleted -= new EventList.LevelCompleted(this.OnLevelCompleted);
@@ -145,8 +145,8 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddUserStats(this.details);
     this.AddInventory(this.details, collectPrice: price);
     this.AddFlags(this.details);
-    this.AddTransaction(this.details, (string) null, false);
-    this.LogEvent("collect", (long) amount, "economy", "coin", this.GetLocation(), this.details);
+    this.AddTransaction(this.details, null, false);
+    this.LogEvent("collect", amount, "economy", "coin", this.GetLocation(), this.details);
   }
 
   /// <summary>
@@ -185,7 +185,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("start", 1L, "session", (string) null, (string) null, this.details);
+    this.LogEvent("start", 1L, "session", null, null, this.details);
   }
 
   /// <summary>
@@ -214,8 +214,8 @@ public class AnalyticsMgr : MonoBehaviour
     // The value is the price of the next slot as read when this event fires. If that price has no
     // amounts, FirstOrDefault returns a default CcyAmount and the value is 0.
     Price nextSlotPrice = PlayerData.Instance.chests.GetNextSlotPrice();
-    CcyAmount ccyAmount = nextSlotPrice.Amounts.FirstOrDefault<CcyAmount>();
-    this.LogEvent("add", ccyAmount.amount, "economy", "stash", (string) null, this.details);
+    CcyAmount ccyAmount = nextSlotPrice.Amounts.FirstOrDefault();
+    this.LogEvent("add", ccyAmount.amount, "economy", "stash", null, this.details);
   }
 
   private void OnPlayerQuestCompleted(string questId)
@@ -237,7 +237,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("end", 3L, "progression", "quest", (string) null, this.details);
+    this.LogEvent("end", 3L, "progression", "quest", null, this.details);
   }
 
   private void OnPrestigeTriggered(int level)
@@ -249,7 +249,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     // The value is the global prestige count read now, not the level argument.
-    this.LogEvent("port", (long) PlayerData.Instance.stats.GetStat(StatType.PrestigeCount, StatScope.Global), "progression", "prestige", (string) null, this.details);
+    this.LogEvent("port", PlayerData.Instance.stats.GetStat(StatType.PrestigeCount, StatScope.Global), "progression", "prestige", null, this.details);
   }
 
   private void OnPlayerLevelUp()
@@ -260,7 +260,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("level_up", (long) PlayerData.Instance.xp.level, "progression", "level", (string) null, this.details);
+    this.LogEvent("level_up", PlayerData.Instance.xp.level, "progression", "level", null, this.details);
   }
 
   private void OnPlayerDefeated()
@@ -277,7 +277,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddCloseness(this.details);
     // Reads Level.current without checking it, so this handler expects a level to be loaded. Boss
     // levels log "boss_death" and other levels log "stage_death".
-    this.LogEvent(!Level.current.HasBoss() ? "stage_death" : "boss_death", 1L, "progression", "stage", (string) null, this.details);
+    this.LogEvent(!Level.current.HasBoss() ? "stage_death" : "boss_death", 1L, "progression", "stage", null, this.details);
   }
 
   private void OnGameplayStarted()
@@ -289,7 +289,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     this.AddSkills(this.details);
-    this.LogEvent("start", 1L, "progression", "stage", (string) null, this.details);
+    this.LogEvent("start", 1L, "progression", "stage", null, this.details);
   }
 
   private void OnBossSummoned()
@@ -311,7 +311,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    string details2 = (string) null;
+    string details2 = null;
     // Only Armor and Attack (the cannons) have their own labels. Every other part type is reported as "sail".
     switch (part.Info.type)
     {
@@ -336,7 +336,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("identify", 1L, "loadout", (string) null, (string) null, this.details);
+    this.LogEvent("identify", 1L, "loadout", null, null, this.details);
   }
 
   private void OnPlayerRevived()
@@ -348,7 +348,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("repair", 1L, "economy", (string) null, (string) null, this.details);
+    this.LogEvent("repair", 1L, "economy", null, null, this.details);
   }
 
   private void OnCastawayRescued(CrewRescueObject crewObject)
@@ -359,7 +359,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("loot", 1L, "economy", "castaway", (string) null, this.details);
+    this.LogEvent("loot", 1L, "economy", "castaway", null, this.details);
   }
 
   private void OnStashChestStartOpen(PlayerChest playerChest)
@@ -370,7 +370,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("queue", 1L, "economy", playerChest.TierInfo.analyticsId, (string) null, this.details);
+    this.LogEvent("queue", 1L, "economy", playerChest.TierInfo.analyticsId, null, this.details);
   }
 
   private void OnStashChestOpen(PlayerChest playerChest, ChestFlow chestFlow)
@@ -381,7 +381,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("open", 1L, "economy", playerChest.TierInfo.analyticsId, (string) null, this.details);
+    this.LogEvent("open", 1L, "economy", playerChest.TierInfo.analyticsId, null, this.details);
   }
 
   private void OnStashChestForceFinish(PlayerChest playerChest)
@@ -396,7 +396,7 @@ public class AnalyticsMgr : MonoBehaviour
     // The value is the gem part of the open price. If the price has no gems, it is 0.
     int amount = playerChest.OpenPrice.GetAmount(CcyType.Gems);
     string analyticsId = playerChest.TierInfo.analyticsId;
-    this.LogEvent("fast_open", (long) amount, "economy", analyticsId, (string) null, this.details);
+    this.LogEvent("fast_open", amount, "economy", analyticsId, null, this.details);
   }
 
   private void OnStashChestRemoved(ChestStashSlot slot, PlayerChest chest)
@@ -407,7 +407,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("replace", 1L, "economy", chest.TierInfo.analyticsId, (string) null, this.details);
+    this.LogEvent("replace", 1L, "economy", chest.TierInfo.analyticsId, null, this.details);
   }
 
   private void OnStashChestDiscarded(IngameChestObject chestObj)
@@ -418,7 +418,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("discard", 1L, "economy", chestObj.Preset.Tier.analyticsId, (string) null, this.details);
+    this.LogEvent("discard", 1L, "economy", chestObj.Preset.Tier.analyticsId, null, this.details);
   }
 
   private void OnChestPickup(IngameChestObject chestObj)
@@ -432,7 +432,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("loot", 1L, "economy", chestObj.Preset.Tier.analyticsId, (string) null, this.details);
+    this.LogEvent("loot", 1L, "economy", chestObj.Preset.Tier.analyticsId, null, this.details);
   }
 
   private void OnChestOpen(IngameChestObject chestObj)
@@ -447,7 +447,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     // The value is the coin amount of a freshly generated reward for this chest preset.
-    this.LogEvent("loot", (long) chestObj.Preset.GenerateChest().GenerateReward().currency.GetAmount(CcyType.Coins), "economy", "crate", (string) null, this.details);
+    this.LogEvent("loot", chestObj.Preset.GenerateChest().GenerateReward().currency.GetAmount(CcyType.Coins), "economy", "crate", null, this.details);
   }
 
   private void OnSkillRuneEquipped(int slotNum, string lineId, int skillNum)
@@ -459,7 +459,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     this.AddSkills(this.details);
-    this.LogEvent("enable", 1L, "loadout", (string) null, (string) null, this.details);
+    this.LogEvent("enable", 1L, "loadout", null, null, this.details);
   }
 
   private void OnCurrencyGiven(Price price, Vector3 position, StoreItemInfo itemInfo)
@@ -476,7 +476,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddFlags(this.details);
     // The store item id is included only when itemInfo is present. is_iap is 1 only when that item
     // costs real money.
-    this.AddTransaction(this.details, (UnityEngine.Object) itemInfo != (UnityEngine.Object) null ? itemInfo.id : (string) null, (UnityEngine.Object) itemInfo != (UnityEngine.Object) null && itemInfo.cost == StoreItemInfo.Cost.RealMoney);
+    this.AddTransaction(this.details, itemInfo != null ? itemInfo.id : null, itemInfo != null && itemInfo.cost == StoreItemInfo.Cost.RealMoney);
     List<CcyAmount> amounts = price.Amounts;
     int count = amounts.Count;
     // Logs one "collect" event for each nonzero currency in the price, and all of these events
@@ -486,7 +486,7 @@ public class AnalyticsMgr : MonoBehaviour
       CcyAmount ccyAmount = amounts[index];
       if (ccyAmount.amount != 0)
       {
-        string details2 = (string) null;
+        string details2 = null;
         switch (ccyAmount.type)
         {
           case CcyType.Coins:
@@ -499,7 +499,7 @@ public class AnalyticsMgr : MonoBehaviour
             details2 = "medal";
             break;
         }
-        this.LogEvent("collect", (long) ccyAmount.amount, "economy", details2, this.GetLocation(), this.details);
+        this.LogEvent("collect", ccyAmount.amount, "economy", details2, this.GetLocation(), this.details);
       }
     }
   }
@@ -515,7 +515,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddUserStats(this.details);
     this.AddInventory(this.details, spendPrice: price);
     this.AddFlags(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     List<CcyAmount> amounts = price.Amounts;
     int count = amounts.Count;
     for (int index = 0; index < count; ++index)
@@ -523,7 +523,7 @@ public class AnalyticsMgr : MonoBehaviour
       CcyAmount ccyAmount = amounts[index];
       if (ccyAmount.amount != 0)
       {
-        string details2 = (string) null;
+        string details2 = null;
         switch (ccyAmount.type)
         {
           case CcyType.Coins:
@@ -536,7 +536,7 @@ public class AnalyticsMgr : MonoBehaviour
             details2 = "medal";
             break;
         }
-        this.LogEvent("spend", (long) ccyAmount.amount, "economy", details2, this.GetLocation(), this.details);
+        this.LogEvent("spend", ccyAmount.amount, "economy", details2, this.GetLocation(), this.details);
       }
     }
   }
@@ -549,7 +549,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("boss_kill", 1L, "progression", "stage", (string) null, this.details);
+    this.LogEvent("boss_kill", 1L, "progression", "stage", null, this.details);
     // The current game level is read after the boss kill is logged.
     int currentGameLevel = PlayerData.Instance.GetCurrentGameLevel();
     // The extra "ftue" event is sent only at levels marked as reportable. It carries only the
@@ -575,7 +575,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     this.AddSkills(this.details);
-    this.LogEvent("end", 1L, "progression", "stage", (string) null, this.details);
+    this.LogEvent("end", 1L, "progression", "stage", null, this.details);
     int currentGameLevel = PlayerData.Instance.GetCurrentGameLevel();
     if (!AnalyticsConfig.Instance.IsBossReportable(currentGameLevel))
       return;
@@ -617,7 +617,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddUserStats(this.details);
     this.AddInventory(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     this.AddFlags(this.details);
     this.LogEvent("watch", 1L, "economy", chest.TierInfo.analyticsId, this.GetLocation(), this.details);
   }
@@ -629,7 +629,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddUserStats(this.details);
     this.AddInventory(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     this.AddFlags(this.details);
     this.LogEvent("decline", 1L, "economy", "merman_ad", this.GetLocation(), this.details);
   }
@@ -641,7 +641,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddUserStats(this.details);
     this.AddInventory(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     this.AddFlags(this.details);
     this.LogEvent("watch", 1L, "economy", "merman_ad", this.GetLocation(), this.details);
   }
@@ -653,7 +653,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddUserStats(this.details);
     this.AddInventory(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     this.AddFlags(this.details);
     this.LogEvent("decline", 1L, "economy", "captain_ad", this.GetLocation(), this.details);
   }
@@ -665,11 +665,11 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddUserStats(this.details);
     this.AddInventory(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     this.AddFlags(this.details);
     // The value is the coin reward offered for watching the ad.
     int amount = price.GetAmount(CcyType.Coins);
-    this.LogEvent("watch", (long) amount, "economy", "captain_ad", this.GetLocation(), this.details);
+    this.LogEvent("watch", amount, "economy", "captain_ad", this.GetLocation(), this.details);
   }
 
   private void OnStoreWatchAd(StoreItemInfo info)
@@ -679,7 +679,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddUserStats(this.details);
     this.AddInventory(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     this.AddFlags(this.details);
     this.LogEvent("watch", 1L, "economy", "store_ad", this.GetLocation(), this.details);
   }
@@ -695,7 +695,7 @@ public class AnalyticsMgr : MonoBehaviour
     // The product id comes from PurchaseMgr at the moment the notification arrives. is_iap is
     // always 1 here.
     this.AddTransaction(this.details, PurchaseMgr.CurrentProductID, true);
-    this.LogEvent("start", 1L, "iap", (string) null, (string) null, this.details);
+    this.LogEvent("start", 1L, "iap", null, null, this.details);
   }
 
   private void OnPurchaseSucceededNotification(string notification)
@@ -776,7 +776,7 @@ public class AnalyticsMgr : MonoBehaviour
       {
         // Counts inventory entries whose Info is this exact config object, so each count is the
         // number of owned items of that kind.
-        boosts[info.analyticsId] = instance.consumables.inventory.Count<PlayerConsumable>((Func<PlayerConsumable, bool>) (x => (UnityEngine.Object) x.Info == (UnityEngine.Object) info));
+        boosts[info.analyticsId] = instance.consumables.inventory.Count(x => x.Info == info);
       }
     }
     this.inventory["boost"] = boosts;
@@ -870,7 +870,7 @@ public class AnalyticsMgr : MonoBehaviour
     details["stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Adventure);
     details["lifetime_stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Global);
     // Without a loaded level, "class" is left out.
-    if ((UnityEngine.Object) Level.current == (UnityEngine.Object) null)
+    if (Level.current == null)
       return;
     details["class"] = !Level.current.HasBoss() ? "main" : "boss";
   }
@@ -893,9 +893,9 @@ public class AnalyticsMgr : MonoBehaviour
   {
     // Balances are always included. The optional arguments each add a "collect" or "spend" entry.
     details["balances"] = this.GetBalances();
-    if ((UnityEngine.Object) collectConsumable != (UnityEngine.Object) null)
+    if (collectConsumable != null)
       details["collect"] = this.GetCollectOrSpend(collectConsumable);
-    if ((UnityEngine.Object) spentConsumable != (UnityEngine.Object) null)
+    if (spentConsumable != null)
       details["spend"] = this.GetCollectOrSpend(spentConsumable);
     // When a collect price is given, it replaces any "collect" entry made from a consumable. The
     // same applies to "spend" below.
@@ -942,7 +942,7 @@ public class AnalyticsMgr : MonoBehaviour
       if (index < skills.skills.Count)
       {
         PlayerSkill skill = skills.skills[index];
-        if (skill != null && !((UnityEngine.Object) skill.Info == (UnityEngine.Object) null))
+        if (skill != null && skill.Info != null)
           details[key] = skill.Info.id;
       }
     }
@@ -950,12 +950,12 @@ public class AnalyticsMgr : MonoBehaviour
 
   private void AddCloseness(Dictionary<object, object> details)
   {
-    if ((UnityEngine.Object) Level.current == (UnityEngine.Object) null)
+    if (Level.current == null)
       return;
     // Goal progress is capped at 1. A progress of 1.3 is reported as 1.
     details["kills"] = Mathf.Min(Level.current.GetGoalProgress(), 1f);
     // "boss" is added only on boss levels where a boss has spawned.
-    if (!Level.current.HasBoss() || (UnityEngine.Object) Level.current.LastSpawnedBoss == (UnityEngine.Object) null)
+    if (!Level.current.HasBoss() || Level.current.LastSpawnedBoss == null)
       return;
     // Reports the fraction of the boss's health that was removed. With 0.25 health left, this
     // gives 0.75.
