@@ -212,7 +212,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     // The value is the price of the next slot as read when this event fires. If that price has no
-    // amounts, FirstOrDefault returns a default CcyAmount and the value is 0.
+    // amounts (every slot is open), FirstOrDefault returns null and reading its amount throws.
     Price nextSlotPrice = PlayerData.Instance.chests.GetNextSlotPrice();
     CcyAmount ccyAmount = nextSlotPrice.Amounts.FirstOrDefault();
     this.LogEvent("add", ccyAmount.amount, "economy", "stash", null, this.details);
