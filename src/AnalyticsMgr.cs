@@ -342,7 +342,6 @@ public class AnalyticsMgr : MonoBehaviour
   private void OnPlayerRevived()
   {
     this.details.Clear();
-    this.details.Clear();
     this.AddStandard(this.details);
     this.AddUserStats(this.details);
     this.AddLocation(this.details);
