@@ -100,7 +100,7 @@ public class CaptainsLogSystem : MonoBehaviour {
 
         bool totalReport = PlayerFeature.CaptainLogProgress.IsUnlocked();
 
-        for (;secondsRemaining > 0;) {
+        while (secondsRemaining > 0) {
             LevelConfig levelData = AllLevelsConfig.GetInstance().GetConfig(level);
 
             int critterKillGoal = levelData.goalValue;
@@ -111,7 +111,7 @@ public class CaptainsLogSystem : MonoBehaviour {
             bool keepKilling = true;
             // At least one kill per pass. A boss level never ends this loop early, so all
             // remaining time is spent there and level does not advance.
-            for (; keepKilling;) {
+            while (keepKilling) {
                 crittersPerLevel += 1;
                 report.crittersKilled += 1;
                 // Only the first maxCoinDrops kills in the whole report earn coins.
