@@ -106,7 +106,7 @@ public class RewardPreset
                 var playerLevel = Math.Max(PlayerData.Instance.parts.HighestLevel(prtInfo.type), PlayerData.Instance.ship.shipBase.HighestEquippedLevel(prtInfo.type));
                 var maxLevelShift = GlobalConfig.GetInstance().newPartLevelShift;
                 // The integer Range excludes its maximum, so a shift of 2 adds 0 or 1.
-                playerLevel += Mathf.RoundToInt(UnityEngine.Random.Range(0, maxLevelShift));
+                playerLevel += UnityEngine.Random.Range(0, maxLevelShift);
                 // Lifts any level below 1 to 1 and leaves higher levels unchanged.
                 playerLevel = Mathf.Clamp(playerLevel, 1, playerLevel);
 
