@@ -9,7 +9,7 @@ public class AnalyticsMgr : MonoBehaviour
   /// <summary>
   /// Single instance. It is set only by Initialize and stays null until then.
   /// </summary>
-  private static AnalyticsMgr instance = (AnalyticsMgr) null;
+  private static AnalyticsMgr instance = null;
   /// <summary>
   /// Shared scratch buffer for every event. Each handler clears and refills it, then serializes it
   /// in LogEvent. A handler must finish building and logging before another handler reuses it.
@@ -42,7 +42,7 @@ public class AnalyticsMgr : MonoBehaviour
   public static void Initialize()
   {
     GameObject gameObject = new GameObject("[AnalyticsMgr]");
-    UnityEngine.Object.DontDestroyOnLoad((UnityEngine.Object) gameObject);
+    UnityEngine.Object.DontDestroyOnLoad(gameObject);
     AnalyticsMgr.instance = gameObject.AddComponent<AnalyticsMgr>();
   }
 
@@ -53,7 +53,7 @@ public class AnalyticsMgr : MonoBehaviour
   public void StartListening()
   {
     EventBus instance = EventBus.Instance;
-    if ((UnityEngine.Object) instance == (UnityEngine.Object) null)
+    if (instance == null)
       return;
     instance.OnBossDestroyed += new EventList.BossDestroyed(this.OnBossDestroyed);
     instance.OnLevelCompleted += new EventList.LevelCompleted(this.OnLevelCompleted);
@@ -95,7 +95,7 @@ public class AnalyticsMgr : MonoBehaviour
   public void StopListening()
   {
     EventBus instance = EventBus.Instance;
-    if ((UnityEngine.Object) instance == (UnityEngine.Object) null)
+    if (instance == null)
       return;
     instance.OnBossDestroyed -= new EventList.BossDestroyed(this.OnBossDestroyed);
     instance.OnLevelCompleted -= new EventList.LevelCompleted(this.OnLevelCompleted);
@@ -145,8 +145,8 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddUserStats(this.details);
     this.AddInventory(this.details, collectPrice: price);
     this.AddFlags(this.details);
-    this.AddTransaction(this.details, (string) null, false);
-    this.LogEvent("collect", (long) amount, "economy", "coin", this.GetLocation(), this.details);
+    this.AddTransaction(this.details, null, false);
+    this.LogEvent("collect", amount, "economy", "coin", this.GetLocation(), this.details);
   }
 
   /// <summary>
@@ -156,7 +156,7 @@ public class AnalyticsMgr : MonoBehaviour
   /// </summary>
   private void LogEvent(string name, long value, string details1, string details2, string details3, Dictionary<object, object> additionalDetails)
   {
-    bfgGameReporting.logCustomEventSerialized(name, value, 0L, details1, details2, details3, Torrobex.Game.Json.Serialize((object) additionalDetails));
+    bfgGameReporting.logCustomEventSerialized(name, value, 0L, details1, details2, details3, Torrobex.Game.Json.Serialize(additionalDetails));
   }
 
   /// <summary>
@@ -185,7 +185,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("start", 1L, "session", (string) null, (string) null, this.details);
+    this.LogEvent("start", 1L, "session", null, null, this.details);
   }
 
   /// <summary>
@@ -212,10 +212,10 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     // The value is the price of the next slot as read when this event fires. If that price has no
-    // amounts, FirstOrDefault returns a default CcyAmount and the value is 0.
+    // amounts (every slot is open), FirstOrDefault returns null and reading its amount throws.
     Price nextSlotPrice = PlayerData.Instance.chests.GetNextSlotPrice();
-    CcyAmount ccyAmount = nextSlotPrice.Amounts.FirstOrDefault<CcyAmount>();
-    this.LogEvent("add", ccyAmount.amount, "economy", "stash", (string) null, this.details);
+    CcyAmount ccyAmount = nextSlotPrice.Amounts.FirstOrDefault();
+    this.LogEvent("add", ccyAmount.amount, "economy", "stash", null, this.details);
   }
 
   private void OnPlayerQuestCompleted(string questId)
@@ -237,7 +237,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("end", 3L, "progression", "quest", (string) null, this.details);
+    this.LogEvent("end", 3L, "progression", "quest", null, this.details);
   }
 
   private void OnPrestigeTriggered(int level)
@@ -249,7 +249,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     // The value is the global prestige count read now, not the level argument.
-    this.LogEvent("port", (long) PlayerData.Instance.stats.GetStat(StatType.PrestigeCount, StatScope.Global), "progression", "prestige", (string) null, this.details);
+    this.LogEvent("port", PlayerData.Instance.stats.GetStat(StatType.PrestigeCount, StatScope.Global), "progression", "prestige", null, this.details);
   }
 
   private void OnPlayerLevelUp()
@@ -260,7 +260,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("level_up", (long) PlayerData.Instance.xp.level, "progression", "level", (string) null, this.details);
+    this.LogEvent("level_up", PlayerData.Instance.xp.level, "progression", "level", null, this.details);
   }
 
   private void OnPlayerDefeated()
@@ -277,8 +277,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddCloseness(this.details);
     // Reads Level.current without checking it, so this handler expects a level to be loaded. Boss
     // levels log "boss_death" and other levels log "stage_death".
-    bool flag = Level.current.HasBoss();
-    this.LogEvent(!flag ? "stage_death" : "boss_death", 1L, "progression", "stage", (string) null, this.details);
+    this.LogEvent(!Level.current.HasBoss() ? "stage_death" : "boss_death", 1L, "progression", "stage", null, this.details);
   }
 
   private void OnGameplayStarted()
@@ -290,7 +289,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     this.AddSkills(this.details);
-    this.LogEvent("start", 1L, "progression", "stage", (string) null, this.details);
+    this.LogEvent("start", 1L, "progression", "stage", null, this.details);
   }
 
   private void OnBossSummoned()
@@ -312,7 +311,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    string details2 = (string) null;
+    string details2 = null;
     // Only Armor and Attack (the cannons) have their own labels. Every other part type is reported as "sail".
     switch (part.Info.type)
     {
@@ -337,19 +336,18 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("identify", 1L, "loadout", (string) null, (string) null, this.details);
+    this.LogEvent("identify", 1L, "loadout", null, null, this.details);
   }
 
   private void OnPlayerRevived()
   {
-    this.details.Clear();
     this.details.Clear();
     this.AddStandard(this.details);
     this.AddUserStats(this.details);
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("repair", 1L, "economy", (string) null, (string) null, this.details);
+    this.LogEvent("repair", 1L, "economy", null, null, this.details);
   }
 
   private void OnCastawayRescued(CrewRescueObject crewObject)
@@ -360,7 +358,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("loot", 1L, "economy", "castaway", (string) null, this.details);
+    this.LogEvent("loot", 1L, "economy", "castaway", null, this.details);
   }
 
   private void OnStashChestStartOpen(PlayerChest playerChest)
@@ -371,7 +369,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("queue", 1L, "economy", playerChest.TierInfo.analyticsId, (string) null, this.details);
+    this.LogEvent("queue", 1L, "economy", playerChest.TierInfo.analyticsId, null, this.details);
   }
 
   private void OnStashChestOpen(PlayerChest playerChest, ChestFlow chestFlow)
@@ -382,7 +380,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("open", 1L, "economy", playerChest.TierInfo.analyticsId, (string) null, this.details);
+    this.LogEvent("open", 1L, "economy", playerChest.TierInfo.analyticsId, null, this.details);
   }
 
   private void OnStashChestForceFinish(PlayerChest playerChest)
@@ -397,7 +395,7 @@ public class AnalyticsMgr : MonoBehaviour
     // The value is the gem part of the open price. If the price has no gems, it is 0.
     int amount = playerChest.OpenPrice.GetAmount(CcyType.Gems);
     string analyticsId = playerChest.TierInfo.analyticsId;
-    this.LogEvent("fast_open", (long) amount, "economy", analyticsId, (string) null, this.details);
+    this.LogEvent("fast_open", amount, "economy", analyticsId, null, this.details);
   }
 
   private void OnStashChestRemoved(ChestStashSlot slot, PlayerChest chest)
@@ -408,7 +406,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("replace", 1L, "economy", chest.TierInfo.analyticsId, (string) null, this.details);
+    this.LogEvent("replace", 1L, "economy", chest.TierInfo.analyticsId, null, this.details);
   }
 
   private void OnStashChestDiscarded(IngameChestObject chestObj)
@@ -419,7 +417,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("discard", 1L, "economy", chestObj.Preset.Tier.analyticsId, (string) null, this.details);
+    this.LogEvent("discard", 1L, "economy", chestObj.Preset.Tier.analyticsId, null, this.details);
   }
 
   private void OnChestPickup(IngameChestObject chestObj)
@@ -433,7 +431,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("loot", 1L, "economy", chestObj.Preset.Tier.analyticsId, (string) null, this.details);
+    this.LogEvent("loot", 1L, "economy", chestObj.Preset.Tier.analyticsId, null, this.details);
   }
 
   private void OnChestOpen(IngameChestObject chestObj)
@@ -448,7 +446,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     // The value is the coin amount of a freshly generated reward for this chest preset.
-    this.LogEvent("loot", (long) chestObj.Preset.GenerateChest().GenerateReward().currency.GetAmount(CcyType.Coins), "economy", "crate", (string) null, this.details);
+    this.LogEvent("loot", chestObj.Preset.GenerateChest().GenerateReward().currency.GetAmount(CcyType.Coins), "economy", "crate", null, this.details);
   }
 
   private void OnSkillRuneEquipped(int slotNum, string lineId, int skillNum)
@@ -460,7 +458,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     this.AddSkills(this.details);
-    this.LogEvent("enable", 1L, "loadout", (string) null, (string) null, this.details);
+    this.LogEvent("enable", 1L, "loadout", null, null, this.details);
   }
 
   private void OnCurrencyGiven(Price price, Vector3 position, StoreItemInfo itemInfo)
@@ -477,7 +475,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddFlags(this.details);
     // The store item id is included only when itemInfo is present. is_iap is 1 only when that item
     // costs real money.
-    this.AddTransaction(this.details, (UnityEngine.Object) itemInfo != (UnityEngine.Object) null ? itemInfo.id : (string) null, (UnityEngine.Object) itemInfo != (UnityEngine.Object) null && itemInfo.cost == StoreItemInfo.Cost.RealMoney);
+    this.AddTransaction(this.details, itemInfo != null ? itemInfo.id : null, itemInfo != null && itemInfo.cost == StoreItemInfo.Cost.RealMoney);
     List<CcyAmount> amounts = price.Amounts;
     int count = amounts.Count;
     // Logs one "collect" event for each nonzero currency in the price, and all of these events
@@ -487,7 +485,7 @@ public class AnalyticsMgr : MonoBehaviour
       CcyAmount ccyAmount = amounts[index];
       if (ccyAmount.amount != 0)
       {
-        string details2 = (string) null;
+        string details2 = null;
         switch (ccyAmount.type)
         {
           case CcyType.Coins:
@@ -500,7 +498,7 @@ public class AnalyticsMgr : MonoBehaviour
             details2 = "medal";
             break;
         }
-        this.LogEvent("collect", (long) ccyAmount.amount, "economy", details2, this.GetLocation(), this.details);
+        this.LogEvent("collect", ccyAmount.amount, "economy", details2, this.GetLocation(), this.details);
       }
     }
   }
@@ -516,7 +514,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddUserStats(this.details);
     this.AddInventory(this.details, spendPrice: price);
     this.AddFlags(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     List<CcyAmount> amounts = price.Amounts;
     int count = amounts.Count;
     for (int index = 0; index < count; ++index)
@@ -524,7 +522,7 @@ public class AnalyticsMgr : MonoBehaviour
       CcyAmount ccyAmount = amounts[index];
       if (ccyAmount.amount != 0)
       {
-        string details2 = (string) null;
+        string details2 = null;
         switch (ccyAmount.type)
         {
           case CcyType.Coins:
@@ -537,7 +535,7 @@ public class AnalyticsMgr : MonoBehaviour
             details2 = "medal";
             break;
         }
-        this.LogEvent("spend", (long) ccyAmount.amount, "economy", details2, this.GetLocation(), this.details);
+        this.LogEvent("spend", ccyAmount.amount, "economy", details2, this.GetLocation(), this.details);
       }
     }
   }
@@ -550,7 +548,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    this.LogEvent("boss_kill", 1L, "progression", "stage", (string) null, this.details);
+    this.LogEvent("boss_kill", 1L, "progression", "stage", null, this.details);
     // The current game level is read after the boss kill is logged.
     int currentGameLevel = PlayerData.Instance.GetCurrentGameLevel();
     // The extra "ftue" event is sent only at levels marked as reportable. It carries only the
@@ -559,7 +557,7 @@ public class AnalyticsMgr : MonoBehaviour
       return;
     this.details.Clear();
     this.AddStandard(this.details);
-    this.LogEvent("start", 1L, "ftue", string.Empty, string.Format("boss_{0}_win", (object) currentGameLevel), this.details);
+    this.LogEvent("start", 1L, "ftue", string.Empty, string.Format("boss_{0}_win", currentGameLevel), this.details);
   }
 
   private void OnLevelCompleted()
@@ -576,7 +574,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     this.AddSkills(this.details);
-    this.LogEvent("end", 1L, "progression", "stage", (string) null, this.details);
+    this.LogEvent("end", 1L, "progression", "stage", null, this.details);
     int currentGameLevel = PlayerData.Instance.GetCurrentGameLevel();
     if (!AnalyticsConfig.Instance.IsBossReportable(currentGameLevel))
       return;
@@ -584,7 +582,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddStandard(this.details);
     // Adds "seconds" since the last FTUE report and moves that timestamp forward.
     this.AddFTUE(this.details);
-    this.LogEvent("start", 1L, "ftue", string.Empty, string.Format("stage_{0}_win", (object) currentGameLevel), this.details);
+    this.LogEvent("start", 1L, "ftue", string.Empty, string.Format("stage_{0}_win", currentGameLevel), this.details);
   }
 
   private void OnConsumableUsed(PlayerConsumable consumable)
@@ -618,7 +616,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddUserStats(this.details);
     this.AddInventory(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     this.AddFlags(this.details);
     this.LogEvent("watch", 1L, "economy", chest.TierInfo.analyticsId, this.GetLocation(), this.details);
   }
@@ -630,7 +628,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddUserStats(this.details);
     this.AddInventory(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     this.AddFlags(this.details);
     this.LogEvent("decline", 1L, "economy", "merman_ad", this.GetLocation(), this.details);
   }
@@ -642,7 +640,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddUserStats(this.details);
     this.AddInventory(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     this.AddFlags(this.details);
     this.LogEvent("watch", 1L, "economy", "merman_ad", this.GetLocation(), this.details);
   }
@@ -654,7 +652,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddUserStats(this.details);
     this.AddInventory(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     this.AddFlags(this.details);
     this.LogEvent("decline", 1L, "economy", "captain_ad", this.GetLocation(), this.details);
   }
@@ -666,11 +664,11 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddUserStats(this.details);
     this.AddInventory(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     this.AddFlags(this.details);
     // The value is the coin reward offered for watching the ad.
     int amount = price.GetAmount(CcyType.Coins);
-    this.LogEvent("watch", (long) amount, "economy", "captain_ad", this.GetLocation(), this.details);
+    this.LogEvent("watch", amount, "economy", "captain_ad", this.GetLocation(), this.details);
   }
 
   private void OnStoreWatchAd(StoreItemInfo info)
@@ -680,7 +678,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddUserStats(this.details);
     this.AddInventory(this.details);
-    this.AddTransaction(this.details, (string) null, false);
+    this.AddTransaction(this.details, null, false);
     this.AddFlags(this.details);
     this.LogEvent("watch", 1L, "economy", "store_ad", this.GetLocation(), this.details);
   }
@@ -696,7 +694,7 @@ public class AnalyticsMgr : MonoBehaviour
     // The product id comes from PurchaseMgr at the moment the notification arrives. is_iap is
     // always 1 here.
     this.AddTransaction(this.details, PurchaseMgr.CurrentProductID, true);
-    this.LogEvent("start", 1L, "iap", (string) null, (string) null, this.details);
+    this.LogEvent("start", 1L, "iap", null, null, this.details);
   }
 
   private void OnPurchaseSucceededNotification(string notification)
@@ -737,7 +735,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.relics.Clear();
     // Maps each relic's analyticsId to its level. If two relics share an id, the later one wins.
     foreach (PrestigeItem prestigeItem in PlayerData.Instance.prestiges.items)
-      this.relics[(object) prestigeItem.Info.analyticsId] = (object) prestigeItem.level;
+      this.relics[prestigeItem.Info.analyticsId] = prestigeItem.level;
     return this.relics;
   }
 
@@ -747,28 +745,28 @@ public class AnalyticsMgr : MonoBehaviour
     PlayerData instance = PlayerData.Instance;
     // Each balance is nested under a category key. For example, 120 coins produce soft: {gold:
     // 120}.
-    this.inventory[(object) "soft"] = (object) new Dictionary<object, object>()
+    this.inventory["soft"] = new Dictionary<object, object>()
     {
       {
-        (object) "gold",
-        (object) instance.currency.GetAmount(CcyType.Coins)
+        "gold",
+        instance.currency.GetAmount(CcyType.Coins)
       }
     };
-    this.inventory[(object) "premium"] = (object) new Dictionary<object, object>()
+    this.inventory["premium"] = new Dictionary<object, object>()
     {
       {
-        (object) "gems",
-        (object) instance.currency.GetAmount(CcyType.Gems)
+        "gems",
+        instance.currency.GetAmount(CcyType.Gems)
       }
     };
-    this.inventory[(object) "medal"] = (object) new Dictionary<object, object>()
+    this.inventory["medal"] = new Dictionary<object, object>()
     {
       {
-        (object) "medallions",
-        (object) instance.currency.GetAmount(CcyType.Crowns)
+        "medallions",
+        instance.currency.GetAmount(CcyType.Crowns)
       }
     };
-    Dictionary<object, object> dictionary = new Dictionary<object, object>();
+    Dictionary<object, object> boosts = new Dictionary<object, object>();
     // Only consumables that have an analyticsId are counted. A consumable with none in inventory
     // is still reported with 0.
     foreach (ConsumableInfo info in ConsumablesConfig.GetInstance().infos)
@@ -777,23 +775,22 @@ public class AnalyticsMgr : MonoBehaviour
       {
         // Counts inventory entries whose Info is this exact config object, so each count is the
         // number of owned items of that kind.
-        int num = instance.consumables.inventory.Count<PlayerConsumable>((Func<PlayerConsumable, bool>) (x => (UnityEngine.Object) x.Info == (UnityEngine.Object) info));
-        dictionary[(object) info.analyticsId] = (object) num;
+        boosts[info.analyticsId] = instance.consumables.inventory.Count(x => x.Info == info);
       }
     }
-    this.inventory[(object) "boost"] = (object) dictionary;
+    this.inventory["boost"] = boosts;
     return this.inventory;
   }
 
   private Dictionary<object, object> GetCollectOrSpend(ConsumableInfo info)
   {
     this.inventory = new Dictionary<object, object>();
-    Dictionary<object, object> dictionary = new Dictionary<object, object>();
+    Dictionary<object, object> boosts = new Dictionary<object, object>();
     // Records a quantity of 1 for this consumable. A missing analyticsId leaves "boost" as an
     // empty dictionary.
     if (!string.IsNullOrEmpty(info.analyticsId))
-      dictionary[(object) info.analyticsId] = (object) 1;
-    this.inventory[(object) "boost"] = (object) dictionary;
+      boosts[info.analyticsId] = 1;
+    this.inventory["boost"] = boosts;
     return this.inventory;
   }
 
@@ -810,29 +807,29 @@ public class AnalyticsMgr : MonoBehaviour
       switch (ccyAmount.type)
       {
         case CcyType.Coins:
-          this.inventory[(object) "soft"] = (object) new Dictionary<object, object>()
+          this.inventory["soft"] = new Dictionary<object, object>()
           {
             {
-              (object) "gold",
-              (object) ccyAmount.amount
+              "gold",
+              ccyAmount.amount
             }
           };
           continue;
         case CcyType.Gems:
-          this.inventory[(object) "premium"] = (object) new Dictionary<object, object>()
+          this.inventory["premium"] = new Dictionary<object, object>()
           {
             {
-              (object) "gems",
-              (object) ccyAmount.amount
+              "gems",
+              ccyAmount.amount
             }
           };
           continue;
         case CcyType.Crowns:
-          this.inventory[(object) "medal"] = (object) new Dictionary<object, object>()
+          this.inventory["medal"] = new Dictionary<object, object>()
           {
             {
-              (object) "medallions",
-              (object) ccyAmount.amount
+              "medallions",
+              ccyAmount.amount
             }
           };
           continue;
@@ -846,7 +843,7 @@ public class AnalyticsMgr : MonoBehaviour
   private void AddStandard(Dictionary<object, object> details)
   {
     // The "server" key holds the app bundle version.
-    details[(object) "server"] = (object) VersionConfig.Instance.bundleVersion;
+    details["server"] = VersionConfig.Instance.bundleVersion;
   }
 
   private void AddFTUE(Dictionary<object, object> details)
@@ -856,10 +853,10 @@ public class AnalyticsMgr : MonoBehaviour
     // report measures from now.
     DateTime now = Torrobex.Game.TimeMgr.Now;
     double totalSeconds = (now - PlayerData.Instance.lastAnalyticsReport).TotalSeconds;
-    this.details[(object) "seconds"] = (object) totalSeconds;
+    this.details["seconds"] = totalSeconds;
     PlayerData.Instance.lastAnalyticsReport = now;
     // "source" is always written as an empty string.
-    this.details[(object) "source"] = (object) string.Empty;
+    this.details["source"] = string.Empty;
   }
 
   private void AddLocation(Dictionary<object, object> details)
@@ -869,12 +866,12 @@ public class AnalyticsMgr : MonoBehaviour
       return;
     // "stage" is the furthest level in the current adventure. "lifetime_stage" is the furthest
     // level across all play.
-    details[(object) "stage"] = (object) instance.stats.GetStat(StatType.LevelReached, StatScope.Adventure);
-    details[(object) "lifetime_stage"] = (object) instance.stats.GetStat(StatType.LevelReached, StatScope.Global);
+    details["stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Adventure);
+    details["lifetime_stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Global);
     // Without a loaded level, "class" is left out.
-    if ((UnityEngine.Object) Level.current == (UnityEngine.Object) null)
+    if (Level.current == null)
       return;
-    details[(object) "class"] = (object) (!Level.current.HasBoss() ? "main" : "boss");
+    details["class"] = !Level.current.HasBoss() ? "main" : "boss";
   }
 
   private void AddUserStats(Dictionary<object, object> details)
@@ -883,44 +880,44 @@ public class AnalyticsMgr : MonoBehaviour
     // If PlayerData is missing, no user stats are added.
     if (instance == null)
       return;
-    details[(object) "player_level"] = (object) instance.xp.level;
-    details[(object) "prestige"] = (object) instance.stats.GetStat(StatType.PrestigeCount, StatScope.Global);
-    details[(object) "max_stage"] = (object) instance.stats.GetStat(StatType.LevelReached, StatScope.Global);
+    details["player_level"] = instance.xp.level;
+    details["prestige"] = instance.stats.GetStat(StatType.PrestigeCount, StatScope.Global);
+    details["max_stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Global);
     // The relics dictionary is the shared field. It is serialized before any later call can
     // overwrite it.
-    details[(object) "relics"] = (object) this.GetRelics();
+    details["relics"] = this.GetRelics();
   }
 
   private void AddInventory(Dictionary<object, object> details, ConsumableInfo collectConsumable = null, ConsumableInfo spentConsumable = null, Price collectPrice = null, Price spendPrice = null)
   {
     // Balances are always included. The optional arguments each add a "collect" or "spend" entry.
-    details[(object) "balances"] = (object) this.GetBalances();
-    if ((UnityEngine.Object) collectConsumable != (UnityEngine.Object) null)
-      details[(object) "collect"] = (object) this.GetCollectOrSpend(collectConsumable);
-    if ((UnityEngine.Object) spentConsumable != (UnityEngine.Object) null)
-      details[(object) "spend"] = (object) this.GetCollectOrSpend(spentConsumable);
+    details["balances"] = this.GetBalances();
+    if (collectConsumable != null)
+      details["collect"] = this.GetCollectOrSpend(collectConsumable);
+    if (spentConsumable != null)
+      details["spend"] = this.GetCollectOrSpend(spentConsumable);
     // When a collect price is given, it replaces any "collect" entry made from a consumable. The
     // same applies to "spend" below.
     if (collectPrice != null)
-      details[(object) "collect"] = (object) this.GetCollectOrSpend(collectPrice);
+      details["collect"] = this.GetCollectOrSpend(collectPrice);
     if (spendPrice == null)
       return;
-    details[(object) "spend"] = (object) this.GetCollectOrSpend(spendPrice);
+    details["spend"] = this.GetCollectOrSpend(spendPrice);
   }
 
   private void AddFlags(Dictionary<object, object> details)
   {
     // Each flag is 1 while the matching gold buff consumable is active and 0 otherwise.
-    details[(object) "log_ad_buff"] = !PlayerData.Instance.consumables.HasActiveOfInfo(AnalyticsConfig.Instance.OfflineGoldConsumable) ? (object) 0 : (object) 1;
-    details[(object) "merman_ad_buff"] = !PlayerData.Instance.consumables.HasActiveOfInfo(AnalyticsConfig.Instance.MermanGoldConsumable) ? (object) 0 : (object) 1;
+    details["log_ad_buff"] = !PlayerData.Instance.consumables.HasActiveOfInfo(AnalyticsConfig.Instance.OfflineGoldConsumable) ? 0 : 1;
+    details["merman_ad_buff"] = !PlayerData.Instance.consumables.HasActiveOfInfo(AnalyticsConfig.Instance.MermanGoldConsumable) ? 0 : 1;
   }
 
   private void AddTransaction(Dictionary<object, object> details, string item, bool isIAP)
   {
     // "item" is added only for a non-empty id. "is_iap" is always written as 0 or 1.
     if (!string.IsNullOrEmpty(item))
-      details[(object) "item"] = (object) item;
-    details[(object) "is_iap"] = !isIAP ? (object) 0 : (object) 1;
+      details["item"] = item;
+    details["is_iap"] = !isIAP ? 0 : 1;
   }
 
   private void AddSkills(Dictionary<object, object> details)
@@ -929,7 +926,7 @@ public class AnalyticsMgr : MonoBehaviour
     if (skills == null)
       return;
     // Keys for up to four skill slots.
-    string[] strArray = new string[4]
+    string[] slotKeys = new string[4]
     {
       "first_skill",
       "second_skill",
@@ -939,30 +936,28 @@ public class AnalyticsMgr : MonoBehaviour
     int slotsCount = SkillLinesConfig.GetInstance().slotsCount;
     for (int index = 0; index < slotsCount; ++index)
     {
-      string strKey = strArray[index];
+      string key = slotKeys[index];
       // A slot with no skill, or a skill without Info, is left out instead of being sent as null.
       if (index < skills.skills.Count)
       {
         PlayerSkill skill = skills.skills[index];
-        if (skill != null && !((UnityEngine.Object) skill.Info == (UnityEngine.Object) null))
-          details[(object) strKey] = (object) skill.Info.id;
+        if (skill != null && skill.Info != null)
+          details[key] = skill.Info.id;
       }
     }
   }
 
   private void AddCloseness(Dictionary<object, object> details)
   {
-    if ((UnityEngine.Object) Level.current == (UnityEngine.Object) null)
+    if (Level.current == null)
       return;
     // Goal progress is capped at 1. A progress of 1.3 is reported as 1.
-    float num1 = Mathf.Min(Level.current.GetGoalProgress(), 1f);
-    details[(object) "kills"] = (object) num1;
+    details["kills"] = Mathf.Min(Level.current.GetGoalProgress(), 1f);
     // "boss" is added only on boss levels where a boss has spawned.
-    if (!Level.current.HasBoss() || (UnityEngine.Object) Level.current.LastSpawnedBoss == (UnityEngine.Object) null)
+    if (!Level.current.HasBoss() || Level.current.LastSpawnedBoss == null)
       return;
     // Reports the fraction of the boss's health that was removed. With 0.25 health left, this
     // gives 0.75.
-    float num2 = 1f - Level.current.LastSpawnedBoss.Actor.Health.HPPercent();
-    details[(object) "boss"] = (object) num2;
+    details["boss"] = 1f - Level.current.LastSpawnedBoss.Actor.Health.HPPercent();
   }
 }

@@ -103,7 +103,7 @@ public class LiveSystem : MonoBehaviour
     // wait lasts until a callback path sets it.
     requestFlag = false;
 
-    RequestCR((Dictionary<string, object> result) =>
+    RequestSettings((Dictionary<string, object> result) =>
     {
       // On a failed request, any previously stored profile is re-applied. With none stored, the
       // flag stays false and the coroutine waits until OnProgressionChanged sets it.
@@ -138,7 +138,7 @@ public class LiveSystem : MonoBehaviour
         Dictionary<string, object> prestigeItemInfo = (result["PrestigeItemInfos"] as Dictionary<string, object>);
         foreach (string k in prestigeItemInfo.Keys)
         {
-          profile.prestigemItemInfos[k] = Json.Serialize(prestigeItemInfo[k]);
+          profile.prestigeItemInfos[k] = Json.Serialize(prestigeItemInfo[k]);
         }
       }
       if (result.ContainsKey("ChestTierInfos"))
@@ -198,8 +198,7 @@ public class LiveSystem : MonoBehaviour
     // The coroutine resumes only after the callback or OnProgressionChanged sets the flag.
     yield return new WaitUntil(() =>
     {
-      bool result = true;
-      return requestFlag == result;
+      return requestFlag;
     });
 	}
 
@@ -217,7 +216,7 @@ public class LiveSystem : MonoBehaviour
     Debug.Log("Unmodifying.");
   }
 
-  public void RequestCR(System.Action<Dictionary<string, object>> callback)
+  public void RequestSettings(System.Action<Dictionary<string, object>> callback)
 	{
     PlatformConfig cfg = PlatformConfig.Instance;
 
