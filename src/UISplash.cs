@@ -59,11 +59,11 @@ public class UISplash : MonoBehaviour
 	private void SetupBfgMessageHandler()
 	{
 		// Persistent handler object so it survives scene loads after the splash.
-		GameObject obj = new GameObject("UnityMessageHandler");
+		GameObject handlerObject = new GameObject("UnityMessageHandler");
 
-		obj.AddComponent<UnityMessageHandler>();
+		handlerObject.AddComponent<UnityMessageHandler>();
 
-		DontDestroyOnLoad(obj);
+		DontDestroyOnLoad(handlerObject);
 	}
 
 }
