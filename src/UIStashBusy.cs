@@ -82,8 +82,8 @@ public class UIStashBusy : MonoBehaviour
                 {
                     var currLevel = PlayerData.Instance.GetCurrentGameLevel();
                     var critterLoot = Progression.CritterCoinsLoot(currLevel + 1);
-                    var rate = Mathf.FloorToInt((float)(tierInfo.GoldMultiplier * critterLoot));
-                    gold = new MinMax(rate, rate);
+                    var goldAmount = Mathf.FloorToInt((float)(tierInfo.GoldMultiplier * critterLoot));
+                    gold = new MinMax(goldAmount, goldAmount);
                 }
 
                 rewardEstimate.Fill(tierInfo.RewardPreset, gold);
