@@ -126,13 +126,13 @@ public class UISkills : MonoBehaviour
 
         for (var i = 0; i < config.configs.Count; ++i)
         {
-            var entry = Instantiate<UISkillLineDisplay>(skillLinesPrefab);
-            entry.Fill(config.configs[i]);
-            entry.transform.SetParent(skillLinesRoot, false);
-            entry.gameObject.SetActive(true);
+            var lineDisplay = Instantiate<UISkillLineDisplay>(skillLinesPrefab);
+            lineDisplay.Fill(config.configs[i]);
+            lineDisplay.transform.SetParent(skillLinesRoot, false);
+            lineDisplay.gameObject.SetActive(true);
             // Suffix is 1-based, e.g. the third clone becomes "Name(Clone)(3)".
-            entry.gameObject.name = entry.gameObject.name + "(" + (i + 1) + ")";
-            lineDisplays.Add(entry);
+            lineDisplay.gameObject.name = lineDisplay.gameObject.name + "(" + (i + 1) + ")";
+            lineDisplays.Add(lineDisplay);
         }
     }
 
