@@ -59,9 +59,7 @@ public class UIPrestigeUpgradeConfirm : MonoBehaviour
         {
             // The next effect is a fraction shown as a signed whole percent, for example 0.125
             // shows as +13% and -0.05 as -5%.
-            string nextValueStr = string.Format("{0:+0;-0}%", Mathf.RoundToInt(item.GetNextEffect() * 100));
-
-            txtNextValue.text = nextValueStr;
+            txtNextValue.text = string.Format("{0:+0;-0}%", Mathf.RoundToInt(item.GetNextEffect() * 100));
         }
 
         if (txtHeader != null && !item.IsUnlocked())

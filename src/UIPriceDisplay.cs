@@ -56,9 +56,7 @@ public class UIPriceDisplay : MonoBehaviour
 
         Torrobex.Game.Util.DestroyAllChildrenClones(currencyRoot.gameObject);
 
-        var amounts = fillPrice.Amounts;
-
-        foreach (var amount in amounts)
+        foreach (var amount in fillPrice.Amounts)
         {
             // Zero amounts get no entry, so a price with two currencies, one of them zero, shows a
             // single entry.

@@ -165,8 +165,7 @@ public class UIQuests : MonoBehaviour
                 // ready or already claimed.
                 if (questsLeft > 0)
                 {
-                    string questsLeftLoc = config.questsLeftLoc;
-                    questsLeftTxt.text = I2LocUtil.GetParam(questsLeftLoc, questsLeft);
+                    questsLeftTxt.text = I2LocUtil.GetParam(config.questsLeftLoc, questsLeft);
                 }
                 else
                 {
