@@ -159,7 +159,7 @@ public class UIStashBusy : MonoBehaviour
         {
             // Ad button shows only when no speedup was used yet and an ad is available; otherwise
             // the disabled no-ad button takes its place.
-            watchAdButton.gameObject.SetActive(chest.speedupDone ? false : available);
+            watchAdButton.gameObject.SetActive(!chest.speedupDone && available);
         }
 
         if (noAdButton != null)
