@@ -82,8 +82,8 @@ public class UIStashBusy : MonoBehaviour
                 {
                     var currLevel = PlayerData.Instance.GetCurrentGameLevel();
                     var critterLoot = Progression.CritterCoinsLoot(currLevel + 1);
-                    var rate = Mathf.FloorToInt((float)(tierInfo.GoldMultiplier * critterLoot));
-                    gold = new MinMax(rate, rate);
+                    var goldAmount = Mathf.FloorToInt((float)(tierInfo.GoldMultiplier * critterLoot));
+                    gold = new MinMax(goldAmount, goldAmount);
                 }
 
                 rewardEstimate.Fill(tierInfo.RewardPreset, gold);
@@ -159,7 +159,7 @@ public class UIStashBusy : MonoBehaviour
         {
             // Ad button shows only when no speedup was used yet and an ad is available; otherwise
             // the disabled no-ad button takes its place.
-            watchAdButton.gameObject.SetActive(chest.speedupDone ? false : available);
+            watchAdButton.gameObject.SetActive(!chest.speedupDone && available);
         }
 
         if (noAdButton != null)
