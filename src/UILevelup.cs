@@ -14,8 +14,7 @@ public class UILevelup : MonoBehaviour
 
     public static Canvas Open()
     {
-        var canvas = UIMgr.Open(uiName, false);
-        return canvas;
+        return UIMgr.Open(uiName, false);
     }
 
     void Start()

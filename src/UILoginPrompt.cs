@@ -14,8 +14,7 @@ public class UILoginPrompt : MonoBehaviour {
 
     public static Canvas Open()
     {
-        var canvas = UIMgr.Open(uiName, false);
-        return canvas;
+        return UIMgr.Open(uiName, false);
     }
 
     public void Login()

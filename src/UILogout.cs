@@ -6,8 +6,7 @@ public class UILogout : MonoBehaviour {
 
     public static Canvas Open()
     {
-        var canvas = UIMgr.Open("UILogout", false);
-        return canvas;
+        return UIMgr.Open("UILogout", false);
     }
 
     public void LogoutClick()

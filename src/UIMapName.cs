@@ -24,8 +24,7 @@ public class UIMapName : MonoBehaviour
     public static Canvas Open(string titleLoc)
     {
         titleToShow = titleLoc;
-        var canvas = UIMgr.Open(uiName, false);
-        return canvas;
+        return UIMgr.Open(uiName, false);
     }
 
     void Start()
