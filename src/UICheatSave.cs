@@ -22,12 +22,12 @@ public class UICheatSave : MonoBehaviour
     /// Polled every frame so a Save into this slot shows its time at once.
     /// </summary>
     void Update() {
-        DateTime settingsTime = Game.SaveMgr.CheatSaveTime(saveNum);
+        DateTime saveTime = Game.SaveMgr.CheatSaveTime(saveNum);
         // DateTime.MinValue marks an empty slot. The slot then shows "<empty>" and hides the load
         // button.
-        bool isEmpty = settingsTime == DateTime.MinValue;
+        bool isEmpty = saveTime == DateTime.MinValue;
         if (text != null) {
-            text.text = isEmpty ? "<empty>" : settingsTime.ToString(CultureInfo.InvariantCulture);
+            text.text = isEmpty ? "<empty>" : saveTime.ToString(CultureInfo.InvariantCulture);
         }
 
         if (loadBtn != null) {
