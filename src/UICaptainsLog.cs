@@ -134,8 +134,7 @@ public class UICaptainsLog : MonoBehaviour
         
         int val = logReport.reward.currency.GetAmount(CcyType.Coins);
         if(goldTxt != null) {
-            string str = HSUtil.BigDoubleToStr(val);
-            goldTxt.text = I2LocUtil.GetParam(locGold, str);
+            goldTxt.text = I2LocUtil.GetParam(locGold, HSUtil.BigDoubleToStr(val));
         }
 
         // The gold row is hidden when no coins are in the reward.

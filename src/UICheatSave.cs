@@ -37,8 +37,7 @@ public class UICheatSave : MonoBehaviour
 
     public void Save()
     {
-        string str = PlayerData.Instance.ToJson();
-        Game.SaveMgr.CheatSave(str, saveNum);
+        Game.SaveMgr.CheatSave(PlayerData.Instance.ToJson(), saveNum);
     }
 
     public void Load()
