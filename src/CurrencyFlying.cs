@@ -303,8 +303,8 @@ public class CurrencyFlying : MonoBehaviour
 		{
 			yield break;
 		}
-		var obj = PrefabPool.Get("FlyingCcy");
-		if (obj == null)
+		var flyingObj = PrefabPool.Get("FlyingCcy");
+		if (flyingObj == null)
 		{
 			yield break;
 		}
@@ -323,17 +323,17 @@ public class CurrencyFlying : MonoBehaviour
 			startPos = ray.GetPoint(rayDist);
 		}
 		
-		var renderers = obj.GetComponentsInChildren<Renderer>(true);
+		var renderers = flyingObj.GetComponentsInChildren<Renderer>(true);
 		foreach (var r in renderers)
 		{
 			// Sorting order 1 draws the icon above other UI at order 0.
 			r.sortingOrder = 1;
 		}
 		
-        obj.transform.SetParent(transform);
-		obj.transform.position = startPos;
-		obj.SetActive(true);
-		CurrencyFlyingObject ccyFlying = obj.GetComponent<CurrencyFlyingObject>();
+        flyingObj.transform.SetParent(transform);
+		flyingObj.transform.position = startPos;
+		flyingObj.SetActive(true);
+		CurrencyFlyingObject ccyFlying = flyingObj.GetComponent<CurrencyFlyingObject>();
 		if (ccyFlying != null)
 		{
 			ccyFlying.StartFly(to, texture, flyTime, fullDelay);
