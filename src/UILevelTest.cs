@@ -499,7 +499,7 @@ public class UILevelTest : MonoBehaviour
 
         // The value is stored before the update call, so the update and the size label both use
         // the new value.
-        this.crewsScale = crewSize.value;
+        crewsScale = crewSize.value;
         UpdateCrewsScales();
     }
 
@@ -513,7 +513,7 @@ public class UILevelTest : MonoBehaviour
         {
             return;
         }
-        this.chestsScale = chestSize.value;
+        chestsScale = chestSize.value;
         UpdateChestScales();
     }
 

@@ -99,7 +99,7 @@ public class UIMermando : MonoBehaviour
 
 	void Start ()
     {
-		var canvas = this.GetComponent<Canvas>();
+		var canvas = GetComponent<Canvas>();
 
 		// Render canvas with the sprite camera
 		ShipCamera shipCam = Camera.main.GetComponent<ShipCamera>();

@@ -24,7 +24,7 @@ public class UIMilestoneDisplay : MonoBehaviour
 
 	public void Fill(PlayerPrestige.MilestoneInstance milestoneInstance)
 	{
-		this.milestone = milestoneInstance.Info;
+		milestone = milestoneInstance.Info;
 		if (milestone == null)
 			return;
 
