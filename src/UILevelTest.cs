@@ -194,8 +194,7 @@ public class UILevelTest : MonoBehaviour
         if (cameraPerspText != null)
         {
             // Orthographic mode is labelled "Isometric" here.
-            var s = "Current: " + (shipCamera.Orthographic ? "Isometric" : "Perspective");
-            cameraPerspText.text = s;
+            cameraPerspText.text = "Current: " + (shipCamera.Orthographic ? "Isometric" : "Perspective");
         }
         UpdateFishEye();
         UpdateSizes();
