@@ -163,14 +163,14 @@ public class UIMermando : MonoBehaviour
 		{
 			// With no boost only the spin button shows; with a boost only the respin button shows;
 			// both need an ad to be available.
-			adWatchBtn.gameObject.SetActive(IsBoosted ? false : canPlayAd);
-			adWatchBtn.interactable = IsBoosted ? false : canPlayAd;
+			adWatchBtn.gameObject.SetActive(!IsBoosted && canPlayAd);
+			adWatchBtn.interactable = !IsBoosted && canPlayAd;
 		}
 
         if (reSpinAdWatchBtn != null)
         {
-            reSpinAdWatchBtn.gameObject.SetActive(!IsBoosted ? false : canPlayAd);
-            reSpinAdWatchBtn.interactable = !IsBoosted ? false : canPlayAd;
+            reSpinAdWatchBtn.gameObject.SetActive(IsBoosted && canPlayAd);
+            reSpinAdWatchBtn.interactable = IsBoosted && canPlayAd;
         }
 
 		if (offlineBtn != null)
