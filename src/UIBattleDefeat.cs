@@ -97,7 +97,7 @@ public class UIBattleDefeat : MonoBehaviour
     }
 
     /// <summary>
-    /// Invoked on close, probably by name through UIMgr. It reports exactly one of revived or not
+    /// Sent by UIMgr (SendMessage) on close. It reports exactly one of revived or not
     /// revived.
     /// </summary>
     private void OnUIClose()
