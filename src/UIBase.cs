@@ -257,7 +257,7 @@ public class UIBase : MonoBehaviour
         if (crewButton != null)
         {
             crewButton.GetComponent<Button>().interactable = PlayerFeature.Crew.IsUnlocked();
-            crewButton.gameObject.SetActive(PlayerFeature.Crew.IsVisible());
+            crewButton.SetActive(PlayerFeature.Crew.IsVisible());
         }
         if (skillListButton != null)
         {
@@ -283,14 +283,14 @@ public class UIBase : MonoBehaviour
             // Starts from the no-multiplier state. The checks run in order small, medium, large,
             // so when several boosts are active the largest one wins.
             mermandoMultiplier.gameObject.SetActive(false);
-            mermandoNoMultiplier.gameObject.SetActive(true);
+            mermandoNoMultiplier.SetActive(true);
 
             if ( PlayerData.Instance.consumables.HasActiveOfInfo(config.boostMultiplierSmall))
             {
                 consumable = PlayerData.Instance.consumables.active.Find(x => x.consumableId == config.boostMultiplierSmall.id);
                 loc = config.multiplierSmallLoc;
                 mermandoMultiplier.gameObject.SetActive(true);
-                mermandoNoMultiplier.gameObject.SetActive(false);
+                mermandoNoMultiplier.SetActive(false);
             }
 
             if (PlayerData.Instance.consumables.HasActiveOfInfo(config.boostMultiplierMedium))
@@ -298,7 +298,7 @@ public class UIBase : MonoBehaviour
                 consumable = PlayerData.Instance.consumables.active.Find(x => x.consumableId == config.boostMultiplierMedium.id);
                 loc = config.multiplierMediumLoc;
                 mermandoMultiplier.gameObject.SetActive(true);
-                mermandoNoMultiplier.gameObject.SetActive(false);
+                mermandoNoMultiplier.SetActive(false);
             }
 
             if (PlayerData.Instance.consumables.HasActiveOfInfo(config.boostMultiplierLarge))
@@ -306,7 +306,7 @@ public class UIBase : MonoBehaviour
                 consumable = PlayerData.Instance.consumables.active.Find(x => x.consumableId == config.boostMultiplierLarge.id);
                 loc = config.multiplierLargeLoc;
                 mermandoMultiplier.gameObject.SetActive(true);
-                mermandoNoMultiplier.gameObject.SetActive(false);
+                mermandoNoMultiplier.SetActive(false);
             }
 
             // Called even when no boost is active, in which case consumable is null and loc is

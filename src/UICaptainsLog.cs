@@ -51,7 +51,7 @@ public class UICaptainsLog : MonoBehaviour
 
         // A row is hidden when its count is zero.
         if(levelsRoot != null)
-            levelsRoot.gameObject.SetActive(val > 0);
+            levelsRoot.SetActive(val > 0);
 
         UpdateRewardText();
 
@@ -60,7 +60,7 @@ public class UICaptainsLog : MonoBehaviour
             crittersTxt.text = I2LocUtil.GetParam(locCritters, val);
 
         if(crittersRoot != null)
-            crittersRoot.gameObject.SetActive(val > 0);
+            crittersRoot.SetActive(val > 0);
 
         if (watchAdBtn != null && dontDoubleTxt != null && okSoloBtn != null) {
             // When an ad can play, the watch and don't-double controls show; otherwise only the
@@ -139,6 +139,6 @@ public class UICaptainsLog : MonoBehaviour
 
         // The gold row is hidden when no coins are in the reward.
         if(goldRoot != null)
-            goldRoot.gameObject.SetActive(val > 0);
+            goldRoot.SetActive(val > 0);
     }
 }
