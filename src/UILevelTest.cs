@@ -194,8 +194,7 @@ public class UILevelTest : MonoBehaviour
         if (cameraPerspText != null)
         {
             // Orthographic mode is labelled "Isometric" here.
-            var s = "Current: " + (shipCamera.Orthographic ? "Isometric" : "Perspective");
-            cameraPerspText.text = s;
+            cameraPerspText.text = "Current: " + (shipCamera.Orthographic ? "Isometric" : "Perspective");
         }
         UpdateFishEye();
         UpdateSizes();
@@ -499,7 +498,7 @@ public class UILevelTest : MonoBehaviour
 
         // The value is stored before the update call, so the update and the size label both use
         // the new value.
-        this.crewsScale = crewSize.value;
+        crewsScale = crewSize.value;
         UpdateCrewsScales();
     }
 
@@ -513,7 +512,7 @@ public class UILevelTest : MonoBehaviour
         {
             return;
         }
-        this.chestsScale = chestSize.value;
+        chestsScale = chestSize.value;
         UpdateChestScales();
     }
 
