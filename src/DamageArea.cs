@@ -26,10 +26,10 @@ public class DamageArea : MonoBehaviour
 
 	void Start()
 	{
-		SkillSpawned ss = GetComponent<SkillSpawned>();
-		if (ss != null)
+		SkillSpawned skillSpawned = GetComponent<SkillSpawned>();
+		if (skillSpawned != null)
 		{
-			parentSkill = ss.Skill;
+			parentSkill = skillSpawned.Skill;
 		}
 
 		lastDamageDealt = Time.fixedTime;
@@ -38,9 +38,9 @@ public class DamageArea : MonoBehaviour
 	void FixedUpdate()
 	{
 		if (parentSkill == null)	return;
-		Level l = Level.current;
-		if (l == null)	return;
-		if (l.IsPaused)	return;
+		Level level = Level.current;
+		if (level == null)	return;
+		if (level.IsPaused)	return;
 
 		var deltaTime = Time.fixedTime - lastDamageDealt;
 		if (parentSkill != null && deltaTime > damageDealInterval)
@@ -48,7 +48,7 @@ public class DamageArea : MonoBehaviour
 			lastDamageDealt = Time.fixedTime;
 
 			enemiesBuffer.Clear();
-			l.CollectNearbyEnemies(enemiesBuffer, this.transform.position, radius);
+			level.CollectNearbyEnemies(enemiesBuffer, this.transform.position, radius);
 
 			if (enemiesBuffer.Count == 0)
 				return;

@@ -32,10 +32,10 @@ public class ForcePoint : MonoBehaviour
 
 	void Start()
 	{
-		SkillSpawned ss = GetComponent<SkillSpawned>();
-		if (ss != null)
+		SkillSpawned skillSpawned = GetComponent<SkillSpawned>();
+		if (skillSpawned != null)
 		{
-			parentSkill = ss.Skill;
+			parentSkill = skillSpawned.Skill;
 		}
 
 		timeStarted = Time.fixedTime;
@@ -54,9 +54,9 @@ public class ForcePoint : MonoBehaviour
 		if (parentSkill == null)
 			return;
 
-		Level l = Level.current;
-		if (l == null)	return;
-		if (l.IsPaused) return;
+		Level level = Level.current;
+		if (level == null)	return;
+		if (level.IsPaused) return;
 
 		float forceVal = force;
 		float torqueVal = torque;
@@ -72,7 +72,7 @@ public class ForcePoint : MonoBehaviour
 		if (affectEnemies)
 		{
 			enemiesBuffer.Clear();
-			l.CollectNearbyEnemies(enemiesBuffer, this.transform.position, radius);
+			level.CollectNearbyEnemies(enemiesBuffer, this.transform.position, radius);
 
 			for (int i = 0; i < enemiesBuffer.Count; i++)
 			{
@@ -90,7 +90,7 @@ public class ForcePoint : MonoBehaviour
 		if (affectCrates)
 		{
 			cratesBuffer.Clear();
-			l.CollectNearbyCrates(cratesBuffer, this.transform.position, radius);
+			level.CollectNearbyCrates(cratesBuffer, this.transform.position, radius);
 			foreach (var crate in cratesBuffer)
 			{
 				AffectBody(crate.Body, forceVal, torqueVal);
