@@ -740,16 +740,16 @@ public class PlayerSkills
 	private void CreateDefaults()
 	{
 		skills.Clear();
-		SkillLinesConfig instance = SkillLinesConfig.GetInstance();
-		if (instance == null)
+		SkillLinesConfig linesConfig = SkillLinesConfig.GetInstance();
+		if (linesConfig == null)
 		{
 			return;
 		}
 		// Only the first slotsCount lines get a slot, and a missing line is skipped, so the list
 		// can be shorter than slotsCount.
-		for (int i = 0; i < instance.slotsCount; i++)
+		for (int i = 0; i < linesConfig.slotsCount; i++)
 		{
-			SkillLineInfo info = instance.GetInfo(i);
+			SkillLineInfo info = linesConfig.GetInfo(i);
 			if (info != null)
 			{
 				PlayerSkill playerSkill = new PlayerSkill();
