@@ -279,8 +279,7 @@ public class IngameSkill
 			{
 				break;
 			}
-			float usedTime = charges[i].usedTime;
-			charges[i].usedTime = Mathf.Max(usedTime, newCharges[i].usedTime);
+			charges[i].usedTime = Mathf.Max(charges[i].usedTime, newCharges[i].usedTime);
 		}
 	}
 
