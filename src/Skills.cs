@@ -1100,7 +1100,7 @@ public class SkillSpawned : MonoBehaviour
 			// The object is destroyed unless the isDeathHandled callback is set and returns true.
 			if (isDeathHandled == null || !isDeathHandled())
 			{
-				UnityEngine.Object.Destroy(base.gameObject);
+				Destroy(gameObject);
 			}
 		}
 	}
