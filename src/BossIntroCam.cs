@@ -14,7 +14,7 @@ public class BossIntroCam : CameraMode
 		Done
 	}
 
-	private BossIntroCam.State currState;
+	private State currState;
 	private Transform target;
 	private Vector3 adjustedOffset;
 
