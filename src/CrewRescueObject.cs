@@ -347,8 +347,7 @@ public class CrewRescueObject : Tappable
 	void PlayIdleAnim()
 	{
 		if (animator == null)	return;
-		string t = onWater ? "Swimming" : "Standing";
-		animator.SetTrigger(t);
+		animator.SetTrigger(onWater ? "Swimming" : "Standing");
 		if (surfaceStand != null)
 		{
 			surfaceStand.Place();
