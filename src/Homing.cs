@@ -42,7 +42,6 @@ public class Homing : MonoBehaviour
 			return;
 		}
 		ChooseCurrentEnemy();
-		return;
 	}
 
 	private void ChooseCurrentEnemy()
@@ -58,6 +57,5 @@ public class Homing : MonoBehaviour
 		{
 			navMeshAgent.SetDestination(currentEnemy.transform.position);
 		}
-		return;
 	}
 }
