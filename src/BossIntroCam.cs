@@ -101,10 +101,10 @@ public class BossIntroCam : CameraMode
 		Vector3 fromBossToShip = defaultTarget.position - target.position;
 		// Puts the camera on the far side of the ship from the boss, at the free-orbit distance
 		// and height, so the handover to free-orbit has no jump.
-		Vector3 shipPos = defaultTarget.position + fromBossToShip.normalized * shipCamera.FreeRotateMode.distance + shipCamera.FreeRotateMode.height * Vector3.up;
+		Vector3 cameraPos = defaultTarget.position + fromBossToShip.normalized * shipCamera.FreeRotateMode.distance + shipCamera.FreeRotateMode.height * Vector3.up;
 
 		target = defaultTarget;
-		adjustedOffset = shipPos - target.position;
+		adjustedOffset = cameraPos - target.position;
 
 		currState = State.ToShip;
 		// Sets the orbit angle from the boss-to-ship direction on the XZ plane, matching the spot
