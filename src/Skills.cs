@@ -279,8 +279,7 @@ public class IngameSkill
 			{
 				break;
 			}
-			float usedTime = charges[i].usedTime;
-			charges[i].usedTime = Mathf.Max(usedTime, newCharges[i].usedTime);
+			charges[i].usedTime = Mathf.Max(charges[i].usedTime, newCharges[i].usedTime);
 		}
 	}
 
@@ -740,16 +739,16 @@ public class PlayerSkills
 	private void CreateDefaults()
 	{
 		skills.Clear();
-		SkillLinesConfig instance = SkillLinesConfig.GetInstance();
-		if (instance == null)
+		SkillLinesConfig linesConfig = SkillLinesConfig.GetInstance();
+		if (linesConfig == null)
 		{
 			return;
 		}
 		// Only the first slotsCount lines get a slot, and a missing line is skipped, so the list
 		// can be shorter than slotsCount.
-		for (int i = 0; i < instance.slotsCount; i++)
+		for (int i = 0; i < linesConfig.slotsCount; i++)
 		{
-			SkillLineInfo info = instance.GetInfo(i);
+			SkillLineInfo info = linesConfig.GetInfo(i);
 			if (info != null)
 			{
 				PlayerSkill playerSkill = new PlayerSkill();
@@ -1101,7 +1100,7 @@ public class SkillSpawned : MonoBehaviour
 			// The object is destroyed unless the isDeathHandled callback is set and returns true.
 			if (isDeathHandled == null || !isDeathHandled())
 			{
-				UnityEngine.Object.Destroy(base.gameObject);
+				Destroy(gameObject);
 			}
 		}
 	}
