@@ -83,7 +83,7 @@ public class CrewDroneSystem : MonoBehaviour
 	/// <summary>
 	/// Player death dismisses every drone; they come back on the respawn event.
 	/// </summary>
-	void OnActorDied(Actor actor, Actor kill, IngameSkill skill, bool forced)
+	void OnActorDied(Actor actor, Actor killer, IngameSkill skill, bool forced)
 	{
 		if (actor.Type == ActorType.Player)
 		{
