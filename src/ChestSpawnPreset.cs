@@ -28,13 +28,12 @@ public class ChestSpawnPreset : ScriptableObject
 	/// </summary>
 	public IngameChest GenerateChest()
 	{
-		IngameChest chest = new IngameChest
+		return new IngameChest
 		{
 			lockType = lockType,
 			tierId = tier.id,
 			openTime = tier.OpenTime,
 			spawnerActorType = ActorType.All,
 		};
-		return chest;
 	}
 }
