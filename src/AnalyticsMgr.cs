@@ -742,28 +742,28 @@ public class AnalyticsMgr : MonoBehaviour
   private Dictionary<object, object> GetBalances()
   {
     this.inventory = new Dictionary<object, object>();
-    PlayerData instance = PlayerData.Instance;
+    PlayerData playerData = PlayerData.Instance;
     // Each balance is nested under a category key. For example, 120 coins produce soft: {gold:
     // 120}.
     this.inventory["soft"] = new Dictionary<object, object>()
     {
       {
         "gold",
-        instance.currency.GetAmount(CcyType.Coins)
+        playerData.currency.GetAmount(CcyType.Coins)
       }
     };
     this.inventory["premium"] = new Dictionary<object, object>()
     {
       {
         "gems",
-        instance.currency.GetAmount(CcyType.Gems)
+        playerData.currency.GetAmount(CcyType.Gems)
       }
     };
     this.inventory["medal"] = new Dictionary<object, object>()
     {
       {
         "medallions",
-        instance.currency.GetAmount(CcyType.Crowns)
+        playerData.currency.GetAmount(CcyType.Crowns)
       }
     };
     Dictionary<object, object> boosts = new Dictionary<object, object>();
@@ -775,7 +775,7 @@ public class AnalyticsMgr : MonoBehaviour
       {
         // Counts inventory entries whose Info is this exact config object, so each count is the
         // number of owned items of that kind.
-        boosts[info.analyticsId] = instance.consumables.inventory.Count(x => x.Info == info);
+        boosts[info.analyticsId] = playerData.consumables.inventory.Count(x => x.Info == info);
       }
     }
     this.inventory["boost"] = boosts;
@@ -861,13 +861,13 @@ public class AnalyticsMgr : MonoBehaviour
 
   private void AddLocation(Dictionary<object, object> details)
   {
-    PlayerData instance = PlayerData.Instance;
-    if (instance == null)
+    PlayerData playerData = PlayerData.Instance;
+    if (playerData == null)
       return;
     // "stage" is the furthest level in the current adventure. "lifetime_stage" is the furthest
     // level across all play.
-    details["stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Adventure);
-    details["lifetime_stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Global);
+    details["stage"] = playerData.stats.GetStat(StatType.LevelReached, StatScope.Adventure);
+    details["lifetime_stage"] = playerData.stats.GetStat(StatType.LevelReached, StatScope.Global);
     // Without a loaded level, "class" is left out.
     if (Level.current == null)
       return;
@@ -876,13 +876,13 @@ public class AnalyticsMgr : MonoBehaviour
 
   private void AddUserStats(Dictionary<object, object> details)
   {
-    PlayerData instance = PlayerData.Instance;
+    PlayerData playerData = PlayerData.Instance;
     // If PlayerData is missing, no user stats are added.
-    if (instance == null)
+    if (playerData == null)
       return;
-    details["player_level"] = instance.xp.level;
-    details["prestige"] = instance.stats.GetStat(StatType.PrestigeCount, StatScope.Global);
-    details["max_stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Global);
+    details["player_level"] = playerData.xp.level;
+    details["prestige"] = playerData.stats.GetStat(StatType.PrestigeCount, StatScope.Global);
+    details["max_stage"] = playerData.stats.GetStat(StatType.LevelReached, StatScope.Global);
     // The relics dictionary is the shared field. It is serialized before any later call can
     // overwrite it.
     details["relics"] = this.GetRelics();
