@@ -912,11 +912,11 @@ public class AnalyticsMgr : MonoBehaviour
     details["merman_ad_buff"] = !PlayerData.Instance.consumables.HasActiveOfInfo(AnalyticsConfig.Instance.MermanGoldConsumable) ? 0 : 1;
   }
 
-  private void AddTransaction(Dictionary<object, object> details, string item, bool isIAP)
+  private void AddTransaction(Dictionary<object, object> details, string itemId, bool isIAP)
   {
     // "item" is added only for a non-empty id. "is_iap" is always written as 0 or 1.
-    if (!string.IsNullOrEmpty(item))
-      details["item"] = item;
+    if (!string.IsNullOrEmpty(itemId))
+      details["item"] = itemId;
     details["is_iap"] = !isIAP ? 0 : 1;
   }
 
