@@ -311,21 +311,21 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    string details2 = null;
+    string partLabel = null;
     // Only Armor and Attack (the cannons) have their own labels. Every other part type is reported as "sail".
     switch (part.Info.type)
     {
       case PartType.Armor:
-        details2 = "hull";
+        partLabel = "hull";
         break;
       case PartType.Attack:
-        details2 = "cannon";
+        partLabel = "cannon";
         break;
       default:
-        details2 = "sail";
+        partLabel = "sail";
         break;
     }
-    this.LogEvent("enable", 1L, "loadout", details2, part.Info.id, this.details);
+    this.LogEvent("enable", 1L, "loadout", partLabel, part.Info.id, this.details);
   }
 
   private void OnPartIdentify()
@@ -485,20 +485,20 @@ public class AnalyticsMgr : MonoBehaviour
       CcyAmount ccyAmount = amounts[index];
       if (ccyAmount.amount != 0)
       {
-        string details2 = null;
+        string currencyLabel = null;
         switch (ccyAmount.type)
         {
           case CcyType.Coins:
-            details2 = "coin";
+            currencyLabel = "coin";
             break;
           case CcyType.Gems:
-            details2 = "gem";
+            currencyLabel = "gem";
             break;
           case CcyType.Crowns:
-            details2 = "medal";
+            currencyLabel = "medal";
             break;
         }
-        this.LogEvent("collect", ccyAmount.amount, "economy", details2, this.GetLocation(), this.details);
+        this.LogEvent("collect", ccyAmount.amount, "economy", currencyLabel, this.GetLocation(), this.details);
       }
     }
   }
@@ -522,20 +522,20 @@ public class AnalyticsMgr : MonoBehaviour
       CcyAmount ccyAmount = amounts[index];
       if (ccyAmount.amount != 0)
       {
-        string details2 = null;
+        string currencyLabel = null;
         switch (ccyAmount.type)
         {
           case CcyType.Coins:
-            details2 = "coin";
+            currencyLabel = "coin";
             break;
           case CcyType.Gems:
-            details2 = "gem";
+            currencyLabel = "gem";
             break;
           case CcyType.Crowns:
-            details2 = "medal";
+            currencyLabel = "medal";
             break;
         }
-        this.LogEvent("spend", ccyAmount.amount, "economy", details2, this.GetLocation(), this.details);
+        this.LogEvent("spend", ccyAmount.amount, "economy", currencyLabel, this.GetLocation(), this.details);
       }
     }
   }
