@@ -853,10 +853,10 @@ public class AnalyticsMgr : MonoBehaviour
     // report measures from now.
     DateTime now = Torrobex.Game.TimeMgr.Now;
     double totalSeconds = (now - PlayerData.Instance.lastAnalyticsReport).TotalSeconds;
-    this.details["seconds"] = totalSeconds;
+    details["seconds"] = totalSeconds;
     PlayerData.Instance.lastAnalyticsReport = now;
     // "source" is always written as an empty string.
-    this.details["source"] = string.Empty;
+    details["source"] = string.Empty;
   }
 
   private void AddLocation(Dictionary<object, object> details)
