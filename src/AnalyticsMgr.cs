@@ -852,8 +852,7 @@ public class AnalyticsMgr : MonoBehaviour
     // and now is 10:02:30, so "seconds" is 150. The new time is stored immediately, so the next
     // report measures from now.
     DateTime now = Torrobex.Game.TimeMgr.Now;
-    double totalSeconds = (now - PlayerData.Instance.lastAnalyticsReport).TotalSeconds;
-    details["seconds"] = totalSeconds;
+    details["seconds"] = (now - PlayerData.Instance.lastAnalyticsReport).TotalSeconds;
     PlayerData.Instance.lastAnalyticsReport = now;
     // "source" is always written as an empty string.
     details["source"] = string.Empty;
