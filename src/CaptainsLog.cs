@@ -172,9 +172,9 @@ public class CaptainsLogSystem : MonoBehaviour {
         int crittersKilled = playerData.stats.GetStat(StatType.CrittersKilled, StatScope.Level);
 
         int nextBossLevel = AllLevelsConfig.GetInstance().GetNextBossLevel(level);
-        for (int l = level; l <= nextBossLevel; l++)
+        for (int curLevel = level; curLevel <= nextBossLevel; curLevel++)
         {
-            LevelConfig levelData = AllLevelsConfig.GetInstance().GetConfig(l);
+            LevelConfig levelData = AllLevelsConfig.GetInstance().GetConfig(curLevel);
 
             int critterKillGoal = levelData.goalValue;
 
