@@ -690,8 +690,7 @@ public class CloudSystem : MonoBehaviour
             Debug.Log("Incentive acquired");
 
             // Reward Device for checking in
-            GlobalConfig g = GlobalConfig.GetInstance();
-            ChestTierInfo tier = g.incentiveChest;
+            ChestTierInfo tier = GlobalConfig.GetInstance().incentiveChest;
 
             PlayerChest chest = new PlayerChest()
             {
