@@ -678,7 +678,7 @@ public class CloudSystem : MonoBehaviour
         {
             // wait for this conflicting UI to disappear
             while (UIMgr.IsOpen(UIDataConflict.uiName) ||
-                   this.isLocked ||
+                   isLocked ||
                    !PlayerData.isSaveEnabled)
             {
                 // Polls four times a second in real time, so a paused timeScale does not stall it.
