@@ -49,11 +49,11 @@ public static class HSUtil
 
 	//_____________________________________________________________________________________________
 	/// <summary>
-	/// Which side of the ship the target is on: 0 for the right (Cannon.Side.Right), 1 for the left.
+	/// Which side of the ship the target is on, as the number of a Cannon.Side: Right or Left.
 	/// </summary>
 	public static int GetFacingSide(Transform ship, Vector3 target)
 	{
-		return ship.InverseTransformPoint(target).x > 0 ? 0 : 1;
+		return ship.InverseTransformPoint(target).x > 0 ? (int)Cannon.Side.Right : (int)Cannon.Side.Left;
 	}
 
 	/// <summary>
