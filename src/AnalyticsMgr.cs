@@ -394,8 +394,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddFlags(this.details);
     // The value is the gem part of the open price. If the price has no gems, it is 0.
     int amount = playerChest.OpenPrice.GetAmount(CcyType.Gems);
-    string analyticsId = playerChest.TierInfo.analyticsId;
-    this.LogEvent("fast_open", amount, "economy", analyticsId, null, this.details);
+    this.LogEvent("fast_open", amount, "economy", playerChest.TierInfo.analyticsId, null, this.details);
   }
 
   private void OnStashChestRemoved(ChestStashSlot slot, PlayerChest chest)
