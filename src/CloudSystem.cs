@@ -580,9 +580,9 @@ public class CloudSystem : MonoBehaviour
 
                 if (!status)
                 {
-                    CloudSystem.Instance.Load(delegate (bool status2)
+                    CloudSystem.Instance.Load(delegate (bool loaded)
                     {
-                        if (status2)
+                        if (loaded)
                         {
                             Debug.Log("Load Success.");
                         }
