@@ -311,21 +311,21 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddLocation(this.details);
     this.AddInventory(this.details);
     this.AddFlags(this.details);
-    string details2 = null;
+    string partLabel = null;
     // Only Armor and Attack (the cannons) have their own labels. Every other part type is reported as "sail".
     switch (part.Info.type)
     {
       case PartType.Armor:
-        details2 = "hull";
+        partLabel = "hull";
         break;
       case PartType.Attack:
-        details2 = "cannon";
+        partLabel = "cannon";
         break;
       default:
-        details2 = "sail";
+        partLabel = "sail";
         break;
     }
-    this.LogEvent("enable", 1L, "loadout", details2, part.Info.id, this.details);
+    this.LogEvent("enable", 1L, "loadout", partLabel, part.Info.id, this.details);
   }
 
   private void OnPartIdentify()
@@ -394,8 +394,7 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddFlags(this.details);
     // The value is the gem part of the open price. If the price has no gems, it is 0.
     int amount = playerChest.OpenPrice.GetAmount(CcyType.Gems);
-    string analyticsId = playerChest.TierInfo.analyticsId;
-    this.LogEvent("fast_open", amount, "economy", analyticsId, null, this.details);
+    this.LogEvent("fast_open", amount, "economy", playerChest.TierInfo.analyticsId, null, this.details);
   }
 
   private void OnStashChestRemoved(ChestStashSlot slot, PlayerChest chest)
@@ -485,20 +484,20 @@ public class AnalyticsMgr : MonoBehaviour
       CcyAmount ccyAmount = amounts[index];
       if (ccyAmount.amount != 0)
       {
-        string details2 = null;
+        string currencyLabel = null;
         switch (ccyAmount.type)
         {
           case CcyType.Coins:
-            details2 = "coin";
+            currencyLabel = "coin";
             break;
           case CcyType.Gems:
-            details2 = "gem";
+            currencyLabel = "gem";
             break;
           case CcyType.Crowns:
-            details2 = "medal";
+            currencyLabel = "medal";
             break;
         }
-        this.LogEvent("collect", ccyAmount.amount, "economy", details2, this.GetLocation(), this.details);
+        this.LogEvent("collect", ccyAmount.amount, "economy", currencyLabel, this.GetLocation(), this.details);
       }
     }
   }
@@ -522,20 +521,20 @@ public class AnalyticsMgr : MonoBehaviour
       CcyAmount ccyAmount = amounts[index];
       if (ccyAmount.amount != 0)
       {
-        string details2 = null;
+        string currencyLabel = null;
         switch (ccyAmount.type)
         {
           case CcyType.Coins:
-            details2 = "coin";
+            currencyLabel = "coin";
             break;
           case CcyType.Gems:
-            details2 = "gem";
+            currencyLabel = "gem";
             break;
           case CcyType.Crowns:
-            details2 = "medal";
+            currencyLabel = "medal";
             break;
         }
-        this.LogEvent("spend", ccyAmount.amount, "economy", details2, this.GetLocation(), this.details);
+        this.LogEvent("spend", ccyAmount.amount, "economy", currencyLabel, this.GetLocation(), this.details);
       }
     }
   }
@@ -742,28 +741,28 @@ public class AnalyticsMgr : MonoBehaviour
   private Dictionary<object, object> GetBalances()
   {
     this.inventory = new Dictionary<object, object>();
-    PlayerData instance = PlayerData.Instance;
+    PlayerData playerData = PlayerData.Instance;
     // Each balance is nested under a category key. For example, 120 coins produce soft: {gold:
     // 120}.
     this.inventory["soft"] = new Dictionary<object, object>()
     {
       {
         "gold",
-        instance.currency.GetAmount(CcyType.Coins)
+        playerData.currency.GetAmount(CcyType.Coins)
       }
     };
     this.inventory["premium"] = new Dictionary<object, object>()
     {
       {
         "gems",
-        instance.currency.GetAmount(CcyType.Gems)
+        playerData.currency.GetAmount(CcyType.Gems)
       }
     };
     this.inventory["medal"] = new Dictionary<object, object>()
     {
       {
         "medallions",
-        instance.currency.GetAmount(CcyType.Crowns)
+        playerData.currency.GetAmount(CcyType.Crowns)
       }
     };
     Dictionary<object, object> boosts = new Dictionary<object, object>();
@@ -775,7 +774,7 @@ public class AnalyticsMgr : MonoBehaviour
       {
         // Counts inventory entries whose Info is this exact config object, so each count is the
         // number of owned items of that kind.
-        boosts[info.analyticsId] = instance.consumables.inventory.Count(x => x.Info == info);
+        boosts[info.analyticsId] = playerData.consumables.inventory.Count(x => x.Info == info);
       }
     }
     this.inventory["boost"] = boosts;
@@ -852,22 +851,21 @@ public class AnalyticsMgr : MonoBehaviour
     // and now is 10:02:30, so "seconds" is 150. The new time is stored immediately, so the next
     // report measures from now.
     DateTime now = Torrobex.Game.TimeMgr.Now;
-    double totalSeconds = (now - PlayerData.Instance.lastAnalyticsReport).TotalSeconds;
-    this.details["seconds"] = totalSeconds;
+    details["seconds"] = (now - PlayerData.Instance.lastAnalyticsReport).TotalSeconds;
     PlayerData.Instance.lastAnalyticsReport = now;
     // "source" is always written as an empty string.
-    this.details["source"] = string.Empty;
+    details["source"] = string.Empty;
   }
 
   private void AddLocation(Dictionary<object, object> details)
   {
-    PlayerData instance = PlayerData.Instance;
-    if (instance == null)
+    PlayerData playerData = PlayerData.Instance;
+    if (playerData == null)
       return;
     // "stage" is the furthest level in the current adventure. "lifetime_stage" is the furthest
     // level across all play.
-    details["stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Adventure);
-    details["lifetime_stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Global);
+    details["stage"] = playerData.stats.GetStat(StatType.LevelReached, StatScope.Adventure);
+    details["lifetime_stage"] = playerData.stats.GetStat(StatType.LevelReached, StatScope.Global);
     // Without a loaded level, "class" is left out.
     if (Level.current == null)
       return;
@@ -876,13 +874,13 @@ public class AnalyticsMgr : MonoBehaviour
 
   private void AddUserStats(Dictionary<object, object> details)
   {
-    PlayerData instance = PlayerData.Instance;
+    PlayerData playerData = PlayerData.Instance;
     // If PlayerData is missing, no user stats are added.
-    if (instance == null)
+    if (playerData == null)
       return;
-    details["player_level"] = instance.xp.level;
-    details["prestige"] = instance.stats.GetStat(StatType.PrestigeCount, StatScope.Global);
-    details["max_stage"] = instance.stats.GetStat(StatType.LevelReached, StatScope.Global);
+    details["player_level"] = playerData.xp.level;
+    details["prestige"] = playerData.stats.GetStat(StatType.PrestigeCount, StatScope.Global);
+    details["max_stage"] = playerData.stats.GetStat(StatType.LevelReached, StatScope.Global);
     // The relics dictionary is the shared field. It is serialized before any later call can
     // overwrite it.
     details["relics"] = this.GetRelics();
@@ -912,11 +910,11 @@ public class AnalyticsMgr : MonoBehaviour
     details["merman_ad_buff"] = !PlayerData.Instance.consumables.HasActiveOfInfo(AnalyticsConfig.Instance.MermanGoldConsumable) ? 0 : 1;
   }
 
-  private void AddTransaction(Dictionary<object, object> details, string item, bool isIAP)
+  private void AddTransaction(Dictionary<object, object> details, string itemId, bool isIAP)
   {
     // "item" is added only for a non-empty id. "is_iap" is always written as 0 or 1.
-    if (!string.IsNullOrEmpty(item))
-      details["item"] = item;
+    if (!string.IsNullOrEmpty(itemId))
+      details["item"] = itemId;
     details["is_iap"] = !isIAP ? 0 : 1;
   }
 

@@ -580,9 +580,9 @@ public class CloudSystem : MonoBehaviour
 
                 if (!status)
                 {
-                    CloudSystem.Instance.Load(delegate (bool status2)
+                    CloudSystem.Instance.Load(delegate (bool loaded)
                     {
-                        if (status2)
+                        if (loaded)
                         {
                             Debug.Log("Load Success.");
                         }
@@ -678,7 +678,7 @@ public class CloudSystem : MonoBehaviour
         {
             // wait for this conflicting UI to disappear
             while (UIMgr.IsOpen(UIDataConflict.uiName) ||
-                   this.isLocked ||
+                   isLocked ||
                    !PlayerData.isSaveEnabled)
             {
                 // Polls four times a second in real time, so a paused timeScale does not stall it.
@@ -690,8 +690,7 @@ public class CloudSystem : MonoBehaviour
             Debug.Log("Incentive acquired");
 
             // Reward Device for checking in
-            GlobalConfig g = GlobalConfig.GetInstance();
-            ChestTierInfo tier = g.incentiveChest;
+            ChestTierInfo tier = GlobalConfig.GetInstance().incentiveChest;
 
             PlayerChest chest = new PlayerChest()
             {
