@@ -159,26 +159,22 @@ public class PlayerStatsSystem : MonoBehaviour
   void OnStashChestOpen(PlayerChest playerChest, ChestFlow chestFlow)
   {
     // Every stash opening counts as ChestsOpen, without a locked check.
-    StatType statType = StatType.ChestsOpen;
-    IncStatSimple(statType);
+    IncStatSimple(StatType.ChestsOpen);
   }
 
   void OnChestAddToStash(IngameChestObject chestObj)
   {
-    StatType statType = StatType.ChestsCollected;
-    IncStatSimple(statType);
+    IncStatSimple(StatType.ChestsCollected);
   }
 
   void OnPlayerMultikill(int count)
   {
-    StatType statType = StatType.Multikills;
-    IncStatSimple(statType);
+    IncStatSimple(StatType.Multikills);
   }
 
   void OnCastawayRescued(CrewRescueObject crewObject)
   {
-    StatType statType = StatType.CastawaysRescued;
-    IncStatSimple(statType);
+    IncStatSimple(StatType.CastawaysRescued);
   }
 
   void OnChestOpenRewardsEnd(IngameChestObject chestObject, Reward reward)
