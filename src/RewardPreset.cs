@@ -97,20 +97,20 @@ public class RewardPreset
 
         if(parts != null && UnityEngine.Random.value < partChance)
         {
-            var lvlBlock = PlayerData.Instance.GetCurrentGameLevel();
-            var prtInfo = PartsConfig.GetInstance().GetRandomInfo(parts.GetRandom(), lvlBlock);
-            if(prtInfo != null)
+            var gameLevel = PlayerData.Instance.GetCurrentGameLevel();
+            var partInfo = PartsConfig.GetInstance().GetRandomInfo(parts.GetRandom(), gameLevel);
+            if(partInfo != null)
             {
                 // Starts from the higher of the best owned and best equipped level of that part
                 // type.
-                var playerLevel = Math.Max(PlayerData.Instance.parts.HighestLevel(prtInfo.type), PlayerData.Instance.ship.shipBase.HighestEquippedLevel(prtInfo.type));
+                var partLevel = Math.Max(PlayerData.Instance.parts.HighestLevel(partInfo.type), PlayerData.Instance.ship.shipBase.HighestEquippedLevel(partInfo.type));
                 var maxLevelShift = GlobalConfig.GetInstance().newPartLevelShift;
                 // The integer Range excludes its maximum, so a shift of 2 adds 0 or 1.
-                playerLevel += UnityEngine.Random.Range(0, maxLevelShift);
+                partLevel += UnityEngine.Random.Range(0, maxLevelShift);
                 // Lifts any level below 1 to 1 and leaves higher levels unchanged.
-                playerLevel = Mathf.Clamp(playerLevel, 1, playerLevel);
+                partLevel = Mathf.Clamp(partLevel, 1, partLevel);
 
-                reward.part = PartInstance.NewInstance(prtInfo.id, playerLevel);
+                reward.part = PartInstance.NewInstance(partInfo.id, partLevel);
             }
         }
 
