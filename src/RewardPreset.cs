@@ -190,8 +190,8 @@ public class RewardPreset
         }
 
         // The formula's result is rounded down to whole coins.
-        var floor = (int)Math.Floor(Progression.CritterCoinsLoot(PlayerData.Instance.GetCurrentGameLevel() + 1));
-        reward.currency.Amounts.Add(new CcyAmount() { type = CcyType.Coins, amount = floor });
+        var coinAmount = (int)Math.Floor(Progression.CritterCoinsLoot(PlayerData.Instance.GetCurrentGameLevel() + 1));
+        reward.currency.Amounts.Add(new CcyAmount() { type = CcyType.Coins, amount = coinAmount });
     }
 
     private void GenerateBossCurrency(Reward reward)
@@ -201,8 +201,8 @@ public class RewardPreset
             return;
         }
 
-        var floor = (int)Math.Floor(Progression.BossCoinsLoot(PlayerData.Instance.GetCurrentGameLevel() + 1));
-        reward.currency.Amounts.Add(new CcyAmount() { type = CcyType.Coins, amount = floor });
+        var coinAmount = (int)Math.Floor(Progression.BossCoinsLoot(PlayerData.Instance.GetCurrentGameLevel() + 1));
+        reward.currency.Amounts.Add(new CcyAmount() { type = CcyType.Coins, amount = coinAmount });
     }
 
 }
