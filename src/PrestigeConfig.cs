@@ -84,11 +84,11 @@ public class PrestigeConfig : ScriptableObject
     public float GetMultiplier(int level)
     {
         float multiplier = 1;
-        foreach(var value in Sorted)
+        foreach(var milestone in Sorted)
         {
-            if (level >= value.level)
+            if (level >= milestone.level)
             {
-                multiplier = value.multiplier;
+                multiplier = milestone.multiplier;
             }
             else
             {
