@@ -168,7 +168,7 @@ public class PrestigeItem
     /// </summary>
     public bool IsMaxLevel()
     {
-        return (Info.maxLevel == -1 || level < Info.maxLevel) ? false : true;
+        return Info.maxLevel != -1 && level >= Info.maxLevel;
     }
 
     public float GetEffect()
