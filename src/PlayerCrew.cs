@@ -96,10 +96,10 @@ public class PlayerCrew : ISerializationCallbackReceiver
 			return;
 		}
 		contracts += count;
-		var previousLevel = this.level;
+		var previousLevel = level;
 		// Next level is clamped to crewMaxLevel so ContractsForLevel is never asked for a level
 		// past the cap.
-		var nextLevel = Mathf.Clamp(this.level + 1, 0, config.crewMaxLevel);
+		var nextLevel = Mathf.Clamp(level + 1, 0, config.crewMaxLevel);
 		var needed = config.ContractsForLevel(nextLevel);
 		// Several levels can be gained from one call; leftover contracts carry into the next
 		// level, e.g. 7 contracts with needs 3 then 5 gives one level and 4 left.
