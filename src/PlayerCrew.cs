@@ -366,7 +366,6 @@ public class PlayerCrew : ISerializationCallbackReceiver
 			if (skill.GetLatestUseTime() < replacedLatestUse)
 			{
 				skill.ForceUsedTime(replacedLatestUse);
-				continue;
 			}
 		}
 	}
