@@ -52,8 +52,7 @@ public static class Progression
     {
         ProgressionConfig progressionConfig = ProgressionConfig.GetInstance();
         double baseLevel = partLevel / progressionConfig.floorToLevel;
-        double costBase = BaseExponent(baseLevel) * Math.Pow(progressionConfig.costExponent, baseLevel);
-        return costBase;
+        return BaseExponent(baseLevel) * Math.Pow(progressionConfig.costExponent, baseLevel);
     }
 
     public static double PartLevelupPrice(double partLevel, PartType type)
