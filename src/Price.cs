@@ -20,8 +20,7 @@ public class Price
     {
         foreach (var amount in Amounts)
         {
-            var v = amount.amount * scale;
-            amount.amount = Mathf.CeilToInt(v);
+            amount.amount = Mathf.CeilToInt(amount.amount * scale);
         }
     }
 
