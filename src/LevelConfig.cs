@@ -67,8 +67,8 @@ public class LevelConfig : ScriptableObject
     /// </summary>
     public WorldCell LoadCell(string cellName)
     {
-        string pathToLevels = "WorldCells/Baked/";
-        return Resources.Load<WorldCell>(pathToLevels + cellName);
+        string pathToCells = "WorldCells/Baked/";
+        return Resources.Load<WorldCell>(pathToCells + cellName);
     }
 
     public string id;
