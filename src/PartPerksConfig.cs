@@ -58,7 +58,7 @@ public class PartPerksConfig : ScriptableObject
             int perkCount = PartsConfig.GetInstance().RarityPerkCount(rarity);
 
             // Create potential indices for our perk lists
-            List<int> idxList = Enumerable.Range(0, unrolledPerks.Count).ToList<int>();
+            List<int> idxList = Enumerable.Range(0, unrolledPerks.Count).ToList();
             // Shuffle it
             idxList.Shuffle();
 
