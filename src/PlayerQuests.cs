@@ -97,7 +97,7 @@ public class PlayerQuests : ISerializationCallbackReceiver
 		if(ev != null){
 			// Skipped when no EventBus exists yet, since the first generation can run before the
 			// bus is created.
-			EventBus.Instance.DailyQuestsRefreshed();
+			ev.DailyQuestsRefreshed();
 		}
 	}
 
