@@ -135,10 +135,10 @@ public class LiveSystem : MonoBehaviour
       }
       if (result.ContainsKey("PrestigeItemInfos"))
       {
-        Dictionary<string, object> prestigeItemInfo = (result["PrestigeItemInfos"] as Dictionary<string, object>);
-        foreach (string k in prestigeItemInfo.Keys)
+        Dictionary<string, object> prestigeItemInfos = (result["PrestigeItemInfos"] as Dictionary<string, object>);
+        foreach (string k in prestigeItemInfos.Keys)
         {
-          profile.prestigeItemInfos[k] = Json.Serialize(prestigeItemInfo[k]);
+          profile.prestigeItemInfos[k] = Json.Serialize(prestigeItemInfos[k]);
         }
       }
       if (result.ContainsKey("ChestTierInfos"))
