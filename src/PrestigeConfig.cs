@@ -84,11 +84,11 @@ public class PrestigeConfig : ScriptableObject
     public float GetMultiplier(int level)
     {
         float multiplier = 1;
-        foreach(var value in Sorted)
+        foreach(var milestone in Sorted)
         {
-            if (level >= value.level)
+            if (level >= milestone.level)
             {
-                multiplier = value.multiplier;
+                multiplier = milestone.multiplier;
             }
             else
             {
@@ -168,7 +168,7 @@ public class PrestigeItem
     /// </summary>
     public bool IsMaxLevel()
     {
-        return (Info.maxLevel == -1 || level < Info.maxLevel) ? false : true;
+        return Info.maxLevel != -1 && level >= Info.maxLevel;
     }
 
     public float GetEffect()
