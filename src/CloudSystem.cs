@@ -15,14 +15,6 @@ public class CloudSystem : MonoBehaviour
 
     private const string PREFS_HASCREATED = "HasCalledCreate";
 
-    // Cache static delegate references.
-    private static EventList.PlayerLevelUp sOnPlayerLevelUp;
-    private static EventList.StoreItemPurchased sOnStoreItemPurchased;
-    private static EventList.CrewUnlocked sOnCrewUnlocked;
-    private static EventList.PlayerLevelUp sRemoveOnPlayerLevelUp;
-    private static EventList.StoreItemPurchased sRemoveOnStoreItemPurchased;
-    private static EventList.CrewUnlocked sRemoveOnCrewUnlocked;
-
     private static System.Action<bool> sOnFinishLoading;
     private static System.Action<bool> sOnIncentiveReceived;
 
@@ -80,12 +72,10 @@ public class CloudSystem : MonoBehaviour
         EventBus eb = EventBus.Instance;
         if (eb == null) return;
 
-        // The handlers are static, so each delegate is built once and cached. Start on any
-        // instance then adds a delegate for the same static method.
-        eb.OnPlayerLevelUp += sOnPlayerLevelUp ?? (sOnPlayerLevelUp = new EventList.PlayerLevelUp(OnPlayerLevelUp));
-        eb.OnStoreItemPurchased += sOnStoreItemPurchased ??
-            (sOnStoreItemPurchased = new EventList.StoreItemPurchased(OnStoreItemPurchased));
-        eb.OnCrewUnlocked += sOnCrewUnlocked ?? (sOnCrewUnlocked = new EventList.CrewUnlocked(OnCrewUnlocked));
+        // The handlers are static, so Start on any instance adds the same static methods.
+        eb.OnPlayerLevelUp += OnPlayerLevelUp;
+        eb.OnStoreItemPurchased += OnStoreItemPurchased;
+        eb.OnCrewUnlocked += OnCrewUnlocked;
 
         isLocked = false;
     }
@@ -95,14 +85,11 @@ public class CloudSystem : MonoBehaviour
         EventBus eb = EventBus.Instance;
         if (eb == null) return;
 
-        // Removal uses separately cached delegates. C# removes a subscription whose delegate has
-        // the same method and target, so these match the ones added in Start.
-        eb.OnPlayerLevelUp -= sRemoveOnPlayerLevelUp ??
-            (sRemoveOnPlayerLevelUp = new EventList.PlayerLevelUp(OnPlayerLevelUp));
-        eb.OnStoreItemPurchased -= sRemoveOnStoreItemPurchased ??
-            (sRemoveOnStoreItemPurchased = new EventList.StoreItemPurchased(OnStoreItemPurchased));
-        eb.OnCrewUnlocked -= sRemoveOnCrewUnlocked ??
-            (sRemoveOnCrewUnlocked = new EventList.CrewUnlocked(OnCrewUnlocked));
+        // C# removes a subscription whose delegate has the same method and target, so these
+        // match the ones added in Start.
+        eb.OnPlayerLevelUp -= OnPlayerLevelUp;
+        eb.OnStoreItemPurchased -= OnStoreItemPurchased;
+        eb.OnCrewUnlocked -= OnCrewUnlocked;
     }
 
     // ---------------------------------------------
