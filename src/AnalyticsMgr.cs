@@ -212,10 +212,10 @@ public class AnalyticsMgr : MonoBehaviour
     this.AddInventory(this.details);
     this.AddFlags(this.details);
     // The value is the price of the next slot as read when this event fires. If that price has no
-    // amounts (every slot is open), FirstOrDefault returns null and reading its amount throws.
+    // amounts (every slot is open), FirstOrDefault returns null and the value is 0.
     Price nextSlotPrice = PlayerData.Instance.chests.GetNextSlotPrice();
     CcyAmount ccyAmount = nextSlotPrice.Amounts.FirstOrDefault();
-    this.LogEvent("add", ccyAmount.amount, "economy", "stash", null, this.details);
+    this.LogEvent("add", ccyAmount?.amount ?? 0, "economy", "stash", null, this.details);
   }
 
   private void OnPlayerQuestCompleted(string questId)

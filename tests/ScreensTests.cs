@@ -217,6 +217,13 @@ public class ScreensTests : IDisposable
         Assert.False(UIMgr.IsOpen(UIExpandConfirm.uiName));
         Assert.Equal("5", Txt("UITopPanel/Panel/Gems/Amount"));
         Assert.False(Shown("UI_v2_Stash/slotsRoot/slotPrefab(Clone) 2/lockedRoot"));
+
+        // The last slot: no next price is left to report, and the dialog still closes.
+        Data.currency.Add(CcyType.Gems, Data.chests.GetNextSlotPrice().GetAmount(CcyType.Gems));
+        Press("UI_v2_Stash/slotsRoot/slotPrefab(Clone) 3", "OnUnlockBtn");
+        Press("UIExpandConfirm", "OnConfirmBtn");
+        Assert.False(Data.chests.CanExpand());
+        Assert.False(UIMgr.IsOpen(UIExpandConfirm.uiName));
     }
 
     [Fact]
